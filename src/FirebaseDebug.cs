@@ -1,0 +1,21 @@
+using Firebase.Messaging;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FirebaseDebug : MonoBehaviour
+{
+    public void Start()
+    {
+        // Subscribed in Start and never removed; the static event keeps this component referenced
+        // after it is destroyed.
+        FirebaseMessaging.TokenReceived += OnTokenReceived;
+    }
+
+    public void OnTokenReceived(object sender, Firebase.Messaging.TokenReceivedEventArgs token)
+    {
+        // Expects a Text component on this same GameObject.
+        Text buttonText = gameObject.GetComponent<Text>();
+        buttonText.text = "Firebase token: " + token.Token;
+    }
+
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+
+
+
+/// <summary>
+/// Has empty Start and Update methods and does nothing.
+/// </summary>
+public class TimerManager : MonoBehaviour {
+
+    
+    void Start() {
+
+    }
+
+    void Update() {
+
+    }
+
+
+
+
+}

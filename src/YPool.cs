@@ -1,0 +1,164 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class YPool<T> where T : new() {
+    protected readonly Queue<T> pool;
+
+    int parity;  // parity is used to check number balance of Get() and Recycle()
+
+    public YPool(int preAllocateCount) {
+        pool = new Queue<T>(preAllocateCount); 
+        
+   		// pre allocate
+		for (int i = 0; i < preAllocateCount; ++i) {
+			pool.Enqueue(new T());
+		} 
+    }
+    public bool AllRecycled {
+    	get {
+    		return parity == 0;
+    	}
+    }
+
+    public T Get() {
+    	// Counts items handed out; Recycle() takes one off, so recycling twice or recycling a
+    	// foreign item leaves AllRecycled false until the counts balance again.
+    	parity++;
+
+        if (pool.Count > 0) {
+            return pool.Dequeue();
+        }
+
+        return new T();
+    }
+
+    public void Recycle(T item) {
+    	parity--;
+        pool.Enqueue(item);
+    }
+}
+public class YAutoRecyclePool<T> where T : new() {
+
+	private List<T> recycler = new List<T>();
+
+    protected readonly Queue<T> pool;
+    
+    public YAutoRecyclePool(int preAllocateCount) {
+        pool = new Queue<T>(preAllocateCount); 
+        
+   		// pre allocate
+		for (int i = 0; i < preAllocateCount; ++i) {
+			pool.Enqueue(new T());
+		} 
+    }
+ 	public bool AllRecycled {
+    	get {
+            //recycler already record all Get() and Recycle()
+    		return (recycler.Count == 0);
+    	}
+    }
+    
+    public T Get() {
+       T p;
+
+        if (pool.Count > 0) {
+            p = pool.Dequeue();
+        } else {
+            p = new T();
+        }
+
+        recycler.Add(p);
+        return p;
+    }
+
+    public void Recycle(T item) {
+        // Remove drops only the first match and does nothing if the item was never handed out; the
+        // item is queued either way.
+        recycler.Remove(item);
+        pool.Enqueue(item);
+    }
+
+    public void RecycleAll() {
+	    for (int i = 0; i < recycler.Count; i++) {
+			pool.Enqueue(recycler[i]);
+		}
+		// Every handed-out item goes back to the queue, so a caller still holding one will share
+		// it with a later Get().
+		recycler.Clear();
+    }
+}
+public class YGameObjectContainer<T> where T : YGameObjectContainer<T>, new() {
+    public GameObject Element; 
+    public virtual void Set(GameObject go) {
+      Element = go;
+    }
+}
+public class YGameObjectPool<T> where T : YGameObjectContainer<T>, new() {
+    protected readonly Queue<T> pool;
+
+    int parity;
+    Object prefab;
+
+    protected GameObject parent;
+    public YGameObjectPool(Object prefab, int preAllocateCount) {
+        if (parent == null) {
+            parent = new GameObject("YGameObjectPool " + typeof(T));
+            Object.DontDestroyOnLoad(parent);
+        }
+        this.prefab = prefab;
+
+        pool = new Queue<T>(preAllocateCount); 
+        // pre allocate
+    	for (int i = 0; i < preAllocateCount; ++i) {
+            // as yields null when prefab is not a GameObject; such slots are skipped, so the queue
+            // can hold fewer than preAllocateCount.
+            GameObject go = Object.Instantiate(this.prefab) as GameObject;
+            if (go != null) {
+                go.SetActive(false); 
+                go.transform.SetParent(parent.transform);
+                T t = new T();
+                t.Set(go);
+                pool.Enqueue(t); 
+            } 
+		}
+        
+    }
+
+    public bool AllRecycled {
+    	get {
+    		return parity == 0;
+        }
+    }
+
+    public T Get() {
+    	++parity;
+
+        if (pool.Count > 0) {
+        	T p1 = pool.Dequeue();
+            p1.Element.SetActive(true);
+        	return p1;
+        }
+
+        // A new instance keeps the prefab's active state, and parity is already counted even if
+        // null is returned below.
+        GameObject go = Object.Instantiate(prefab) as GameObject;
+        if (go != null) {
+            go.transform.SetParent(parent.transform);
+            T p2 = new T();
+            p2.Set(go);
+            return p2;
+        }
+
+        return null;
+    }
+
+    public void Recycle(T item) {
+    	--parity;
+        // The caller may have moved the object elsewhere; this puts idle instances back under the
+        // holder.
+        item.Element.transform.SetParent(parent.transform);
+        item.Element.SetActive(false);
+        pool.Enqueue(item);
+    }
+}
