@@ -5,7 +5,6 @@ using SimpleJSON;
 using UnityEngine;
 using PELRETIX;
 using PELRETIX.NetworkUtils;
-using Utils = PELRETIX.Utils;
 
 public class AdManager
 {

@@ -93,7 +93,7 @@ public class CameraScript : Singleton<CameraScript>, IPUpdate
 
 		switch (GameManager.gameStatus)
 		{
-			case GameManager.GameStatus.OpeningScene:
+			case GameManager.GameStatus.Start:
 				// Holding the timer at zero makes the ease-in replay every time play leaves the
 				// opening screen.
 				lerpTimer = 0;

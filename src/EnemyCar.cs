@@ -565,7 +565,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
         }
     }
 
-    public void AddDamage(float damage, bool frieldyFire)
+    public void AddDamage(float damage, bool frieldyFire = false)
     {
         SetDamage(CarDamage + damage, frieldyFire);
     }
@@ -669,7 +669,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
                 // Kills made while inside an acid pool are not counted for the arena.
                 Singleton<Arena>.Instance.kills++;
 
-                if (Singleton<Arena>.Instance.enemiesSpawnFactor == Arena.EnemiesSpawnFactor.DestroyKillCount)
+                if (Singleton<Arena>.Instance.enemiesSpawnFactor == Arena.SpawnFactor.ByKills)
                 {
                     Singleton<ArenaKillManager>.Instance.KillManager();
                 }

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 public static class GReflections
 {

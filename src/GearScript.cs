@@ -7,7 +7,7 @@ using UnityEngine;
 /// closest enemy car. Drop gear releases objects on a cooldown. Trigger gear covers nitro cycling
 /// and the one-shot EMP and nuclear blasts. Contact gear only adds its stats to the car.
 /// </summary>
-public class GearScript : MonoBehaviour, IPUpdate
+public partial class GearScript : MonoBehaviour, IPUpdate
 {
     private GearMoveTowardsPlayer gmtp;
 

@@ -377,7 +377,7 @@ public class NativeOSManager : Singleton<NativeOSManager>
 		for (int i = 0; i < ItemManager.Instance.carAvailability.Count; i++) {
 			var val = ItemManager.Instance.carRarity [i];
 			if (val != ItemManager.Rarity.Mysterious) {
-				if (PlayerVehiclesRarity [i] != ItemManager.ItemAvailability.locked) {
+				if (PlayerVehiclesRarity [i] != ItemManager.ItemAvailability.Locked) {
 					randomCars.Add (i);
 				}
 			}

@@ -98,7 +98,7 @@ public class ParticleManager : Singleton<ParticleManager>
     /// Places an effect and turns it on. A reused object keeps its last transform, so every type
     /// sets position and rotation again here.
     /// </summary>
-    public void NewParticle(Type particle, Vector3 position, GameObject parent, bool autoDestroy)
+    public void NewParticle(Type particle, Vector3 position, GameObject parent = null, bool autoDestroy = true)
     {
         _particle = RequestParticle(particle, autoDestroy);
         switch (particle)

@@ -69,10 +69,10 @@ public class Rebirth_CameraScript : Singleton<Rebirth_CameraScript>
 
 
         // Without a car instance the offset is set but the camera is not placed.
-        if (Rebirth_CarScript.Instance == null) return;
+        if (CarScript.Instance == null) return;
 
-        car = Rebirth_CarScript.Instance.gameObject;
-        carRigidbody = Rebirth_CarScript.Instance.Rigidbody;
+        car = CarScript.Instance.gameObject;
+        carRigidbody = CarScript.Instance.Rigidbody;
 
         _camera.transform.position = car.transform.position + adjustment;
         transform.LookAt(car.transform.position);
@@ -80,9 +80,9 @@ public class Rebirth_CameraScript : Singleton<Rebirth_CameraScript>
 
     public void Update()
     {
-        if (Rebirth_CarScript.Instance == null) return;
+        if (CarScript.Instance == null) return;
 
-        car = Rebirth_CarScript.Instance.gameObject;
+        car = CarScript.Instance.gameObject;
 
         Quaternion rot = transform.rotation;
         Vector3 pos = transform.position;

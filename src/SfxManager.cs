@@ -176,7 +176,7 @@ public class SfxManager : Singleton<SfxManager> {
     /// Picks the clip and rolloff range for the type, plays it at pos, then applies volume and
     /// optional pitch to the returned source.
     /// </summary>
-    public void PlaySFXAt(Type type, float vol, Vector3 pos, bool isEverywhere, bool variablePitch) {
+    public void PlaySFXAt(Type type, float vol = 1f, Vector3 pos = default, bool isEverywhere = false, bool variablePitch = false) {
 
         switch (type) {
             case Type.Crash:

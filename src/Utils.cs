@@ -9,7 +9,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Globalization;
 
-public class Utils
+public partial class Utils
 {
     /// <summary>
     /// Delegate funcion

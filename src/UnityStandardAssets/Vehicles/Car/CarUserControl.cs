@@ -2,8 +2,8 @@ using UnityEngine;
 
 namespace UnityStandardAssets.Vehicles.Car
 {
-    [RequireComponent(typeof(Rebirth_CarController))]
-    public class Rebirth_CarUserControl : MonoBehaviour
+    [RequireComponent(typeof(CarController))]
+    public class CarUserControl : MonoBehaviour
     {
         public bool autoReverse = false;
         public bool reverse = false;
@@ -13,7 +13,7 @@ namespace UnityStandardAssets.Vehicles.Car
 
         Rigidbody rigidbody;
 
-        private Rebirth_CarController m_Car; // the car controller we want to use
+        private CarController m_Car; // the car controller we want to use
 
         public float h;
         float reverseInputTimer = 0;
@@ -59,7 +59,7 @@ namespace UnityStandardAssets.Vehicles.Car
         protected  void Awake()
         {
             // get the car controller
-            m_Car = GetComponent<Rebirth_CarController>();
+            m_Car = GetComponent<CarController>();
             rigidbody = GetComponent<Rigidbody>();
         }
 

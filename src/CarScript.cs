@@ -5,7 +5,7 @@ using UnityEngine.AI;
 using System;
 
 [RequireComponent(typeof(AudioSource))]
-public class Rebirth_CarScript : MonoBehaviour
+public class CarScript : MonoBehaviour
 {
 
     #region Defines
@@ -13,7 +13,7 @@ public class Rebirth_CarScript : MonoBehaviour
     public GameObject carMesh;
     private AudioSource engineSound = null;
 
-    private static Dictionary<GameObject, Rebirth_CarScript> activeCars = new Dictionary<GameObject, Rebirth_CarScript>(2);
+    private static Dictionary<GameObject, CarScript> activeCars = new Dictionary<GameObject, CarScript>(2);
 
     public int carResistance;
 
@@ -21,15 +21,21 @@ public class Rebirth_CarScript : MonoBehaviour
     public float carImpactMultiplier;
 
     [HideInInspector]
-    public int carBaseDamage;
+    public float carBaseDamage;
 
     [HideInInspector]
     public bool nitroEnabled = false;
 
+    // Top speed and torque, as multiples of the originals, that the Nitro gear's boost aims at.
+    public float nitroSpeedMultiplier = 1.5f;
+    public float nitroTorqueMultiplier = 1.5f;
+    float speedMultiplier = 1;
+    float torqueMultiplier = 1;
+
     private float targetSpeed;
     private float targetTorque;
-    private float originalSpeed = 0;
-    private float originalTorque = 0;
+    [HideInInspector] public float originalSpeed = 0;
+    [HideInInspector] public float originalTorque = 0;
 
     #region Cached
 
@@ -44,8 +50,8 @@ public class Rebirth_CarScript : MonoBehaviour
     public float actualSpeed;
 
     Material _carMaterial = null;
-    public Rebirth_CarController CarController = null;
-    public Rebirth_CarUserControl CarUserControl = null;
+    public CarController CarController = null;
+    public CarUserControl CarUserControl = null;
     #endregion
 
     Vector3 startPosition = new Vector3(44.67f, 0.55f, 68.72f);
@@ -66,6 +72,19 @@ public class Rebirth_CarScript : MonoBehaviour
     public bool isDead;
 
     /// <summary>
+    /// Set by Init; Arena initialises a car that still lacks it.
+    /// </summary>
+    [HideInInspector]
+    public bool initialized;
+
+    /// <summary>
+    /// True while the car runs for a game in progress: CarStart during GameStatus.During sets it,
+    /// CarStop clears it. GameManager treats it as an error right after a level load.
+    /// </summary>
+    [HideInInspector]
+    public bool started;
+
+    /// <summary>
     /// Timer for being not moving
     /// </summary>
     [HideInInspector]
@@ -80,8 +99,11 @@ public class Rebirth_CarScript : MonoBehaviour
 
     public Transform SocketsParent;
 
+    [AssignAutomatically(AssignAutomatically.SearchIn.This, AssignAutomatically.SearchIn.Children)]
+    public BustedSensor BustedSensor;
+
     bool contactGear = false;
-    bool insideAcidPool = false;
+    [HideInInspector] public bool insideAcidPool = false;
     float soundCounter = 0;
     float soundVolume = 0;
     float metersTraveled = 0;
@@ -102,17 +124,17 @@ public class Rebirth_CarScript : MonoBehaviour
         FrontSocket, SideSocketL, SideSocketR, RearSocket, CenterSocket, TopSocket
     };
 
-    public delegate void Rebirth_CarStatusUpdateHandler(Rebirth_CarStatusUpdateData data);
-    public static event Rebirth_CarStatusUpdateHandler CarStatusUpdate;
+    public delegate void CarStatusUpdateHandler(CarStatusUpdateData data);
+    public static event CarStatusUpdateHandler CarStatusUpdate;
 
-    Rebirth_CarStatusUpdateData carStatusUpdateData = new Rebirth_CarStatusUpdateData();
+    CarStatusUpdateData carStatusUpdateData = new CarStatusUpdateData();
 
     public static event Action Hit;
 
     public event Action CarStarted;
     public event Action CarStopped;
 
-    public class Rebirth_CarStatusUpdateData
+    public class CarStatusUpdateData
     {
         public int MetersTraveled = 0;
         public int SecondsElapsed = 0;
@@ -125,18 +147,28 @@ public class Rebirth_CarScript : MonoBehaviour
     #endregion
 
     #region Properties
-    public static Rebirth_CarScript Instance { get; private set; }
+    public static CarScript Instance { get; private set; }
 
     /// <summary>
     /// Returns false with a null script when the object was never added to activeCars.
     /// </summary>
-    public static bool GetCar(GameObject go, out Rebirth_CarScript script)
+    public static bool GetCar(GameObject go, out CarScript script)
     {
         return activeCars.TryGetValue(go, out script);
     }
     #endregion
 
     #region Unity Methods
+
+    protected void OnEnable()
+    {
+        activeCars[gameObject] = this;
+    }
+
+    protected void OnDisable()
+    {
+        activeCars.Remove(gameObject);
+    }
 
     /// <summary>
     /// engineSound is assigned in Start, so this runs only safely after Start has executed.
@@ -175,11 +207,11 @@ public class Rebirth_CarScript : MonoBehaviour
         }
     }
 
-    protected void Start()
+    public void Start()
     {
         _renderer = carMesh.GetComponent<Renderer>();
-        CarUserControl = GetComponent<Rebirth_CarUserControl>();
-        CarController = GetComponent<Rebirth_CarController>();
+        CarUserControl = GetComponent<CarUserControl>();
+        CarController = GetComponent<CarController>();
         _carMaterial = _renderer.material;
         originalSpeed = CarController.m_Topspeed;
         originalTorque = CarController.m_FullTorqueOverAllWheels;
@@ -411,6 +443,8 @@ public class Rebirth_CarScript : MonoBehaviour
             AcidPool();
         }
 
+        MoveToTargetParams(speedMultiplier, torqueMultiplier);
+
         UpdateEvents();
         UpdateIsInWalkableArea();
 
@@ -493,6 +527,7 @@ public class Rebirth_CarScript : MonoBehaviour
         insideAcidPool = false;
         acidPoolsCounter = icePoolsCounter = 0;
         CarController.SetGrip(true);
+        initialized = true;
     }
 
     public void CarStart()
@@ -505,6 +540,7 @@ public class Rebirth_CarScript : MonoBehaviour
         engineSound.mute = false;
 
         isDead = false;
+        started = GameManager.gameStatus == GameManager.GameStatus.During;
         Rigidbody.velocity = Vector3.zero;
 
         ShowParticleSystem(perpetualSandParticle, true);
@@ -522,6 +558,7 @@ public class Rebirth_CarScript : MonoBehaviour
         }
 
         engineSound.mute = true;
+        started = false;
 
         Rigidbody.velocity = Vector3.zero;
         ShowParticleSystem(perpetualSandParticle, false);
@@ -641,7 +678,77 @@ public class Rebirth_CarScript : MonoBehaviour
 
         if (acidPoolTimer > 1f)
         {
+            Singleton<GameManager>.Instance.carDamage += GameParams.acidPoolDamage;
             acidPoolTimer = 0;
+        }
+    }
+
+    /// <summary>
+    /// Aims top speed and torque at the nitro multiples while nitroEnabled, otherwise at the
+    /// originals; Update moves them there gradually.
+    /// </summary>
+    public void ChangeSpeed()
+    {
+        speedMultiplier = nitroEnabled ? nitroSpeedMultiplier : 1;
+        torqueMultiplier = nitroEnabled ? nitroTorqueMultiplier : 1;
+    }
+
+    /// <summary>
+    /// The player's damage goes to GameManager.carDamage; the push matches an enemy car's.
+    /// </summary>
+    public void ExplosiveTriggered(Transform explosive)
+    {
+        Singleton<GameManager>.Instance.carDamage += GameParams.barrelDamage;
+        Rigidbody.AddExplosionForce(7500, explosive.position, 10, 0, ForceMode.Impulse);
+    }
+
+    /// <summary>
+    /// Pools may overlap: the first one entered starts the per-second acid damage (see AcidPool)
+    /// and it stops when the last one is left.
+    /// </summary>
+    public void EnterInAcidPool(AcidPool acidPool)
+    {
+        acidPoolsCounter++;
+
+        if (!insideAcidPool)
+        {
+            acidPoolTimer = 0;
+            insideAcidPool = true;
+        }
+    }
+
+    public void ExitAcidPool(AcidPool acidPool)
+    {
+        acidPoolsCounter--;
+
+        if (acidPoolsCounter <= 0)
+        {
+            acidPoolsCounter = 0;
+            insideAcidPool = false;
+        }
+    }
+
+    /// <summary>
+    /// Grip is removed on the first ice pool entered and restored when the last one is left.
+    /// </summary>
+    public void EnterIcePool(IcePool icePool)
+    {
+        if (icePoolsCounter == 0)
+        {
+            CarController.SetGrip(false);
+        }
+
+        icePoolsCounter++;
+    }
+
+    public void ExitIcePool(IcePool icePool)
+    {
+        icePoolsCounter--;
+
+        if (icePoolsCounter <= 0)
+        {
+            icePoolsCounter = 0;
+            CarController.SetGrip(true);
         }
     }
 

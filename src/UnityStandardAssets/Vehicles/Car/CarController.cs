@@ -8,7 +8,7 @@ namespace UnityStandardAssets.Vehicles.Car
     /// Drives the car through its WheelColliders; Move is meant to be called each physics step.
     /// Wheels 0 and 1 are the steered front pair and 2 and 3 the rear pair.
     /// </summary>
-    public class Rebirth_CarController : Singleton<Rebirth_CarController>
+    public class CarController : Singleton<CarController>
     {
         /// <summary>
         /// When moving backwards the speed cap is 75% of the forward cap.
@@ -364,21 +364,21 @@ namespace UnityStandardAssets.Vehicles.Car
             float AVSign = -UnityEngine.Mathf.Sign(angularVelocity.y);
 
             // Ramps from 0 at 1.5 rad/s to 1 at 2.0 rad/s of total angular speed; 1.75 gives 0.5.
-            float fractionAV = UnityEngine.Mathf.Clamp01((angularMag - Rebirth_CarController.MinLAV) / 0.5f);
+            float fractionAV = UnityEngine.Mathf.Clamp01((angularMag - CarController.MinLAV) / 0.5f);
             // Keeps whichever is stronger in the countersteer direction: the assist or the
             // driver's own input.
             if (fractionAV > 0) steering = UnityEngine.Mathf.Max(fractionAV, steering * AVSign) * AVSign;
 
             // Only for a slide angle between 45 and 90 degrees, and only when the projected
             // rotation does not widen the angle.
-            if (angle > Rebirth_CarController.MaxRotationAngleP1 && angle < 90)
+            if (angle > CarController.MaxRotationAngleP1 && angle < 90)
             {
                 Quaternion projection = UnityEngine.Quaternion.Euler(angularVelocity);
                 var finalAngle = UnityEngine.Quaternion.Angle(velRotation * projection, transRotation);
                 if (finalAngle <= angle)
                 {
                     float fractionAngle = UnityEngine.Mathf
-                        .Clamp01((angle - Rebirth_CarController.MaxRotationAngleP1) /
+                        .Clamp01((angle - CarController.MaxRotationAngleP1) /
                             (25f));
                     // 0 at 45 degrees and 1 at 70 degrees, eased by a square root: 51.25 degrees
                     // gives 0.25, then 0.5.

@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives DefaultPUpdate's per-fixed-step call in place of FixedUpdate.
+/// </summary>
+public interface IPFixedUpdate
+{
+    void PFixedUpdate();
+}

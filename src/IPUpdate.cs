@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives DefaultPUpdate's per-frame call in place of Update.
+/// </summary>
+public interface IPUpdate
+{
+    void PUpdate();
+}
