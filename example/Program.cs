@@ -1,8 +1,8 @@
 // The start: plays the host's part. Boots the game through the scenes in Scenes/, runs the engine's
 // frame loop, sets the device's input from the lines typed on standard input (one line for each game
-// second: "left", "right", "both" for touches on that half of the screen, or key names such as
-// "UpArrow" or "Escape", separated by spaces; an empty line or no input holds nothing), and prints
-// one line of the game's state each game second.
+// second once the game shows its first screen: "left", "right", "both" for touches on that half of
+// the screen, or key names such as "UpArrow" or "Escape", separated by spaces; an empty line or no
+// input holds nothing), and prints one line of the game's state each game second.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -27,8 +27,10 @@ namespace Example
             GameScenes.Boot(Environment.GetEnvironmentVariable("GAME_PLAYERPREFS"));
             for (int second = 1; second <= seconds; second++)
             {
+                // The device takes input once the game shows its first screen.
                 string held = null;
-                lock (lines) if (lines.Count > 0) held = lines.Dequeue();
+                bool ready = ScreenManager.Instance != null && ScreenManager.Instance.currentScreen != GameScreens.Unavailable;
+                lock (lines) if (ready && lines.Count > 0) held = lines.Dequeue();
                 ApplyInput(held);
                 float end = Time.unscaledTime + 1f;
                 while (Time.unscaledTime < end - 0.0001f) EngineLoop.Frame();

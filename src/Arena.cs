@@ -142,7 +142,7 @@ public class Arena : Singleton<Arena>
         {
             if (!waitingForSpawn)
             {
-                Spawn();
+                if (enemiesSpawnFactor == SpawnFactor.ByTime) SpawnByTime(); else Spawn();
             }
         }
     }

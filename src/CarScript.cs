@@ -184,6 +184,9 @@ public class CarScript : MonoBehaviour
     protected void Awake()
     {
         Instance = this;
+        whiteSmokeParticle = Singleton<ParticleManager>.Instance.SmokeParticles(ParticleManager.Type.CarWhiteSmoke, gameObject);
+        blackSmokeParticle = Singleton<ParticleManager>.Instance.SmokeParticles(ParticleManager.Type.CarBlackSmoke, gameObject);
+        deathSmokeParticle = Singleton<ParticleManager>.Instance.SmokeParticles(ParticleManager.Type.CarDeathSmoke, gameObject);
 
         sockets = new Transform[6];
 
@@ -378,10 +381,8 @@ public class CarScript : MonoBehaviour
         engineSound.spatialBlend = 0f;
         engineSound.Play();
 
-        // Init calls CarStop, so CarStart must follow it or the car stays muted with X and Z
-        // frozen.
+        // Init calls CarStop: the car stands, muted, until InGameScreen.StartGame starts it.
         Init();
-        CarStart();
     }
 
     protected void SetBrakeTorque()
@@ -629,7 +630,7 @@ public class CarScript : MonoBehaviour
     /// <summary>
     /// The Hit event fires only on the first hit until hasHit is cleared.
     /// </summary>
-    protected void OnHit()
+    public void OnHit()
     {
         if (!hasHit)
         {

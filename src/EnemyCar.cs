@@ -987,6 +987,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
             else if (carLayer == GameLayers.CarsLayer.Value && CarScript.GetCar(car, out var playerCar))
             {
                 Singleton<GameManager>.Instance.carDamage += 20f;
+                playerCar.OnHit();
                 var forceDir = car.transform.position - transform.position;
                 var force = forceDir.normalized * 50000;
                 playerCar.Rigidbody.AddForce(force, ForceMode.Impulse);

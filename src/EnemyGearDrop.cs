@@ -40,6 +40,7 @@ public class EnemyGearDrop : MonoBehaviour
                 // Player damage is added to the shared GameManager total, not applied to the car
                 // itself.
                 Singleton<GameManager>.Instance.carDamage += damage;
+                car.OnHit();
                 TriggerCollision(car.Rigidbody);
             }
         }

@@ -282,6 +282,7 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
                                 if (hit.collider.gameObject.CompareTag("Player"))
                                 {
                                     Singleton<GameManager>.Instance.carDamage += damage;
+                                    CarScript.Instance.OnHit();
                                     go_hit = hit.collider.gameObject;
                                 }
                                 else

@@ -140,9 +140,9 @@ public class FireTrap : MonoBehaviour
                 {
                     // The player is taken out of the pool before it is disabled, so it is not left
                     // marked as inside.
-                    if (_player.insideAcidPool)
+                    if (CarScript.Instance.insideAcidPool)
                     {
-                        _player.ExitAcidPool(_pool);
+                        CarScript.Instance.ExitAcidPool(_pool);
                     }
 
                     _pool.enabled = false;

@@ -704,6 +704,7 @@ public class GameManager : Singleton<GameManager>
                 if (playerScore > playerBestScoreDesert)
                 {
                     PlayerPrefs.SetInt("PlayerBestScore", playerScore);
+                    playerBestTotalScore += playerScore - playerBestScoreDesert;
                     playerBestScoreDesert = playerScore;
                     // The leaderboard is updated only when this run beats the level's stored best.
                     NativeOSManager.Instance.SaveScore(playerBestTotalScore);
@@ -715,6 +716,7 @@ public class GameManager : Singleton<GameManager>
                 if (playerScore > playerBestScoreWinter)
                 {
                     PlayerPrefs.SetInt("PlayerBestScoreWinter", playerScore);
+                    playerBestTotalScore += playerScore - playerBestScoreWinter;
                     playerBestScoreWinter = playerScore;
                     NativeOSManager.Instance.SaveScore(playerBestTotalScore);
                 }
@@ -725,6 +727,7 @@ public class GameManager : Singleton<GameManager>
                 if (playerScore > playerBestScoreArena)
                 {
                     PlayerPrefs.SetInt("PlayerBestScoreArena", playerScore);
+                    playerBestTotalScore += playerScore - playerBestScoreArena;
                     playerBestScoreArena = playerScore;
                     NativeOSManager.Instance.SaveScore(playerBestTotalScore);
                 }
@@ -735,6 +738,7 @@ public class GameManager : Singleton<GameManager>
                 if (playerScore > playerBestScoreDiekar)
                 {
                     PlayerPrefs.SetInt("PlayerBestScoreDiekar", playerScore);
+                    playerBestTotalScore += playerScore - playerBestScoreDiekar;
                     playerBestScoreDiekar = playerScore;
                     NativeOSManager.Instance.SaveScore(playerBestTotalScore);
                 }

@@ -58,6 +58,7 @@ public class GearMoveTowardsPlayer : MonoBehaviour, IPUpdate
 			else if (layer == GameLayers.CarsLayer.Value)
 			{
 				Singleton<GameManager>.Instance.carDamage += damage;
+				CarScript.Instance.OnHit();
 			}
 
 			if (collider.attachedRigidbody != null && collider != null)

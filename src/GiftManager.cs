@@ -98,6 +98,7 @@ public class GiftManager : Singleton<GiftManager>
 
 		// Assigning through the properties writes the loaded values back to PlayerPrefs.
 		halvePercentualsCounter = PlayerPrefs.GetInt("HalvePercentualCounter", 0);
+		coinsQueue = PlayerPrefs.GetInt("CoinsQueue", 0);
 		interstitialCounter = PlayerPrefs.GetInt("InterstitialCounter", 0);
 	}
 

@@ -92,6 +92,7 @@ public class GiftScreen : GameScreen
 			gearCount = Singleton<ItemManager>.Instance.gearMesh.Length;
 
 			Reset();
+			itemPot.Clear();
 			AddItemsToPot();
 			
 			playerCash = Singleton<GameManager>.Instance.playerCash;

@@ -424,6 +424,8 @@ public class InGameScreen : GameScreen, IPUpdate
         // sequence ends.
         wastedSequence.Insert(3.5f, wastedImg.DOFade(0, 0.5f)).SetUpdate(true).OnComplete(()=>
         {
+            Time.timeScale = 1f;
+            Time.fixedDeltaTime = 0.02f;
             Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.Page, 0.5f, Vector3.zero, true, false);
 			Singleton<ScreenManager>.Instance.ChangeScreen(GameScreens.Result);
 		});

@@ -15,6 +15,7 @@ public class ParticleSystemAutoDestroy : MonoBehaviour
     {
         if (ps && !ps.IsAlive())
         {
+            Destroy(gameObject);
         }
     }
 }

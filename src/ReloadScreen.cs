@@ -75,6 +75,8 @@ public class ReloadScreen : GameScreen
         Singleton<CameraScript>.Instance.ResetCamera();
         if (GameManager.LoadedGameScene == GameManager.GameScene.Diekar)
             HideDiekarTiles();
+        if (GameManager.LoadedGameScene == GameManager.GameScene.Arena)
+            Singleton<Arena>.Instance.Restart();
         // Gear may be absent in some scenes, so it is null-checked. The other singletons are not.
         if(GearScript.Instance!=null)
             GearScript.Instance.ResetEmp();

@@ -70,9 +70,7 @@ public class StartMissionsManager : MonoBehaviour
 
                 missionsText[pos].text = mission.Text.ToUpper();
                 missionsPrize[pos].text = mission.Mission.Prize.ToString();
-                // The sprite comes from the slot position, not from i, so it follows the packed
-                // order.
-                missionsIconsImg[pos].sprite = MissionManagerV2.Instance.GetMissionSprite(pos);
+                missionsIconsImg[pos].sprite = MissionManagerV2.Instance.GetMissionSprite(i);
                 missionsCanvasGroup[pos].alpha = 1;
                 missionsCompletedImg[pos].enabled = false;
                 pos++;

@@ -25,6 +25,7 @@ public class UndestructableSensor : Singleton<UndestructableSensor>
             // for tiles already inside.
             if (col.bounds.Intersects(tileActivator.bounds)) {
                 startingTiles.Add(tileActivator.gameObject.GetComponent<TileCollider>().tile);
+                tileActivator.GetComponent<TileCollider>().ShowTile();
             }
         }
 

@@ -45,82 +45,22 @@ public class UnlockableManager : Singleton<UnlockableManager>
 
     public List<Unlock> unlocks = new List<Unlock>();
 
-    private int _oilCollected;
-    public int oilCollected
+    // The lifetime counters by Counter (all but EnemyDestroyed), saved under the counter's name.
+    private readonly int[] counts = new int[(int)Counter.EnemyDestroyed];
+
+    private void Save(Counter counter, int value)
     {
-        get { return _oilCollected; }
-        set
-        {
-            _oilCollected = value;
-            PlayerPrefs.SetInt("OilCollected", _oilCollected);
-        }
+        counts[(int)counter] = value;
+        PlayerPrefs.SetInt(counter.ToString(), value);
     }
 
-    private int _flametHit;
-    public int flametHit
-    {
-        get { return _flametHit; }
-        set
-        {
-            _flametHit = value;
-            PlayerPrefs.SetInt("FlametHit", _flametHit);
-        }
-    }
-
-    private int _sniperDestroy;
-    public int sniperDestroy
-    {
-        get { return _sniperDestroy; }
-        set
-        {
-            _sniperDestroy = value;
-            PlayerPrefs.SetInt("SniperDestroy", _sniperDestroy);
-        }
-    }
-
-    private int _nitroSelection;
-    public int nitroSelection
-    {
-        get { return _nitroSelection; }
-        set
-        {
-            _nitroSelection = value;
-            PlayerPrefs.SetInt("NitroSelection", _nitroSelection);
-        }
-    }
-
-    private int _smokeSelection;
-    public int smokeSelection
-    {
-        get { return _smokeSelection; }
-        set
-        {
-            _smokeSelection = value;
-            PlayerPrefs.SetInt("SmokeSelection", _smokeSelection);
-        }
-    }
-
-    private int _wastedTimes;
-    public int wastedTimes
-    {
-        get { return _wastedTimes; }
-        set
-        {
-            _wastedTimes = value;
-            PlayerPrefs.SetInt("WastedTimes", _wastedTimes);
-        }
-    }
-
-    private int _bustedTimes;
-    public int bustedTimes
-    {
-        get { return _bustedTimes; }
-        set
-        {
-            _bustedTimes = value;
-            PlayerPrefs.SetInt("BustedTimes", _bustedTimes);
-        }
-    }
+    public int oilCollected { get { return counts[(int)Counter.OilCollected]; } set { Save(Counter.OilCollected, value); } }
+    public int flametHit { get { return counts[(int)Counter.FlametHit]; } set { Save(Counter.FlametHit, value); } }
+    public int sniperDestroy { get { return counts[(int)Counter.SniperDestroy]; } set { Save(Counter.SniperDestroy, value); } }
+    public int nitroSelection { get { return counts[(int)Counter.NitroSelection]; } set { Save(Counter.NitroSelection, value); } }
+    public int smokeSelection { get { return counts[(int)Counter.SmokeSelection]; } set { Save(Counter.SmokeSelection, value); } }
+    public int wastedTimes { get { return counts[(int)Counter.WastedTimes]; } set { Save(Counter.WastedTimes, value); } }
+    public int bustedTimes { get { return counts[(int)Counter.BustedTimes]; } set { Save(Counter.BustedTimes, value); } }
 
     /// <summary>
     /// Indexed by (int)EnemyManager.Enemy.
@@ -131,13 +71,8 @@ public class UnlockableManager : Singleton<UnlockableManager>
     {
         _instance = this;
 
-        _oilCollected = PlayerPrefs.GetInt("OilCollected", 0);
-        _flametHit = PlayerPrefs.GetInt("FlametHit", 0);
-        _sniperDestroy = PlayerPrefs.GetInt("SniperDestroy", 0);
-        _nitroSelection = PlayerPrefs.GetInt("NitroSelection", 0);
-        _smokeSelection = PlayerPrefs.GetInt("SmokeSelection", 0);
-        _wastedTimes = PlayerPrefs.GetInt("WastedTimes", 0);
-        _bustedTimes = PlayerPrefs.GetInt("BustedTimes", 0);
+        for (int i = 0; i < counts.Length; i++)
+            counts[i] = PlayerPrefs.GetInt(((Counter)i).ToString(), 0);
     }
 
     /// <summary>
@@ -178,16 +113,6 @@ public class UnlockableManager : Singleton<UnlockableManager>
 
     private int GetCount(Unlock unlock)
     {
-        switch (unlock.counter)
-        {
-            case Counter.OilCollected: return oilCollected;
-            case Counter.FlametHit: return flametHit;
-            case Counter.SniperDestroy: return sniperDestroy;
-            case Counter.NitroSelection: return nitroSelection;
-            case Counter.SmokeSelection: return smokeSelection;
-            case Counter.WastedTimes: return wastedTimes;
-            case Counter.BustedTimes: return bustedTimes;
-            default: return destructedEnemies[(int)unlock.enemy];
-        }
+        return unlock.counter == Counter.EnemyDestroyed ? destructedEnemies[(int)unlock.enemy] : counts[(int)unlock.counter];
     }
 }

@@ -20,12 +20,12 @@ namespace Example
             var items = Build.Go("Interactive").transform;
             for (int i = 0; i < 8; i++) Cash(items, new Vector3(-60 + 15 * i, 0.5f, 40));
             for (int i = 0; i < 4; i++) Destructible(items, new Vector3(-30 + 20 * i, 1, 80));
-            for (int i = 0; i < 3; i++) Explosive(items, new Vector3(40 + 10 * i, 0.6f, -40));
+            for (int i = 0; i < 3; i++) Explosive(items, new Vector3(40 + 10 * i, 0.6f, -100));
             Physical(items, new Vector3(-40, 1, -60));
             Pool<AcidPool>(items, "AcidPool", new Vector3(100, 0, 100));
             Dropper(items, new Vector3(-120, 12, 120));
             var traps = Traps(new Vector3(0, 0, 200));
-            FireTrap(traps, new Vector3(60, 0, 200));
+            FireTrap(traps, new Vector3(60, 0, 0));
             Deadly(new Vector3(-200, -2, -200));
             Spawners();
             Worm(wormArea);
@@ -47,16 +47,11 @@ namespace Example
         public static void BuildArena()
         {
             Common("Arena", 4);
-            var kills = Build.Go("ArenaKillManager").AddComponent<ArenaKillManager>();
-            kills.killNumber = new[] { 0, 5, 10, 20 };
-            kills.spawnNumber = new[] { 4, 6, 8, 10 };
-            var skulls = Build.Go("ArenaSkullManager").AddComponent<ArenaSkullManager>();
-            skulls.skullNumber = new[] { 0, 1, 3, 5, 7 };
-            skulls.spawnNumber = new[] { 4, 5, 6, 8, 10 };
             Traps(Vector3.zero);
             var items = Build.Go("Interactive").transform;
             for (int i = 0; i < 4; i++) Explosive(items, new Vector3(-30 + 20 * i, 0.6f, 30));
             for (int i = 0; i < 4; i++) Cash(items, new Vector3(-30 + 20 * i, 0.5f, -30));
+            Pool<AcidPool>(items, "AcidPool", new Vector3(0, 0, -80));
         }
 
         public static void BuildDiekar()
@@ -303,6 +298,7 @@ namespace Example
             var worm = go.AddComponent<Worm>();
             worm.Rigidbody = go.GetComponent<Rigidbody>();
             worm.Rigidbody.mass = 50000;
+            worm.Force = 1000000;
             worm.Collider = go.AddComponent<CapsuleCollider>();
             worm.Agent = Build.Add<NavMeshAgent>("Agent", go.transform);
             worm.Agent.speed = 25;
@@ -311,6 +307,7 @@ namespace Example
             worm.AreaParticles = Build.Add<ParticleSystem>("Area", go.transform);
             worm.TrailClip = Build.Add<AudioSource>("TrailClip", go.transform);
             worm.TrailClip.clip = Blank.Clip("WormTrail");
+            worm.TrailClip.loop = true;
             worm.AttackClip = Build.Add<AudioSource>("AttackClip", go.transform);
             worm.AttackClip.clip = Blank.Clip("WormAttack");
             var deadly = Build.Go("Mouth", go.transform);

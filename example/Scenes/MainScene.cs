@@ -14,6 +14,7 @@ namespace Example
         public static void Build()
         {
             Example.Build.Layers();
+            Physics.queriesHitTriggers = false; // the project's physics setting: the gear's rays pass through triggers
 
             // The first root: ItemsSetup parents the player's car and gear here.
             Example.Build.Go("GameRoot");
@@ -29,7 +30,15 @@ namespace Example
             camera.lightFlashCanvas = flash.AddComponent<CanvasGroup>();
             flash.AddComponent<Image>();
             flash.SetActive(false);
+            Blank.UIText("FirebaseToken", canvas.transform).gameObject.AddComponent<FirebaseDebug>();
             var arena = Example.Build.Go("Arena").AddComponent<Arena>();
+            // The arena's managers sit beside it: SceneSetup reads them while the arena is still loading.
+            var kills = arena.gameObject.AddComponent<ArenaKillManager>();
+            kills.killNumber = new[] { 0, 3, 6, 10 };
+            kills.spawnNumber = new[] { 4, 6, 8, 10 };
+            var skulls = arena.gameObject.AddComponent<ArenaSkullManager>();
+            skulls.skullNumber = new[] { 0, 1, 3, 5, 7 };
+            skulls.spawnNumber = new[] { 4, 5, 6, 8, 10 };
             var inGame = Screens(canvas, arena);
 
             var game = Example.Build.Go("GameManager").AddComponent<GameManager>();
@@ -49,6 +58,7 @@ namespace Example
             enemies.enemiesToInstantiate = new[] { 3, 1, 1, 1, 1, 1, 2, 1, 1, 2, 1, 2, 2, 3 };
 
             Managers();
+            AdSdk();
         }
 
         // ---------------------------------------------------------------- camera, audio, particles
@@ -112,6 +122,13 @@ namespace Example
             foreach (var f in typeof(ParticleManager).GetFields())
                 if (f.FieldType == typeof(GameObject) && f.Name.StartsWith("p"))
                     f.SetValue(particles, Example.Build.Particle(f.Name.Substring(1)));
+            // The big explosion is a one-shot that removes itself once it has played.
+            var big = particles.pCarBigExplosion.GetComponent<ParticleSystem>().main;
+            big.loop = false;
+            big.duration = 2;
+            big.startLifetime = 1;
+            particles.pCarBigExplosion.AddComponent<ParticleSystemAutoDestroy>().type = ParticleManager.Type.CarBigExplosion;
+            particles.pCarBigExplosion.AddComponent<ParticleUtils>();
         }
 
         // ---------------------------------------------------------------- catalogues
@@ -227,6 +244,8 @@ namespace Example
             canvas.AddComponent<ScreenManager>();
 
             var settings = Screen<SettingsScreen>(c, GameScreens.Settings);
+            Click("SignInButton", settings.transform, () => NativeOSManager.Instance.InitializeGameCenter());
+            Click("LeaderboardButton", settings.transform, () => NativeOSManager.Instance.OpenGameCenter());
 
             // The in-game HUD and its pre-start menu.
             var inGame = Screen<InGameScreen>(c, GameScreens.InGame, true);
@@ -259,6 +278,20 @@ namespace Example
             inGame.startMissions = StartMissions(t);
             StarSystem(t);
             Example.Build.Blanks(inGame);
+            // Language fixes: the logo, the title's offset and size, a 3D label's size.
+            var swap = inGame.logo.AddComponent<LogoSwap>();
+            swap.logoToSwap = inGame.logo.GetComponent<Image>();
+            Example.Build.Blanks(swap);
+            var title = Blank.UIText("Title", inGame.startButtons.transform);
+            var offset = title.gameObject.AddComponent<FontFixes>();
+            offset.textRect = title.rectTransform;
+            (offset.europeanFontHeightFix, offset.russianFontHeightFix, offset.chineseFontHeightFix) = (2, 4, 6);
+            var size = title.gameObject.AddComponent<FontSizeFixesUI>();
+            size.textLabel = title;
+            (size.europeanFontSizeFix, size.russianFontSizeFix, size.chineseFontSizeFix) = (40, 36, 32);
+            var size3D = Example.Build.Go("Label3D", t, typeof(TextMesh)).AddComponent<FontSizeFixes>();
+            size3D.textLabel = size3D.GetComponent<TextMesh>();
+            (size3D.europeanFontSizeFix, size3D.russianFontSizeFix, size3D.chineseFontSizeFix) = (1.1f, 0.9f, 0.8f);
             inGame.WinterGradient.SetActive(false);
 
             var loading = Screen<LoadingScreen>(c, GameScreens.LoadingScreen);
@@ -314,6 +347,8 @@ namespace Example
             Example.Build.Blanks(messages);
             var oilDrop = Blank.UI("OilDrop", c).AddComponent<OilDrop>();
             oilDrop.oilDropImg = OilDropPrefab("OilDropImg");
+            oilDrop.inGameLayer = inGame.driveInfo;
+            oilDrop.oilDropFinalPos = inGame.cashTxt.transform;
 
             // The arena's HUD counters (Arena itself lives in this scene: stars and the map read it).
             arena.arenaData = Blank.UI("ArenaData", t);
@@ -366,6 +401,27 @@ namespace Example
             map.OffColor = new Color(1, 1, 1, 0.5f);
             map.PlayButton = Click("PlayButton", map.transform, map.ButtonPressed);
             Example.Build.Blanks(map);
+        }
+
+        // ---------------------------------------------------------------- ad SDK
+
+        /// <summary>
+        /// The ad SDK's manager and its interstitial panel (a RawImage under the SDK's canvas beside a
+        /// Background; child 0 the close button), and the invoker that asks for an ad at start.
+        /// </summary>
+        static void AdSdk()
+        {
+            var sdk = Example.Build.Go("symeFenSDKManager").AddComponent<symeFenSDKManager>();
+            var canvas = Blank.UI("SDKCanvas", sdk.transform);
+            canvas.AddComponent<Canvas>();
+            Blank.UI("Background", canvas.transform).AddComponent<RawImage>().gameObject.SetActive(false);
+            sdk.interstitialPanel = Blank.UI("InterstitialPanel", canvas.transform);
+            sdk.interstitialPanel.AddComponent<RawImage>();
+            var close = Click("CloseButton", sdk.interstitialPanel.transform, AdCampaign.DismissInterstitial);
+            close.image = close.GetComponent<Image>();
+            close.gameObject.SetActive(false);
+            sdk.interstitialPanel.SetActive(false);
+            Example.Build.Go("RBInterstitialInvoker").AddComponent<RBInterstitialInvoker>();
         }
 
         // ---------------------------------------------------------------- managers

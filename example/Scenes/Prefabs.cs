@@ -383,6 +383,7 @@ namespace Example
             man.Death = Build.Add<AudioSource>("Death", car.transform);
             man.Death.clip = Blank.Clip("Scream");
             man.PhysicCollider = car.GetComponent<BoxCollider>();
+            Build.Box(car, new Vector3(0, 0.9f, 0), new Vector3(2.5f, 1.8f, 2.5f), true); // hit by a car (Man.OnTriggerEnter)
         }
 
         /// <summary>The helicopter flies after the player (FlyingVeichle) and drops barrels (DropItem).</summary>

@@ -57,6 +57,19 @@ namespace VoxelBusters.NativePlugins
 
 		#endregion
 
+		// Listeners of components a reset world destroyed are dropped (a new process has none).
+		private static T Live<T> (T handlers) where T : System.Delegate
+		{
+			if (handlers != null) {
+				foreach (System.Delegate d in handlers.GetInvocationList ()) {
+					if (d.Target is UnityEngine.Object o && o == null) {
+						handlers = (T)System.Delegate.Remove (handlers, d);
+					}
+				}
+			}
+			return handlers;
+		}
+
 		public void RequestForBillingProducts (BillingProduct[] _products)
 		{
 			List<BillingProduct> answered = new List<BillingProduct> ();
@@ -75,7 +88,7 @@ namespace VoxelBusters.NativePlugins
 					product.LocalizedPrice = product.Price.ToString ("0.00", CultureInfo.InvariantCulture);
 					s_storeProducts [product.ProductIdentifier] = product;
 				}
-				if (DidFinishRequestForBillingProductsEvent != null) {
+				if ((DidFinishRequestForBillingProductsEvent = Live (DidFinishRequestForBillingProductsEvent)) != null) {
 					DidFinishRequestForBillingProductsEvent (answered.ToArray (), null);
 				}
 			});
@@ -109,7 +122,7 @@ namespace VoxelBusters.NativePlugins
 					}
 				}
 				Debug.Log ("[Billing] Purchase of " + productID + " finished: " + state);
-				if (DidFinishProductPurchaseEvent != null) {
+				if ((DidFinishProductPurchaseEvent = Live (DidFinishProductPurchaseEvent)) != null) {
 					DidFinishProductPurchaseEvent (transaction);
 				}
 			});
@@ -127,7 +140,7 @@ namespace VoxelBusters.NativePlugins
 				foreach (string id in s_owned) {
 					transactions.Add (new BillingTransaction (id, eBillingTransactionState.RESTORED, eBillingTransactionVerificationState.SUCCESS, null));
 				}
-				if (DidFinishRestoringPurchasesEvent != null) {
+				if ((DidFinishRestoringPurchasesEvent = Live (DidFinishRestoringPurchasesEvent)) != null) {
 					DidFinishRestoringPurchasesEvent (transactions.ToArray (), null);
 				}
 			});

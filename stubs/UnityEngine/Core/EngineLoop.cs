@@ -129,6 +129,7 @@ namespace UnityEngine
                 ResumeCoroutines(ReadyNormal);
                 RunInvokes();
                 CallAll("LateUpdate");
+                CallAll("OnGUI");
                 ResumeCoroutines(co => co.m_Wait == Coroutine.Wait.EndOfFrame);
                 RunDestroys();
                 SceneManager.ProcessPending();

@@ -89,7 +89,7 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            m_Transform = new Transform { gameObject = this };
+            m_Transform = new Transform(); m_Transform.SetOwner(this);
             m_Components.Add(m_Transform);
             EngineLoop.Register(this);
             if (components != null) foreach (var t in components) AddComponent(t);
@@ -117,7 +117,7 @@ namespace UnityEngine
             if (type == typeof(RectTransform))
             {
                 if (m_Transform is RectTransform r) return r;
-                var rt = new RectTransform { gameObject = this };
+                var rt = new RectTransform(); rt.SetOwner(this);
                 m_Transform.ReplaceWith(rt);
                 m_Components[0] = rt;
                 m_Transform = rt;
@@ -232,7 +232,8 @@ namespace UnityEngine
             }
             finally { s_Constructing = prev; }
         }
-        public GameObject gameObject { get => m_GameObject; internal set => m_GameObject = value; }
+        public GameObject gameObject => m_GameObject;
+        internal void SetOwner(GameObject owner) => m_GameObject = owner;
         public Transform transform => m_GameObject?.transform;
         public override string name { get => m_GameObject != null ? m_GameObject.name : base.name; set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; } }
         public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }

@@ -113,12 +113,22 @@ namespace UnityEngine
             substepsSpeedThreshold = speedThreshold; substepsBelow = stepsBelowThreshold; substepsAbove = stepsAboveThreshold;
         }
 
-        /// <summary>Grounded: motorTorque / radius pushes the body along the steered forward; brakeTorque slows it.</summary>
+        /// <summary>Grounded: motorTorque / radius pushes the body along the steered forward; brakeTorque slows it;
+        /// grip cancels the body's sideways velocity; a wheel ahead of the centre of mass sets the body's yaw rate
+        /// from its steer angle and the forward speed (wheelbase twice its reach).</summary>
         internal void Drive(float dt)
         {
             Rigidbody rb = attachedRigidbody;
             if (rb == null || rb.isKinematic || !isGrounded || radius <= 0f) return;
-            Vector3 fwd = SteeredForward;
+            Vector3 fwd = SteeredForward, right = rb.transform.right;
+            rb.AddForce(right * (-Vector3.Dot(rb.PendingVelocity, right) * Mathf.Clamp01(sidewaysFriction.stiffness)), ForceMode.VelocityChange);
+            float reach = Vector3.Dot(WheelCenter - rb.worldCenterOfMass, rb.transform.forward);
+            if (reach > 0.1f)
+            {
+                Vector3 w = rb.angularVelocity;
+                w.y = Vector3.Dot(rb.PendingVelocity, rb.transform.forward) * Mathf.Tan(steerAngle * Mathf.Deg2Rad) / (2f * reach);
+                rb.angularVelocity = w;
+            }
             if (motorTorque != 0f) rb.AddForce(fwd * (motorTorque / radius));
             if (brakeTorque > 0f)
             {

@@ -79,7 +79,7 @@ namespace UnityEngine
             return new RaycastHit { point = p, normal = n, distance = d, collider = c };
         }
 
-        /// <summary>Every hit along the ray: collider bounds, and the plane y = 0 when the ray comes down onto it.</summary>
+        /// <summary>Every hit along the ray: collider bounds (not those the ray starts in, as in the engine), and the plane y = 0 when the ray comes down onto it.</summary>
         static List<RaycastHit> Cast(Ray ray, float radius, float maxDistance, int layerMask, QueryTriggerInteraction q)
         {
             var hits = new List<RaycastHit>();
@@ -88,7 +88,7 @@ namespace UnityEngine
                 if (!Passes(c, layerMask, q)) continue;
                 Bounds b = c.bounds;
                 if (radius > 0f) b.Expand(radius * 2f);
-                if (b.IntersectRay(ray, out float d) && d <= maxDistance) hits.Add(MakeHit(c, ray, d));
+                if (!b.Contains(ray.origin) && b.IntersectRay(ray, out float d) && d <= maxDistance) hits.Add(MakeHit(c, ray, d));
             }
             Vector3 o = ray.origin, dir = ray.direction;
             if (o.y - radius >= 0f && dir.y < 0f)

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's immediate-mode GUI and device extras (engine module, see README):
 // GUI, GUILayout, GUIStyle, GUIStyleState, GUIContent, GUISkin, RectOffset, Handheld, Gizmos,
-// Cursor. Nothing is drawn; buttons are never pressed. Handheld records the calls made to it.
+// Cursor. Nothing is drawn; buttons are never pressed. Handheld records the calls made to it, GUI the last label.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -62,9 +62,11 @@ namespace UnityEngine
     {
         public static GUISkin skin { get; set; } = new GUISkin();
         public static Color color { get; set; } = Color.white;
-        public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void Label(Rect position, GUIContent content, GUIStyle style) { }
+        /// <summary>The text of the last Label drawn, for the host to read.</summary>
+        public static string lastLabel { get; private set; }
+        public static void Label(Rect position, string text) { lastLabel = text; }
+        public static void Label(Rect position, string text, GUIStyle style) { lastLabel = text; }
+        public static void Label(Rect position, GUIContent content, GUIStyle style) { lastLabel = content.text; }
         public static void Box(Rect position, string text) { }
         public static void Box(Rect position, string text, GUIStyle style) { }
         public static bool Button(Rect position, string text) => false;
