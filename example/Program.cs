@@ -24,6 +24,7 @@ namespace Example
                     lock (lines) lines.Enqueue(line);
             });
 
+            SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[scene] loaded {scene.buildIndex} {scene.name} ({mode})");
             GameScenes.Boot(Environment.GetEnvironmentVariable("GAME_PLAYERPREFS"));
             for (int second = 1; second <= seconds; second++)
             {
@@ -59,6 +60,8 @@ namespace Example
         /// <summary>One line of the game's state: screen, status, score, cash, damage, stars, enemies alive.</summary>
         public static string StateLine(int second)
         {
+            var intro = UnityEngine.Object.FindObjectOfType<IntroScreen>();
+            if (intro) return $"[{second,3}s] scene=Intro logo={(intro.logoGameImg.enabled ? "game" : "studio")}";
             var gm = GameManager.Instance;
             var screens = ScreenManager.Instance;
             int enemies = 0;

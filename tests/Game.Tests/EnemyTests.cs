@@ -1,0 +1,114 @@
+using System.Linq;
+using Example;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityStandardAssets.Vehicles.Car;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EnemyTests
+    {
+        /// <summary>Starts a run with the player's gear off and its car held still (unless driving).</summary>
+        static CarScript StartRun(bool drive = false)
+        {
+            Boot.ToPreStart();
+            EventSystem.Click(GameObject.Find("StartButton"));
+            EngineLoop.Run(0.2f);
+            var car = CarScript.Instance;
+            GameManager.Instance.activeGear.SetActive(false);
+            if (!drive) Hold(car);
+            return car;
+        }
+
+        static void Hold(CarScript car)
+        {
+            car.Rigidbody.isKinematic = true;
+            car.Rigidbody.velocity = Vector3.zero;
+        }
+
+        [Fact]
+        public void EnemySpawnsNearThePlayerChasesShootsSmokesExplodesAndIsRecycled()
+        {
+            var car = StartRun();
+            var gm = GameManager.Instance;
+            var em = EnemyManager.Instance;
+            em.SpawnEnemy(EnemyManager.Enemy.DeathBuggy);
+            System.Predicate<EnemyCar> buggy = e => e.carId == EnemyManager.Enemy.DeathBuggy;
+            Assert.True(GameScenes.RunUntil(() => em.activeEnemyCars.Exists(buggy), 3f));
+            var enemy = em.activeEnemyCars.Find(buggy);
+            float d = Vector3.Distance(enemy.transform.position, car.transform.position);
+            Assert.InRange(d, 50f, 140f);
+
+            // Beside the player, facing its way: the AI steers toward it.
+            enemy.transform.position = car.transform.position + car.transform.right * 30;
+            enemy.transform.rotation = car.transform.rotation;
+            enemy.Rigidbody.velocity = Vector3.zero;
+            EngineLoop.Run(0.1f);
+            Assert.True(enemy.CarController.m_WheelColliders[0].steerAngle < 0);
+
+            // Held there, its SMG cools down and then hits the player.
+            enemy.Rigidbody.isKinematic = true;
+            car.carBlockedCounter = 0; // held, the car would soon count as blocked and end the run
+            EngineLoop.Run(4.5f);
+            Assert.True(gm.carDamage > 0);
+
+            // Rammed by the player: damage, white smoke, then the explosion pays its score.
+            var smoke = enemy.transform.Find("CarWhiteSmoke(Clone)").GetComponent<ParticleSystem>();
+            int score = gm.playerScore;
+            car.Rigidbody.velocity = car.transform.forward * 20;
+            for (int i = 0; i < 2; i++) Physics.DeliverCollision(enemy.Collider, car.GetComponent<Collider>());
+            Assert.Equal(60, enemy.CarDamage);
+            Assert.True(smoke.emission.enabled && !enemy.IsDead);
+            while (!enemy.IsDead) Physics.DeliverCollision(enemy.Collider, car.GetComponent<Collider>());
+            Assert.Equal(score + 55, gm.playerScore);
+            Assert.True(GameScenes.RunUntil(() => !enemy.gameObject.activeSelf, 12f));
+            Assert.DoesNotContain(enemy, em.activeEnemyCars);
+        }
+
+        [Fact]
+        public void SpawnersPedestriansAndTheHelicopter()
+        {
+            var car = StartRun(true);
+            var em = EnemyManager.Instance;
+            car.transform.position = new Vector3(0, 0, 150);
+            EngineLoop.Run(0.1f);
+            Assert.Equal(2, em.activeEnemyCars.FindAll(e => e.carId == EnemyManager.Enemy.CommonB).Count);
+            Random.InitState(1);
+            Assert.True(GameScenes.RunUntil(() => em.activeEnemyCars.Exists(e => e.carId == EnemyManager.Enemy.CommonA), 100f));
+            Hold(car);
+
+            em.InstantiateEnemy(EnemyManager.Enemy.Man, car.transform.position + car.transform.forward * 10, Quaternion.identity);
+            var man = em.activeEnemyCars[em.activeEnemyCars.Count - 1].GetComponent<Man>();
+            EngineLoop.Frame();
+            car.transform.position = man.transform.position;
+            EngineLoop.Frame();
+            Assert.True(man.Car.IsDead);
+            Assert.False(man.Graphics.activeSelf);
+            Assert.True(man.Death.isPlaying);
+
+            em.InstantiateEnemy(EnemyManager.Enemy.Helicopter, car.transform.position + new Vector3(60, 0, 0), Quaternion.identity);
+            var heli = em.activeEnemyCars[em.activeEnemyCars.Count - 1];
+            EngineLoop.Run(3f);
+            Assert.True(Vector3.Distance(heli.transform.position, car.transform.position) < 20);
+        }
+
+        [Fact]
+        public void WormWaitsFollowsAttacksAndEndsItsAttack()
+        {
+            var car = StartRun();
+            var worm = Object.FindObjectOfType<Worm>();
+            car.transform.position = new Vector3(-150, 0, -100);
+            EngineLoop.Run(1f);
+            Assert.True(worm.Collider.isTrigger);
+            GameManager.Instance.playerStars = 3;
+            Assert.True(GameScenes.RunUntil(() => !worm.Collider.isTrigger, 1f));
+            EngineLoop.Frame();
+            Assert.True(worm.TrailClip.isPlaying);
+            Assert.True(GameScenes.RunUntil(() => worm.DeadlyTrigger.TriggerEnabled, 15f));
+            Assert.True(worm.Graphics.gameObject.activeSelf);
+            Assert.True(GameScenes.RunUntil(() => !worm.Collider.isTrigger, 5f));
+            Assert.False(worm.DeadlyTrigger.TriggerEnabled || worm.Graphics.gameObject.activeSelf);
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class GearTests
+    {
+        static CarScript StartRun(string prefs = null)
+        {
+            Boot.ToPreStart(prefs);
+            EventSystem.Click(GameObject.Find("StartButton"));
+            EngineLoop.Run(0.2f);
+            CarScript.Instance.Rigidbody.isKinematic = true;
+            return CarScript.Instance;
+        }
+
+        /// <summary>An enemy placed by EnemyManager ahead of the car, held still.</summary>
+        static EnemyCar Enemy(EnemyManager.Enemy id, CarScript car, float ahead)
+        {
+            EnemyManager.Instance.InstantiateEnemy(id, car.transform.position + car.transform.forward * ahead, car.transform.rotation);
+            var enemy = EnemyManager.Instance.activeEnemyCars[EnemyManager.Instance.activeEnemyCars.Count - 1];
+            enemy.Rigidbody.isKinematic = true;
+            EngineLoop.Frame();
+            return enemy;
+        }
+
+        [Fact]
+        public void GearFiresAtTheClosestEnemyAndDropsAndProjectilesHitOnContact()
+        {
+            var car = StartRun();
+            var gear = GameManager.Instance.activeGear.GetComponent<GearScript>();
+            Assert.Equal(GearScript.SubCategory.SMG, gear.subCategory);
+            Assert.Same(car.SocketsParent, gear.transform.parent);
+            Assert.True(Vector3.Distance(car.sockets[5].position, gear.transform.position) < 0.01f);
+
+            var near = Enemy(EnemyManager.Enemy.CommonA, car, 12);
+            var far = Enemy(EnemyManager.Enemy.CommonB, car, 30);
+            EngineLoop.Run(3f);
+            Assert.Same(near.gameObject, gear.target);
+            Assert.True(near.CarDamage >= gear.damage);
+            Assert.Equal(0, far.CarDamage);
+
+            // The oil drop confuses, the mine damages, the rocket and the barrel explode on the far car.
+            var items = ItemManager.Instance.gearMesh;
+            Object.Instantiate(items[10].GetComponent<GearScript>().particle, far.transform.position, Quaternion.identity);
+            EngineLoop.Run(0.1f);
+            Assert.True(far.CarAIControl.confused);
+            float before = far.CarDamage;
+            Object.Instantiate(items[12].GetComponent<GearScript>().particle, far.transform.position, Quaternion.identity);
+            Object.Instantiate(items[7].GetComponent<GearScript>().particle, far.transform.position + Vector3.up - car.transform.forward * 5, car.transform.rotation);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(before + 50 + 20, far.CarDamage);
+            var barrel = Object.Instantiate(items[13].GetComponent<GearScript>().particle, far.transform.position + Vector3.up * 3, Quaternion.identity);
+            Physics.DeliverCollision(barrel.GetComponent<Collider>(), far.Collider);
+            Assert.True(far.CarDamage >= before + 50 + 20 + 60);
+        }
+
+        static string GearPrefs(int gear)
+        {
+            PlayerPrefs.FilePath = Boot.NewPrefsPath();
+            PlayerPrefs.SetInt("ActiveGear", gear);
+            PlayerPrefs.Save();
+            return PlayerPrefs.FilePath;
+        }
+
+        [Fact]
+        public void EmpSavesABustedRunOnceAndNuclearBlastsOnWasted()
+        {
+            var car = StartRun(GearPrefs(14));
+            var enemy = Enemy(EnemyManager.Enemy.CommonA, car, 6);
+            GameManager.TriggerBusted();
+            Assert.Equal(GameManager.GameStatus.During, GameManager.gameStatus);
+            Assert.Equal(60, enemy.CarDamage);
+            GameManager.TriggerBusted();
+            Assert.Equal(GameManager.GameStatus.Finish, GameManager.gameStatus);
+
+            car = StartRun(GearPrefs(16));
+            enemy = Enemy(EnemyManager.Enemy.CommonA, car, 6);
+            GameManager.Instance.carDamage = GameManager.Instance.carMaxDamage + 1;
+            EngineLoop.Run(0.1f);
+            Assert.Equal(GameManager.GameStatus.Finish, GameManager.gameStatus);
+            Assert.True(enemy.IsDead);
+        }
+    }
+}
