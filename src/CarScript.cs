@@ -494,6 +494,9 @@ public class CarScript : MonoBehaviour
             carStatusUpdateData.SecondsElapsed = secondsElapsedInt;
             // Airborne only when all four wheels report not grounded.
             carStatusUpdateData.IsInAir = CarController.WheelsNotGrounded == 4;
+            // The city area's triggers are its roads; outside all of them the car is offroad.
+            var city = GameArea.GameAreas[(int)GameArea.Area.City];
+            isOffroad = city != null && !Array.Exists(city.AreaTriggers, t => t.AreaTriggered);
             carStatusUpdateData.IsOffroad = isOffroad;
             carStatusUpdateData.IsInToxicArea = acidPoolsCounter > 0;
             carStatusUpdateData.hasHit = hasHit;

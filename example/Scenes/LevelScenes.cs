@@ -133,7 +133,7 @@ namespace Example
             return go.AddComponent<AreaTrigger>();
         }
 
-        /// <summary>The city's road, offroad and toxic areas, and the areas where the worm may rise.</summary>
+        /// <summary>The city's roads (outside them is offroad), and the areas where the worm may rise.</summary>
         static GameArea Areas()
         {
             var city = Build.Go("CityArea").AddComponent<GameArea>();
@@ -141,8 +141,6 @@ namespace Example
             city.AreaTriggers = new[]
             {
                 Area("Road", city.transform, Vector3.zero, new Vector3(40, 4, 2 * Half)),
-                Area("Offroad", city.transform, new Vector3(200, 0, 0), new Vector3(300, 4, 2 * Half)),
-                Area("Toxic", city.transform, new Vector3(100, 0, 100), new Vector3(30, 4, 30)),
             };
             var worm = Build.Go("WormArea").AddComponent<GameArea>();
             worm.SelectedArea = GameArea.Area.Worm;

@@ -47,15 +47,14 @@ namespace Game.Tests
             Assert.True(enemy.IsDead);
             Assert.Equal(EnemyManager.Enemy.CommonB, killed);
 
-            // Areas mark where the car is; the status update reports the toxic zone.
-            bool toxicStatus = false;
-            CarScript.CarStatusUpdate += d => toxicStatus = d.IsInToxicArea;
-            var toxic = GameObject.Find("Toxic").GetComponent<AreaTrigger>();
+            // The road area marks the car; the status update reports offroad and the toxic zone.
+            var status = new CarScript.CarStatusUpdateData();
+            CarScript.CarStatusUpdate += d => status = new CarScript.CarStatusUpdateData { IsOffroad = d.IsOffroad, IsInToxicArea = d.IsInToxicArea };
             var road = GameObject.Find("Road").GetComponent<AreaTrigger>();
-            Boot.DriveTo(toxic.transform.position);
-            Assert.True(toxic.AreaTriggered && toxicStatus && !road.AreaTriggered);
+            Boot.DriveTo(GameObject.Find("AcidPool").transform.position);
+            Assert.True(status.IsInToxicArea && status.IsOffroad && !road.AreaTriggered);
             Boot.DriveTo(new Vector3(0, 0, 100));
-            Assert.True(road.AreaTriggered && !toxic.AreaTriggered && !toxicStatus);
+            Assert.True(road.AreaTriggered && !status.IsOffroad && !status.IsInToxicArea);
 
             // The car falls into the pit: the run ends and the drums stop.
             Boot.DriveTo(pit.transform.position, 1.5f);
