@@ -205,6 +205,8 @@ namespace Example
                 n.nitroTime = 3;
                 n.speedFactor = 2;
                 n.torqueMultiplier = 1.5f;
+                var nitro = g.optionalParticle.GetComponent<ParticleSystem>().main;
+                nitro.loop = false;
             }
             else if (kind.Extra == typeof(HeavyMetal))
             {

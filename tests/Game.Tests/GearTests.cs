@@ -82,5 +82,31 @@ namespace Game.Tests
             Assert.Equal(GameManager.GameStatus.Finish, GameManager.gameStatus);
             Assert.True(enemy.IsDead);
         }
+
+        [Fact]
+        public void NytroBoostsTheHitEnemyStunnerStunsNearEnemiesAndArmorKitChangesTheCarStats()
+        {
+            var car = StartRun(GearPrefs(18));
+            var enemy = Enemy(EnemyManager.Enemy.CommonA, car, 12);
+            EngineLoop.Run(3f);
+            Assert.True(enemy.nitroEnabled);
+            Assert.True(enemy.CarController.m_Topspeed > enemy.normalSpeed);
+            Assert.Equal(enemy.normalSpeed * 1.5f, enemy.nitroSpeed);
+            enemy.transform.position += car.transform.forward * 60;
+            EngineLoop.Run(6f);
+            Assert.False(enemy.nitroEnabled);
+            Assert.Equal(enemy.normalSpeed, enemy.CarController.m_Topspeed);
+
+            car = StartRun(GearPrefs(21));
+            enemy = Enemy(EnemyManager.Enemy.CommonA, car, 6);
+            EngineLoop.Run(5.2f);
+            Assert.True(enemy.stunnedTimer > 0);
+
+            car = StartRun(GearPrefs(22));
+            var prefab = ItemManager.Instance.carMesh[0].GetComponent<CarScript>();
+            Assert.Equal(0.9f, car.CarController.MaxSpeedMultiplier);
+            Assert.Equal(prefab.carResistance + 100, car.carResistance);
+            Assert.Equal(prefab.carBaseDamage + 10, car.carBaseDamage);
+        }
     }
 }
