@@ -138,7 +138,7 @@ namespace Game.Tests
                 var native = NativeOSManager.Instance;
                 Assert.True(native.itemDataAvailable);
                 Assert.Equal(103, native.itemPricesByBundleId.Count);
-                Assert.Equal("0.00", native.itemPricesByBundleId["com.torvitix.furyroad.oilpack250"]);
+                Assert.Equal("0.00", native.itemPricesByBundleId[OilScreen.IdToData.Keys.First()]);
                 var note = Assert.Single(NPBinding.NotificationService.ScheduledNotifications.Values);
                 Assert.InRange((note.FireDate - DateTime.Now).TotalHours, 23.9, 24);
                 Assert.DoesNotContain("Notif", note.AlertBody);
