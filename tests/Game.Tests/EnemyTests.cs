@@ -1,7 +1,6 @@
 using System.Linq;
 using Example;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityStandardAssets.Vehicles.Car;
 using Xunit;
 
@@ -12,9 +11,7 @@ namespace Game.Tests
         /// <summary>Starts a run with the player's gear off and its car held still (unless driving).</summary>
         static CarScript StartRun(bool drive = false)
         {
-            Boot.ToPreStart();
-            EventSystem.Click(GameObject.Find("StartButton"));
-            EngineLoop.Run(0.2f);
+            Boot.StartRun();
             var car = CarScript.Instance;
             GameManager.Instance.activeGear.SetActive(false);
             if (!drive) Hold(car);

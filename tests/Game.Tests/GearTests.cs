@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -8,9 +7,7 @@ namespace Game.Tests
     {
         static CarScript StartRun(string prefs = null)
         {
-            Boot.ToPreStart(prefs);
-            EventSystem.Click(GameObject.Find("StartButton"));
-            EngineLoop.Run(0.2f);
+            Boot.StartRun(prefs);
             CarScript.Instance.Rigidbody.isKinematic = true;
             return CarScript.Instance;
         }

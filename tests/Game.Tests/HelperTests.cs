@@ -1,11 +1,9 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -189,11 +187,6 @@ namespace Game.Tests
         [Fact]
         public void OilDropRoutinesDropOilIntoTheHud()
         {
-            // As in a fresh process: the routines and the drop pool are static, and an earlier
-            // boot's (EngineLoop.Reset keeps statics) would hold destroyed drops.
-            typeof(OilDrop.OilCycle).GetField("oilPool", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            foreach (var t in new[] { typeof(CustomRoutine<OilDrop.OilGenerator>), typeof(CustomRoutine<OilDrop.OilCycle>) })
-                ((IList)t.GetField("running", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             Boot.ToPreStart();
             InGameScreen.Instance.StartGame();
             Assert.Equal(GameManager.GameStatus.During, GameManager.gameStatus);

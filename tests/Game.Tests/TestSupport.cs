@@ -35,14 +35,22 @@ namespace Game.Tests
         static void RestoreGameStatics()
         {
             var flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            var game = typeof(GameManager).Assembly;
+            var types = new HashSet<Type>();
+            foreach (var type in game.GetTypes())
+            {
+                if (!type.ContainsGenericParameters) types.Add(type);
+                // Closed generic bases (Singleton<GameManager>, CustomRoutine<OilCycle>) hold statics too.
+                for (var b = type.BaseType; b != null; b = b.BaseType)
+                    if (b.IsConstructedGenericType && !b.ContainsGenericParameters && b.Assembly == game) types.Add(b);
+            }
             var fields = new List<FieldInfo>();
-            foreach (var type in typeof(GameManager).Assembly.GetTypes())
-                if (!type.ContainsGenericParameters)
-                {
-                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
-                    foreach (var f in type.GetFields(flags))
-                        if (!f.IsLiteral) fields.Add(f);
-                }
+            foreach (var type in types)
+            {
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (var f in type.GetFields(flags))
+                    if (!f.IsLiteral) fields.Add(f);
+            }
             bool first = firstValues == null;
             if (first) firstValues = new Dictionary<FieldInfo, object>();
             foreach (var f in fields)
@@ -72,9 +80,9 @@ namespace Game.Tests
         public static void Run(float seconds) { EngineLoop.Run(seconds); }
 
         /// <summary>Boots to the pre-start menu and presses the start button.</summary>
-        public static void StartRun()
+        public static void StartRun(string prefsPath = null)
         {
-            ToPreStart();
+            ToPreStart(prefsPath);
             UnityEngine.EventSystems.EventSystem.Click(GameObject.Find("StartButton"));
             EngineLoop.Run(0.2f);
         }

@@ -1,7 +1,6 @@
 using System.Linq;
 using Example;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
