@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Switches between the game's screens and opens and dismisses its modals. Screens and modals are
-/// the GameScreen and ModalScreen components under this object or anywhere in the loaded scenes,
+/// the GameScreen and ModalScreen components anywhere in the loaded scenes,
 /// active or not, and are told apart by their screenType.
 /// </summary>
 public class ScreenManager : Singleton<ScreenManager>
@@ -123,12 +123,12 @@ public class ScreenManager : Singleton<ScreenManager>
     }
 
     /// <summary>
-    /// Components of type T under this object first, then in every loaded scene, inactive ones
+    /// Components of type T in every loaded scene, inactive ones
     /// included.
     /// </summary>
     private List<T> FindAll<T>() where T : Component
     {
-        List<T> found = new List<T>(GetComponentsInChildren<T>(true));
+        List<T> found = new List<T>();
         for (int i = 0; i < SceneManager.sceneCount; i++)
         {
             Scene scene = SceneManager.GetSceneAt(i);

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -15,7 +14,7 @@ namespace UnityEngine
     public class Object
     {
         static int nextId;
-        readonly int instanceId = --nextId;
+        int instanceId = --nextId;
         internal bool m_Destroyed;
         string m_Name = "";
         public virtual string name { get => m_Name; set => m_Name = value; }
@@ -38,7 +37,7 @@ namespace UnityEngine
         internal Object CloneShallow()
         {
             var c = (Object)MemberwiseClone();
-            typeof(Object).GetField(nameof(instanceId), BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, --nextId);
+            c.instanceId = --nextId;
             return c;
         }
 
