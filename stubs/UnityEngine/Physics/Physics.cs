@@ -159,11 +159,13 @@ namespace UnityEngine
             var bodies = new List<Rigidbody>();
             var agents = new List<UnityEngine.AI.NavMeshAgent>();
             var nowAwake = new HashSet<IPlayOnAwake>(ReferenceEqualityComparer.Instance);
+            var colliders = new List<Collider>();
             foreach (GameObject go in EngineLoop.LiveObjects())
             {
                 if (!go.activeInHierarchy) continue;
                 foreach (Component c in go.GetComponents<Component>())
                 {
+                    if (c is Collider col && col.enabled) colliders.Add(col);
                     if (c is WheelCollider w && w.enabled) wheels.Add(w);
                     else if (c is Rigidbody rb) bodies.Add(rb);
                     else if (c is UnityEngine.AI.NavMeshAgent a && a.enabled) agents.Add(a);
@@ -182,14 +184,13 @@ namespace UnityEngine
             foreach (WheelCollider w in wheels) w.Drive(dt);
             foreach (Rigidbody rb in bodies) rb.Step(dt);
             foreach (var a in agents) a.Step(dt);
-            StepTriggers();
+            StepTriggers(colliders);
         }
 
         /// <summary>Trigger pairs from overlapping world bounds: Enter when they start, Stay while they last, Exit when they part.
         /// A pair needs a Rigidbody on at least one side (not the same one on both), as in the engine.</summary>
-        static void StepTriggers()
+        static void StepTriggers(List<Collider> all)
         {
-            List<Collider> all = LiveColliders();
             var info = all.Select(c => (c, b: c.bounds, rb: c.attachedRigidbody, layer: c.gameObject.layer)).ToArray();
             var now = new HashSet<(Collider, Collider)>(Pairs.By);
             foreach (var t in info)
