@@ -1,8 +1,10 @@
 // The start: plays the host's part. Boots the game through the scenes in Scenes/, runs the engine's
 // frame loop, sets the device's input from the lines typed on standard input (one line for each game
 // second once the game shows its first screen: "left", "right", "both" for touches on that half of
-// the screen, or key names such as "UpArrow" or "Escape", separated by spaces; an empty line or no
-// input holds nothing), and prints one line of the game's state each game second.
+// the screen, "up" or "down" for a finger that swipes that way and lifts at the second's end, key
+// names such as "UpArrow" or "Escape", or the name of an active object to tap it, separated by
+// spaces; an empty line or no input holds nothing), and prints one line of the game's state each
+// game second.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -32,32 +34,67 @@ namespace Example
                 string held = null;
                 bool ready = ScreenManager.Instance != null && ScreenManager.Instance.currentScreen != GameScreens.Unavailable;
                 lock (lines) if (ready && lines.Count > 0) held = lines.Dequeue();
-                ApplyInput(held);
-                float end = Time.unscaledTime + 1f;
-                while (Time.unscaledTime < end - 0.0001f) EngineLoop.Frame();
+                RunSecond(held);
                 Console.WriteLine(StateLine(second));
             }
             return 0;
         }
 
-        /// <summary>Sets what the player holds during the next game second.</summary>
-        public static void ApplyInput(string line)
+        /// <summary>
+        /// Plays one game second of the player's input line: its taps at once, then its held touches
+        /// and keys, or its swipe (a finger that moves a sixth of the screen's height up or down, frame
+        /// by frame, slowing to a stop, and lifts on the second's last frame).
+        /// </summary>
+        public static void RunSecond(string line)
+        {
+            int swipe = ApplyInput(line);
+            var from = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+            var last = from;
+            int frames = Mathf.Max(3, Mathf.RoundToInt(1f / EngineLoop.FrameStep));
+            for (int i = 0; i < frames; i++)
+            {
+                if (swipe != 0)
+                {
+                    var at = from + new Vector2(0, swipe * Screen.height / 6f * Mathf.SmoothStep(0f, 1f, Mathf.Min(i, frames - 2) / (frames - 2f)));
+                    var phase = i == 0 ? TouchPhase.Began : i == frames - 1 ? TouchPhase.Ended : TouchPhase.Moved;
+                    Input.SetTouches(new Touch { fingerId = 0, position = at, deltaPosition = at - last, phase = phase });
+                    last = at;
+                }
+                EngineLoop.Frame();
+            }
+        }
+
+        /// <summary>Taps the line's named objects and sets what the player holds during the next game
+        /// second; answers the swipe it asks for (1 up, -1 down, 0 none).</summary>
+        public static int ApplyInput(string line)
         {
             Input.ClearAll();
-            if (string.IsNullOrWhiteSpace(line)) return;
+            if (string.IsNullOrWhiteSpace(line)) return 0;
             var touches = new List<Touch>();
+            int swipe = 0;
             foreach (var word in line.Split(' ', StringSplitOptions.RemoveEmptyEntries))
             {
                 if (word == "left" || word == "both")
                     touches.Add(new Touch { fingerId = touches.Count, position = new Vector2(Screen.width * 0.25f, Screen.height * 0.5f), phase = TouchPhase.Stationary });
                 if (word == "right" || word == "both")
                     touches.Add(new Touch { fingerId = touches.Count, position = new Vector2(Screen.width * 0.75f, Screen.height * 0.5f), phase = TouchPhase.Stationary });
-                if (Enum.TryParse<KeyCode>(word, true, out var key)) Input.SetKey(key, true);
+                if (word == "up" || word == "down") swipe = word == "up" ? 1 : -1;
+                else if (Enum.TryParse<KeyCode>(word, true, out var key)) Input.SetKey(key, true);
+                else if (word != "left" && word != "right" && word != "both") Tap(word);
             }
             if (touches.Count > 0) Input.SetTouches(touches.ToArray());
+            return swipe;
         }
 
-        /// <summary>One line of the game's state: screen, status, score, cash, damage, stars, enemies alive.</summary>
+        /// <summary>A finger on the active object of that name, as the engine's event system gives it.</summary>
+        static void Tap(string name)
+        {
+            var target = GameObject.Find(name);
+            if (target) UnityEngine.EventSystems.EventSystem.Click(target);
+            else Console.WriteLine($"[input] no active object named {name}: nothing tapped");
+        }
+
+        /// <summary>One line of the game's state: level, screen, modal, status, score, cash, damage, stars, enemies alive.</summary>
         public static string StateLine(int second)
         {
             var intro = UnityEngine.Object.FindObjectOfType<IntroScreen>();
@@ -67,7 +104,8 @@ namespace Example
             int enemies = 0;
             foreach (var e in UnityEngine.Object.FindObjectsOfType<EnemyCar>())
                 if (e.gameObject.activeInHierarchy) enemies++;
-            return $"[{second,3}s] scene={SceneManager.GetActiveScene().name} screen={(screens ? screens.currentScreen.ToString() : "-")} " +
+            return $"[{second,3}s] scene={SceneManager.GetActiveScene().name} level={GameManager.LoadedGameScene} screen={(screens ? screens.currentScreen.ToString() : "-")} " +
+                   $"modal={(screens && screens.currentModal ? screens.currentModal.screenType.ToString() : "-")} " +
                    $"status={GameManager.gameStatus} score={(gm ? gm.playerScore : 0)} cash={(gm ? gm.playerCash : 0)} " +
                    $"damage={(gm ? gm.carDamage : 0):0.#} stars={(gm ? gm.playerStars : 0)} enemies={enemies}";
         }

@@ -25,6 +25,7 @@ namespace Example
             Items();
 
             var canvas = Example.Build.Go("Canvas", null, typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
+            Example.Build.Go("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem), typeof(UnityEngine.EventSystems.StandaloneInputModule));
             var flash = Blank.UI("LightFlash", canvas.transform);
             camera.lightFlash = flash;
             camera.lightFlashCanvas = flash.AddComponent<CanvasGroup>();

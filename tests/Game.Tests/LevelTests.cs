@@ -8,18 +8,16 @@ namespace Game.Tests
 {
     public class LevelTests
     {
-        /// <summary>Opens the map, scrolls the panel to the level's slot as a drag would, lets it snap and taps Play.</summary>
+        /// <summary>Opens the map, where the panel is still at the slot last chosen, and swipes down
+        /// to the first slot and up to the level's through the example's input lines.</summary>
         static MapScreen ScrollMapTo(int slot)
         {
-            EventSystem.Click(GameObject.Find("MapButton"));
-            var map = Object.FindObjectOfType<MapScreen>();
-            Input.SetMouse(0, true, Vector3.zero);
-            EngineLoop.Frame();
-            map.Panel.anchoredPosition = new Vector2(0, slot * 190 - 380);
-            EngineLoop.Frame();
-            Input.SetMouse(0, false, Vector3.zero);
-            EngineLoop.Run(1.2f);
-            return map;
+            Program.RunSecond("MapButton");
+            int from = Mathf.RoundToInt((Object.FindObjectOfType<MapScreen>().Panel.anchoredPosition.y + 380) / 190);
+            for (int i = 0; i < from; i++) Program.RunSecond("down");
+            for (int i = 0; i < slot; i++) Program.RunSecond("up");
+            Program.RunSecond("");
+            return Object.FindObjectOfType<MapScreen>();
         }
 
         [Fact]

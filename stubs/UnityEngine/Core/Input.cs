@@ -300,12 +300,17 @@ namespace UnityEngine
         public static void ResetInputAxes() { s_Axes.Clear(); s_Keys.Clear(); }
 
         // ---------- mouse ----------
-        public static Vector3 mousePosition { get; private set; }
+        // Where simulateMouseWithTouches is set, the mouse follows the first touch: its button 0 is
+        // held while that touch lasts, pressed when it begins and released when it ends.
+        static bool Simulated => simulateMouseWithTouches && s_Touches.Length > 0;
+        static bool FirstTouchIn(params TouchPhase[] phases) => Simulated && phases.Contains(s_Touches[0].phase);
+        static Vector3 s_MousePosition;
+        public static Vector3 mousePosition { get => Simulated ? (Vector3)s_Touches[0].position : s_MousePosition; private set => s_MousePosition = value; }
         public static Vector2 mouseScrollDelta => new Vector2(0, GetAxis("Mouse ScrollWheel"));
         public static bool mousePresent => true;
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button) || (button == 0 && FirstTouchIn(TouchPhase.Began, TouchPhase.Moved, TouchPhase.Stationary));
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button) || (button == 0 && FirstTouchIn(TouchPhase.Began));
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button) || (button == 0 && FirstTouchIn(TouchPhase.Ended, TouchPhase.Canceled));
 
         // ---------- touch and sensors ----------
         public static int touchCount => s_Touches.Length;

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.EventSystems (engine module, see README): UIBehaviour, EventSystem,
-// input modules, event data and the pointer handler interfaces. No pointer is traced; a host or
-// test clicks a UI object with EventSystem.Click(gameObject), which runs its click handlers.
+// input modules, event data and the pointer handler interfaces. A host or test clicks a UI object
+// with EventSystem.Click(gameObject), which runs its click handlers. With no layout to trace a
+// pointer through, the current EventSystem drags the first touch over the active ScrollRect.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -64,6 +65,37 @@ namespace UnityEngine.EventSystems
 
         protected virtual void OnEnable() { if (!systems.Contains(this)) systems.Add(this); }
         protected virtual void OnDisable() => systems.Remove(this);
+
+        IDragHandler m_Dragged;
+
+        /// <summary>The first touch's moves are drag events for the active ScrollRect, begun when the
+        /// touch begins and ended when it lifts.</summary>
+        protected virtual void Update()
+        {
+            if (current != this) return;
+            if (Input.touchCount == 0) { EndDrag(null); return; }
+            var touch = Input.GetTouch(0);
+            var data = new PointerEventData(this) { pointerId = touch.fingerId, position = touch.position, delta = touch.deltaPosition };
+            if (m_Dragged == null && touch.phase == TouchPhase.Began)
+            {
+                var scroll = FindObjectOfType<UI.ScrollRect>();
+                if (scroll != null && scroll.isActiveAndEnabled)
+                {
+                    m_Dragged = scroll;
+                    data.pointerDrag = scroll.gameObject;
+                    scroll.OnBeginDrag(data);
+                }
+            }
+            if (m_Dragged == null) return;
+            if (touch.deltaPosition != Vector2.zero) m_Dragged.OnDrag(data);
+            if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) EndDrag(data);
+        }
+
+        void EndDrag(PointerEventData data)
+        {
+            if (m_Dragged is IEndDragHandler end && m_Dragged is Behaviour b && b) end.OnEndDrag(data ?? new PointerEventData(this));
+            m_Dragged = null;
+        }
 
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => currentSelectedGameObject = selected;

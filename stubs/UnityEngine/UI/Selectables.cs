@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.UI's controls (engine module, see README): Selectable, ColorBlock,
 // Button (onClick is a working UnityEvent; a click runs it when the button is interactable),
 // Toggle, Slider, Scrollbar, ScrollRect. They keep their values; changing a value through its
-// property invokes onValueChanged, as in the engine.
+// property invokes onValueChanged, as in the engine. A drag moves a ScrollRect's content, and the
+// velocity it leaves carries the content on after release, slowing by decelerationRate.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -103,8 +104,12 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
+        bool m_Dragging;
+        Vector2 m_DragDelta;
+        public bool inertia { get; set; } = true;
+        public float decelerationRate { get; set; } = 0.135f;
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
         public class ScrollRectEvent : UnityEvent<Vector2> { }
         Vector2 m_Normalized;
@@ -133,5 +138,31 @@ namespace UnityEngine.UI
         public float horizontalNormalizedPosition { get => m_Normalized.x; set => normalizedPosition = new Vector2(value, m_Normalized.y); }
         public float verticalNormalizedPosition { get => m_Normalized.y; set => normalizedPosition = new Vector2(m_Normalized.x, value); }
         public void StopMovement() => velocity = Vector2.zero;
+
+        public virtual void OnBeginDrag(PointerEventData eventData) { m_Dragging = true; velocity = Vector2.zero; }
+        public virtual void OnEndDrag(PointerEventData eventData) => m_Dragging = false;
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            var delta = new Vector2(horizontal ? eventData.delta.x : 0f, vertical ? eventData.delta.y : 0f);
+            m_DragDelta += delta;
+            if (content != null) content.anchoredPosition += delta;
+        }
+
+        protected virtual void LateUpdate()
+        {
+            float dt = Time.unscaledDeltaTime;
+            if (dt <= 0f) return;
+            if (m_Dragging)
+            {
+                velocity = m_DragDelta / dt;
+                m_DragDelta = Vector2.zero;
+            }
+            else if (velocity != Vector2.zero && content != null)
+            {
+                content.anchoredPosition += velocity * dt;
+                velocity = inertia ? velocity * Mathf.Pow(decelerationRate, dt) : Vector2.zero;
+                if (velocity.magnitude < 1f) velocity = Vector2.zero;
+            }
+        }
     }
 }
