@@ -247,6 +247,11 @@ namespace Example
             var settings = Screen<SettingsScreen>(c, GameScreens.Settings);
             Click("SignInButton", settings.transform, () => NativeOSManager.Instance.InitializeGameCenter());
             Click("LeaderboardButton", settings.transform, () => NativeOSManager.Instance.OpenGameCenter());
+            settings.muteToggle = Switch("MuteToggle", settings.transform, settings.SetMute);
+            settings.batterySaverToggle = Switch("BatterySaverToggle", settings.transform, settings.SetBatterySaver);
+            settings.touchPressureToggle = Switch("TouchPressureToggle", settings.transform, settings.SetTouchPressure);
+            Click("RestoreButton", settings.transform, settings.RestorePurchases);
+            Click("SettingsBackButton", settings.transform, settings.GoBack);
 
             // The in-game HUD and its pre-start menu.
             var inGame = Screen<InGameScreen>(c, GameScreens.InGame, true);
@@ -332,6 +337,7 @@ namespace Example
             reload.reloadSfx.clip = Blank.Clip("Reload");
 
             var shop = Screen<ShopScreen>(c, GameScreens.Shop);
+            Shop(shop, inGame);
             Example.Build.Blanks(shop);
 
             var pause = Modal<ModalPause>(c, ModalScreen.ModalScreens.ModalPause);
@@ -362,6 +368,27 @@ namespace Example
             arena.enemiesSpawnFactor = Arena.SpawnFactor.ByKills;
             arena.barrelTrapPrefab = LevelScenes.BarrelTrapPrefab().GetComponent<BarrelTrap>();
             return inGame;
+        }
+
+        /// <summary>The shop's buttons, under the one object it hides while a purchase runs; the weapons button opens it on the gears.</summary>
+        static void Shop(ShopScreen shop, InGameScreen inGame)
+        {
+            shop.buttons = Blank.UI("ShopButtons", shop.transform);
+            var b = shop.buttons.transform;
+            Click("PreviousButton", b, shop.PreviousItem);
+            Click("NextButton", b, shop.NextItem);
+            Click("CarsGearsButton", b, shop.SwitchItems);
+            shop.chooseButton = Click("ChooseButton", b, shop.ChooseItem).gameObject;
+            shop.buyButton = Click("ShopBuyButton", b, shop.BuyItem).gameObject;
+            Click("ShopBackButton", b, shop.GoBack);
+            inGame.startButtons.transform.Find("WeaponsButton").GetComponent<Button>().onClick.AddListener(() => shop.ShowItems(true));
+        }
+
+        static Toggle Switch(string name, Transform parent, UnityEngine.Events.UnityAction<bool> action)
+        {
+            var toggle = Blank.UI(name, parent).AddComponent<Toggle>();
+            toggle.onValueChanged.AddListener(action);
+            return toggle;
         }
 
         static GameObject OilDropPrefab(string name)

@@ -1,5 +1,6 @@
 using Example;
 using UnityEngine;
+using VoxelBusters.NativePlugins;
 using Xunit;
 using A = ItemManager.ItemAvailability;
 
@@ -77,6 +78,56 @@ namespace Game.Tests
             items.RestoreItem("gear7");
             Assert.Equal("0,5,7", PlayerPrefs.GetString("GearsOwned"));
             Assert.True(items.IsGearAvailable(7));
+        }
+
+        static void Taps(params string[] lines) { foreach (var line in lines) Program.RunSecond(line); }
+
+        [Fact]
+        public void ShopShowsTheChosenCarAndChoosingAnOwnedOneSpawnsItForTheNextRun()
+        {
+            var path = Boot.NewPrefsPath();
+            PlayerPrefs.FilePath = path;
+            PlayerPrefs.SetString("CarsOwned", "0,3");
+            Boot.ToPreStart(path);
+            Taps("CarsButton");
+            var shop = ShopScreen.Instance;
+            Assert.Equal(GameScreens.Shop, ScreenManager.Instance.currentScreen.screenType);
+            Assert.Equal(("Car 0", "Available", true), (shop.nameTxt.text, shop.stateTxt.text, shop.chosenMark.activeSelf));
+
+            Taps("NextButton");
+            Assert.Equal((ItemManager.Instance.carIndexOrdered[1], "Available", true), (shop.itemIndex, shop.stateTxt.text, shop.chooseButton.activeSelf));
+            Taps("ChooseButton", "ShopBackButton", "StartButton");
+            Assert.Equal(3, PlayerPrefs.GetInt("ActiveCar"));
+            Assert.Equal(GameManager.GameStatus.During, GameManager.gameStatus);
+            Assert.Same(GameManager.Instance.activeCar, CarScript.Instance.gameObject);
+            Assert.Equal("Car3(Clone)", CarScript.Instance.name);
+        }
+
+        [Fact]
+        public void ShopBuysOnlyWhenPaidAndOffersNothingForALockedItem()
+        {
+            Billing.TestReset();
+            Boot.ToPreStart();
+            Taps("WeaponsButton", "NextButton");
+            var shop = ShopScreen.Instance;
+            int gear = shop.itemIndex;
+            Assert.Equal(("NotAvailable", true, false), (shop.stateTxt.text, shop.buyButton.activeSelf, shop.chooseButton.activeSelf));
+            Program.ApplyInput("ShopBuyButton");
+            Assert.False(shop.buttons.activeSelf);
+            EngineLoop.Run(0.2f);
+            Assert.True(shop.buttons.activeSelf);
+            Assert.False(ItemManager.Instance.IsGearAvailable(gear));
+
+            Billing.TestSetNextPurchaseResult(eBillingTransactionState.PURCHASED);
+            Taps("ShopBuyButton");
+            Assert.True(ItemManager.Instance.IsGearAvailable(gear));
+            Assert.Equal((false, true), (shop.buyButton.activeSelf, shop.chooseButton.activeSelf));
+
+            Taps("CarsGearsButton", "PreviousButton");
+            Assert.Equal(("Locked", false, false), (shop.stateTxt.text, shop.buyButton.activeSelf, shop.chooseButton.activeSelf));
+            Taps("ShopBackButton");
+            Assert.Equal(GameScreens.InGame, ScreenManager.Instance.currentScreen.screenType);
+            Billing.TestReset();
         }
 
         [Fact]

@@ -32,6 +32,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SettingsMuteSurvivesARestartAndBackClosesTheOverlayOfARun()
+        {
+            var path = Boot.NewPrefsPath();
+            Boot.ToPreStart(path);
+            Example.Program.RunSecond("OptionsButton");
+            Example.Program.RunSecond("MuteToggle");
+            Assert.Equal((0f, true, 1), (AudioListener.volume, GameManager.isMuted, PlayerPrefs.GetInt("MuteOption")));
+            Example.Program.RunSecond("SettingsBackButton");
+            Assert.Equal(GameScreens.InGame, Screens.currentScreen.screenType);
+
+            Boot.StartRun(path);
+            Assert.True(GameManager.isMuted);
+            InGameScreen.Instance.OpenOptionsScreen();
+            var settings = Object.FindObjectOfType<SettingsScreen>();
+            Assert.True(settings.muteToggle.isOn);
+            Example.Program.RunSecond("SettingsBackButton");
+            Assert.False(settings.gameObject.activeSelf);
+            Assert.Equal((GameScreens.InGame, GameManager.GameStatus.During), (Screens.currentScreen.screenType, GameManager.gameStatus));
+        }
+
+        [Fact]
         public void MusicPlaysItsTrackAndPooledSfxReturnAfterTheClip()
         {
             Boot.ToPreStart();
