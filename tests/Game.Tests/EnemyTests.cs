@@ -64,6 +64,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEnemyRammingTheHeldCarIsHurtOnceByThePhysicsStep()
+        {
+            var car = StartRun();
+            var em = EnemyManager.Instance;
+            em.InstantiateEnemy(EnemyManager.Enemy.CommonA, car.transform.position + car.transform.right * 30, car.transform.rotation);
+            var enemy = em.activeEnemyCars[em.activeEnemyCars.Count - 1];
+            EngineLoop.Frame();
+
+            // Just behind the car, driving into it: the physics step finds the contact.
+            enemy.transform.position = car.transform.position - car.transform.forward * 4.5f;
+            enemy.Rigidbody.velocity = car.transform.forward * 20;
+            EngineLoop.Frame();
+            float damage = enemy.CarDamage; // (relative speed + carBaseDamage 0) × 1.5 t
+            Assert.Equal(Mathf.RoundToInt(enemy.Rigidbody.velocity.magnitude * 1.5f), damage);
+            EngineLoop.Run(0.1f);
+            Assert.Equal(damage, enemy.CarDamage);
+        }
+
+        [Fact]
         public void SpawnersPedestriansAndTheHelicopter()
         {
             var car = StartRun(true);

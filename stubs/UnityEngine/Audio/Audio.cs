@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine's audio module (engine module, see README): AudioClip, AudioSource,
 // AudioListener, AudioRolloffMode. Nothing is heard: a source keeps its settings and reports
 // isPlaying for clip.length seconds of unscaled time after Play (for ever while looping). With
-// playOnAwake it starts when it goes live (seen by the physics step) unless the game played or
-// stopped it first, and it stops when its object is deactivated.
+// playOnAwake it starts when it goes live (at once when its object is activated or instantiated,
+// else when the physics step sees it) unless the game played or stopped it first, and it stops
+// when its object is deactivated.
 using System.Collections.Generic;
 
 namespace UnityEngine

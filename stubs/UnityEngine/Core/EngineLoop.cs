@@ -170,7 +170,9 @@ namespace UnityEngine
         internal static void Refresh(GameObject go)
         {
             if (go.m_Destroyed) return;
-            foreach (var c in go.m_Components.ToArray()) if (c is MonoBehaviour mb) RefreshOne(mb);
+            foreach (var c in go.m_Components.ToArray())
+                if (c is MonoBehaviour mb) RefreshOne(mb);
+                else if (c is IPlayOnAwake p) Physics.WentLive(p, go.activeInHierarchy && (!(c is Behaviour b) || b.enabled));
             foreach (var ch in go.m_Transform.m_Children.ToArray()) Refresh(ch.gameObject);
         }
         internal static void RefreshOne(MonoBehaviour mb)

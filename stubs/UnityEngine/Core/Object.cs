@@ -173,6 +173,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
+            if (!activeInHierarchy) return;
             bool any = false;
             foreach (var c in m_Components.ToArray())
                 if (c is MonoBehaviour mb && mb.enabled && !mb.m_Destroyed) any |= EngineLoop.Call(mb, methodName, value, true);

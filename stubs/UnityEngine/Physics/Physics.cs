@@ -2,8 +2,8 @@
 // bounds of live colliders and, for rays, from the flat open plane y = 0. StepWorld (called by the
 // core after each fixed step's FixedUpdate) starts play-on-awake audio and particles that went
 // live, drives wheels, integrates rigidbodies, moves NavMeshAgents, and sends
-// OnTriggerEnter/Stay/Exit from overlapping bounds. The host delivers
-// contacts with DeliverCollision* and triggers with DeliverTrigger.
+// OnTriggerEnter/Stay/Exit and OnCollisionEnter/Stay/Exit from overlapping bounds. The host may
+// also deliver contacts with DeliverCollision* and triggers with DeliverTrigger.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,6 +39,7 @@ namespace UnityEngine
         static readonly bool[,] ignoredLayers = new bool[32, 32];
         static readonly HashSet<(Collider, Collider)> ignoredPairs = new HashSet<(Collider, Collider)>(Pairs.By);
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>(Pairs.By);
+        static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>(Pairs.By);
         static readonly HashSet<(Collider, Collider)> delivered = new HashSet<(Collider, Collider)>(Pairs.By);
 
         // ---- settings -------------------------------------------------------------------------
@@ -153,6 +154,15 @@ namespace UnityEngine
         static readonly HashSet<IPlayOnAwake> handled = new HashSet<IPlayOnAwake>(ReferenceEqualityComparer.Instance);
         internal static void Handled(IPlayOnAwake source) { if (!awake.Contains(source)) handled.Add(source); }
 
+        /// <summary>A source's object went live or left (activated, instantiated, deactivated): it starts or stops at once, as in the engine.</summary>
+        internal static void WentLive(IPlayOnAwake source, bool live)
+        {
+            if (live == awake.Contains(source)) return;
+            if (!live) { awake.Remove(source); source.AutoStop(); return; }
+            awake.Add(source);
+            if (!handled.Remove(source) && source.PlaysOnAwake) source.AutoPlay();
+        }
+
         static partial void StepWorld(float dt)
         {
             var wheels = new List<WheelCollider>();
@@ -185,6 +195,7 @@ namespace UnityEngine
             foreach (Rigidbody rb in bodies) rb.Step(dt);
             foreach (var a in agents) a.Step(dt);
             StepTriggers(colliders);
+            StepContacts(colliders);
         }
 
         /// <summary>Trigger pairs from overlapping world bounds: Enter when they start, Stay while they last, Exit when they part.
@@ -203,13 +214,37 @@ namespace UnityEngine
                     if (t.b.Intersects(o.b)) now.Add((t.c, o.c));
                 }
             }
+            touching = Report(now, touching, SendTrigger, "OnTrigger");
+        }
+
+        /// <summary>Enter for the pairs that start, Stay for those that last, Exit for those that part while both sides are live; returns the pairs now.</summary>
+        static HashSet<(Collider, Collider)> Report(HashSet<(Collider, Collider)> now, HashSet<(Collider, Collider)> was, Action<Collider, Collider, string> send, string on)
+        {
             foreach (var pair in now)
-                SendTrigger(pair.Item1, pair.Item2, touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
-            foreach (var pair in touching)
-                if (!now.Contains(pair) && pair.Item1 && pair.Item2 && pair.Item1.enabled && pair.Item2.enabled
-                    && pair.Item1.gameObject.activeInHierarchy && pair.Item2.gameObject.activeInHierarchy)
-                    SendTrigger(pair.Item1, pair.Item2, "OnTriggerExit");
-            touching = now;
+                send(pair.Item1, pair.Item2, on + (was.Contains(pair) ? "Stay" : "Enter"));
+            foreach (var pair in was)
+                if (!now.Contains(pair) && Live(pair.Item1) && Live(pair.Item2))
+                    send(pair.Item1, pair.Item2, on + "Exit");
+            return now;
+        }
+
+        static bool Live(Collider c) => c && c.enabled && c.gameObject.activeInHierarchy;
+
+        /// <summary>Contact pairs of solid colliders (not wheels, which touch only the plane) from overlapping world bounds:
+        /// OnCollisionEnter when they meet, Stay while they touch, Exit when they part. A pair needs a non-kinematic
+        /// Rigidbody on at least one side (not the same one on both) and layers that collide, as in the engine.</summary>
+        static void StepContacts(List<Collider> all)
+        {
+            var info = all.Where(c => !c.isTrigger && !(c is WheelCollider)).Select(c => (c, b: c.bounds, rb: c.attachedRigidbody, layer: c.gameObject.layer)).ToArray();
+            var now = new HashSet<(Collider, Collider)>(Pairs.By);
+            foreach (var d in info)
+            {
+                if (d.rb == null || d.rb.isKinematic) continue;
+                foreach (var o in info)
+                    if (o.rb != d.rb && !ignoredLayers[d.layer, o.layer] && !ignoredPairs.Contains((d.c, o.c)) && d.b.Intersects(o.b))
+                        now.Add(d.c.GetInstanceID() < o.c.GetInstanceID() ? (d.c, o.c) : (o.c, d.c));
+            }
+            contacts = Report(now, contacts, SendCollision, "OnCollision");
         }
 
         /// <summary>Sends a message to a collider's object, and to its Rigidbody's object when that is another one.</summary>

@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine's ParticleSystem (engine module, see README). Nothing is drawn: the
 // system keeps its module settings and its play state on the scaled clock. While playing it emits
 // for main.duration (for ever when looping); it stays alive startLifetime longer, then stops.
-// With playOnAwake it starts when it goes live (seen by the physics step) unless the game played
-// or stopped it first; deactivating its object clears it.
+// With playOnAwake it starts when it goes live (at once when its object is activated or
+// instantiated, else when the physics step sees it) unless the game played or stopped it first;
+// deactivating its object clears it.
 using System.Collections.Generic;
 
 namespace UnityEngine
