@@ -29,6 +29,7 @@ namespace Example
             Deadly(new Vector3(-200, -2, -200));
             Spawners();
             Worm(wormArea);
+            Rocks(new Vector3(80, 0, -40));
         }
 
         public static void BuildWinter()
@@ -42,6 +43,7 @@ namespace Example
             for (int i = 0; i < 3; i++) Pool<IcePool>(items, "IcePool", new Vector3(-100 + 100 * i, 0, 120));
             Spawners();
             Worm(wormArea);
+            Rocks(new Vector3(80, 0, -80));
         }
 
         public static void BuildArena()
@@ -185,6 +187,25 @@ namespace Example
         {
             var pool = Interactive<T>(name, parent, at, Build.EnvironmentalEffects, AnyCarMask, true);
             ((BoxCollider)pool.GetComponent<Collider>()).size = new Vector3(20, 2, 20);
+            if (pool is AcidPool) pool.gameObject.AddComponent<TextureTiling>(); // the acid's surface flows
+        }
+
+        /// <summary>Loose rocks, held still until the level's PhysicsManager hands them to physics (tag Undestructable_psx).</summary>
+        static void Rocks(Vector3 at)
+        {
+            var rocks = Build.Go("Rocks", null, at).transform;
+            for (int i = 0; i < 3; i++)
+            {
+                var rock = Build.Go("Rock" + i, rocks, new Vector3(4 * i, 0, 0), typeof(MeshRenderer), typeof(Rigidbody));
+                rock.tag = "Undestructable_psx";
+                rock.layer = Build.Undestructable;
+                rock.GetComponent<MeshRenderer>().sharedMaterial = Blank.Material("Rock");
+                var body = rock.GetComponent<Rigidbody>();
+                body.isKinematic = true;
+                body.mass = 300;
+                Build.Box(rock, new Vector3(0, 0.75f, 0), new Vector3(1.5f, 1.5f, 1.5f));
+            }
+            Build.Go("PhysicsManager", null, typeof(PhysicsManager));
         }
 
         /// <summary>A crane that drops barrels on the road (DropItem).</summary>

@@ -15,6 +15,8 @@ namespace Example
         {
             Example.Build.Layers();
             Physics.queriesHitTriggers = false; // the project's physics setting: the gear's rays pass through triggers
+            // The project's collision matrix: the busted sensor meets enemy cars only (rockets fly through it).
+            for (int layer = 0; layer < 32; layer++) Physics.IgnoreLayerCollision(Example.Build.EnemyCarSensor, layer, layer != Example.Build.EnemyCars);
 
             // The first root: ItemsSetup parents the player's car and gear here.
             Example.Build.Go("GameRoot");
@@ -142,6 +144,7 @@ namespace Example
             items.carMesh = Example.Build.Many(CarCount, Prefabs.PlayerCar);
             items.carSprite = Example.Build.Many(CarCount, i => Blank.Sprite("Car" + i));
             items.carName = Example.Build.Many(CarCount, i => i == (int)Autos.Garbage ? "Otomo" : "Car " + i);
+            items.carName[Prefabs.Motorbike] = "Motorbike";
             items.carRarity = Example.Build.Many(CarCount, i => i == (int)Autos.Garbage || i >= CarCount - 2 ? ItemManager.Rarity.Mysterious
                 : i == 0 ? ItemManager.Rarity.Common : (ItemManager.Rarity)(i % 3));
             items.carPrice = Example.Build.Many(CarCount, i => i == 0 ? ItemManager.Price.Free : (ItemManager.Price)(1 + i % 4));
@@ -289,6 +292,9 @@ namespace Example
             var size = title.gameObject.AddComponent<FontSizeFixesUI>();
             size.textLabel = title;
             (size.europeanFontSizeFix, size.russianFontSizeFix, size.chineseFontSizeFix) = (40, 36, 32);
+            var align = title.gameObject.AddComponent<AlignFix>();
+            align.textToAlign = title;
+            align.align = AlignFix.Alignment.MiddleUp;
             var size3D = Example.Build.Go("Label3D", t, typeof(TextMesh)).AddComponent<FontSizeFixes>();
             size3D.textLabel = size3D.GetComponent<TextMesh>();
             (size3D.europeanFontSizeFix, size3D.russianFontSizeFix, size3D.chineseFontSizeFix) = (1.1f, 0.9f, 0.8f);
@@ -417,6 +423,8 @@ namespace Example
             Blank.UI("Background", canvas.transform).AddComponent<RawImage>().gameObject.SetActive(false);
             sdk.interstitialPanel = Blank.UI("InterstitialPanel", canvas.transform);
             sdk.interstitialPanel.AddComponent<RawImage>();
+            // A tap on the ad's image opens the shown campaign's store page.
+            sdk.interstitialPanel.AddComponent<Button>().onClick.AddListener(() => ((AdManager)sdk.adManager).currentAd.OpenUrl());
             var close = Click("CloseButton", sdk.interstitialPanel.transform, AdCampaign.DismissInterstitial);
             close.image = close.GetComponent<Image>();
             close.gameObject.SetActive(false);

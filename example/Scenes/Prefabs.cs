@@ -21,7 +21,8 @@ namespace Example
             rb.mass = 1500;
             rb.drag = 0.1f;
             rb.angularDrag = 0.05f;
-            Build.Box(car, new Vector3(0, 0.9f, 0), new Vector3(2, 1.2f, 4.4f));
+            // Up to 2.5 m, over the roof gear (1.6 m): rockets fly level at a gear's height plus 0.75 m.
+            Build.Box(car, new Vector3(0, 1.4f, 0), new Vector3(2, 2.2f, 4.4f));
 
             if (carMesh)
             {
@@ -41,6 +42,11 @@ namespace Example
                 wheels[i] = wheel.AddComponent<WheelCollider>();
                 wheels[i].radius = 0.5f;
                 wheels[i].suspensionDistance = 0.3f;
+                if (!carMesh) continue; // a pedestrian or a helicopter leaves no skid marks
+                // A skid trail where the wheel meets the ground (its trigger touching the ground draws it).
+                var trail = Build.Go("Trail", wheel.transform, new Vector3(0, -0.5f, 0));
+                Build.Box(trail, Vector3.zero, new Vector3(0.4f, 0.2f, 0.4f), true);
+                trail.AddComponent<WheelTrailRenderer>().Material = Blank.Material("SkidMark");
             }
 
             Build.Go("FrontSocket", car.transform, new Vector3(0, 1, 2.2f));
@@ -64,6 +70,9 @@ namespace Example
             return car;
         }
 
+        /// <summary>The catalogue's motorbike (ActiveCar 20).</summary>
+        public const int Motorbike = 20;
+
         /// <summary>The player's car i: CarScript, CarUserControl and a busted sensor.</summary>
         public static GameObject PlayerCar(int i)
         {
@@ -74,6 +83,13 @@ namespace Example
             script.Rigidbody = car.GetComponent<Rigidbody>();
             script.carResistance = 200 + 20 * (i % 5);
             car.AddComponent<CarUserControl>();
+            if (i == Motorbike)
+            {
+                // The bike leans its body into the turns.
+                var bike = car.AddComponent<BikeRotator>();
+                bike.Transform = script.carMesh.transform;
+                bike.CarScript = script;
+            }
 
             var sensor = Build.Go("BustedSensor", car.transform, new Vector3(0, 1, 0));
             sensor.layer = Build.EnemyCarSensor;

@@ -62,6 +62,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RocketsFlyLevelIntoTheCarsTheyAreAimedAt()
+        {
+            var car = StartRun(GearPrefs(7));
+            var enemy = Enemy(EnemyManager.Enemy.PeaceBringer, car, 15);
+            // Both rockets fly level at the gear's height plus 0.75 m, into the other's body.
+            EngineLoop.Run(4f);
+            Assert.True(enemy.CarDamage >= 40);
+            Assert.True(GameManager.Instance.carDamage >= 20);
+        }
+
+        [Fact]
         public void EmpSavesABustedRunOnceAndNuclearBlastsOnWasted()
         {
             var car = StartRun(GearPrefs(14));

@@ -107,6 +107,8 @@ namespace Game.Tests
                 Assert.Equal(0f, Time.timeScale);
 
                 EngineLoop.Run(1f);
+                EventSystem.Click(panel); // a tap on the ad's image opens the campaign's store page
+                Assert.Equal(url + "store", Application.OpenedUrls.Last());
                 EventSystem.Click(panel.transform.GetChild(0).gameObject);
                 Assert.False(panel.activeSelf);
                 Assert.Equal(1f, Time.timeScale);

@@ -1,7 +1,6 @@
 using System.Linq;
 using Example;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -14,23 +13,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LevelToolsAndEffectsWorkOnASceneBuiltForThem()
+        public void LevelToolsAndEffectsWorkFromTheScenesAndTheEditor()
         {
-            Boot.ToPreStart();
+            PlayerPrefs.FilePath = Boot.NewPrefsPath();
+            PlayerPrefs.SetInt("ActiveCar", Prefabs.Motorbike);
+            Boot.ToPreStart(PlayerPrefs.FilePath);
             var car = CarScript.Instance;
             var spawns = SpawnPoints.Instance.Transforms.Select(p => p.position).ToArray();
             Assert.Contains(SpawnPoints.GetRandomSpawnPosition(), spawns);
+            Assert.Equal(TextAnchor.UpperCenter, Object.FindObjectOfType<AlignFix>().textToAlign.alignment);
 
-            // Level tools run from the editor: physics, collider removal and swap, prop spawning.
-            var crate = Build.Go("Crate", null, new Vector3(0, 50, 0), typeof(BoxCollider));
-            crate.tag = "Undestructable_psx";
-            crate.AddComponent<Rigidbody>().isKinematic = true;
-            Build.Go("PhysicsManager", null, typeof(PhysicsManager));
-            Assert.False(crate.GetComponent<Rigidbody>().isKinematic);
+            // The level's PhysicsManager handed its rocks to physics; editor tools remove and swap colliders, spawn props.
+            var loose = GameObject.Find("Rock0");
+            Assert.False(loose.GetComponent<Rigidbody>().isKinematic);
             var remover = Build.Add<RemoveColliderArray>("Remover", null);
-            remover.lista.Add(crate);
+            remover.lista.Add(loose);
             remover.RemoveCollider();
-            Assert.Null(crate.GetComponent<Collider>());
+            Assert.Null(loose.GetComponent<Collider>());
 
             var hierarchy = Build.Go("Hierarchy");
             Build.Add<PrefabCreator>("PrefabCreator", null).HierarchyRootObject = hierarchy;
@@ -66,29 +65,15 @@ namespace Game.Tests
             Assert.Equal(12, merged.vertexCount);
             Assert.All(merged.vertices, v => Assert.Equal(0f, v.y, 3));
 
-            // Effects while driving: a skid trail under the car, a steered bike wheel, scrolling
-            // lava, right-aligned text.
-            var wheel = Build.Go("WheelTrail", car.transform, new Vector3(0, -0.5f, 0));
-            Build.Box(wheel, Vector3.zero, new Vector3(0.4f, 2f, 0.4f), true);
-            wheel.AddComponent<WheelTrailRenderer>();
-            var bike = car.gameObject.AddComponent<BikeRotator>();
-            bike.Transform = Build.Go("Wheel", car.transform).transform;
-            bike.CarScript = car;
-            var lava = Build.Go("Lava", null, typeof(MeshRenderer));
-            lava.GetComponent<MeshRenderer>().sharedMaterial = Blank.Material("Lava");
-            lava.AddComponent<TextureTiling>();
-            var align = Build.Add<AlignFix>("Align", null);
-            align.textToAlign = Blank.UIText("Label", align.transform);
-            align.align = AlignFix.Alignment.Right;
-
+            // Effects placed in the scenes, after a turn on the motorbike: skid trails under its wheels,
+            // its body leaning, the acid's flowing surface.
             InGameScreen.Instance.StartGame();
             Input.SetTouches(new Touch { position = new Vector2(Screen.width - 10, 10) });
             EngineLoop.Run(1.5f);
-            var trail = GameObject.Find("Trails").transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
-            Assert.True(trail.vertices.Count(v => v != Vector3.zero) > 20);
-            Assert.True(Quaternion.Angle(Quaternion.identity, bike.Transform.localRotation) > 5);
-            Assert.Equal(Time.time / 2f, lava.GetComponent<MeshRenderer>().material.mainTextureOffset.x, 2);
-            Assert.Equal(TextAnchor.UpperRight, align.textToAlign.alignment);
+            var trails = GameObject.Find("Trails").GetComponentsInChildren<MeshFilter>();
+            Assert.Contains(trails, t => t.sharedMesh.vertices.Count(v => v != Vector3.zero) > 20);
+            Assert.True(Quaternion.Angle(Quaternion.identity, car.GetComponent<BikeRotator>().Transform.localRotation) > 5);
+            Assert.Equal(Time.time / 2f, GameObject.Find("AcidPool").GetComponent<MeshRenderer>().material.mainTextureOffset.x, 2);
             Input.ClearAll();
         }
 
