@@ -32,7 +32,7 @@ namespace Example
             {
                 // The device takes input once the game shows its first screen.
                 string held = null;
-                bool ready = ScreenManager.Instance != null && ScreenManager.Instance.currentScreen != GameScreens.Unavailable;
+                bool ready = ScreenManager.Instance != null && ScreenManager.Instance.currentScreen != null;
                 lock (lines) if (ready && lines.Count > 0) held = lines.Dequeue();
                 RunSecond(held);
                 Console.WriteLine(StateLine(second));
@@ -104,7 +104,7 @@ namespace Example
             int enemies = 0;
             foreach (var e in UnityEngine.Object.FindObjectsOfType<EnemyCar>())
                 if (e.gameObject.activeInHierarchy) enemies++;
-            return $"[{second,3}s] scene={SceneManager.GetActiveScene().name} level={GameManager.LoadedGameScene} screen={(screens ? screens.currentScreen.ToString() : "-")} " +
+            return $"[{second,3}s] scene={SceneManager.GetActiveScene().name} level={GameManager.LoadedGameScene} screen={(screens && screens.currentScreen ? screens.currentScreen.screenType.ToString() : "-")} " +
                    $"modal={(screens && screens.currentModal ? screens.currentModal.screenType.ToString() : "-")} " +
                    $"status={GameManager.gameStatus} score={(gm ? gm.playerScore : 0)} cash={(gm ? gm.playerCash : 0)} " +
                    $"damage={(gm ? gm.carDamage : 0):0.#} stars={(gm ? gm.playerStars : 0)} enemies={enemies}";

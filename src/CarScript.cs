@@ -381,8 +381,10 @@ public class CarScript : MonoBehaviour
         engineSound.spatialBlend = 0f;
         engineSound.Play();
 
-        // Init calls CarStop: the car stands, muted, until InGameScreen.StartGame starts it.
+        // Init calls CarStop, so CarStart must follow it or the car stays muted with X and Z
+        // frozen.
         Init();
+        CarStart();
     }
 
     protected void SetBrakeTorque()

@@ -168,6 +168,10 @@ public class GiftManager : Singleton<GiftManager>
 		string lastSysString = PlayerPrefs.GetString("sysString");
 		long temp = Convert.ToInt64(lastSysString);
 		DateTime lastDate = DateTime.FromBinary(temp);
+
+		// Every opening is a session; the count is kept across openings.
+		playerSessions = PlayerPrefs.GetInt("PlayerSessions", 0) + 1;
+		PlayerPrefs.SetInt("PlayerSessions", playerSessions);
 	}
 
 	public TimeSpan GetTimeDifference()

@@ -10,11 +10,10 @@ using UnityEngine.SceneManagement;
 public class ScreenManager : Singleton<ScreenManager>
 {
     /// <summary>
-    /// The screen showing now. It is a value, not an object: a screen with no object in the scene
-    /// (Result, for one) still becomes current. Starts as Unavailable.
+    /// The screen showing now; null until the first change.
     /// </summary>
     [HideInInspector]
-    public GameScreens currentScreen = GameScreens.Unavailable;
+    public GameScreen currentScreen;
 
     /// <summary>
     /// The screen shown before currentScreen; Unavailable until the first change.
@@ -40,30 +39,30 @@ public class ScreenManager : Singleton<ScreenManager>
 
     protected void Start()
     {
-        if (currentScreen == GameScreens.Unavailable)
+        if (currentScreen == null)
             ChangeScreen(firstScreen);
     }
 
     /// <summary>
     /// The current screen's LeaveScreen(newOne) runs first (each screen hides itself there, or
     /// later, as it chooses); then previousScreen and currentScreen move on, and the new screen's
-    /// object is activated and its EnterScreen called. A screen with no object is skipped on
-    /// either side, but the values still change.
+    /// object is activated and its EnterScreen called. With no such screen in the scene,
+    /// currentScreen becomes null.
     /// </summary>
     public void ChangeScreen(GameScreens newOne)
     {
-        GameScreen leaving = FindScreen(currentScreen);
-        if (leaving != null)
-            leaving.LeaveScreen(newOne);
-
-        previousScreen = currentScreen;
-        currentScreen = newOne;
-
-        GameScreen entering = FindScreen(newOne);
-        if (entering != null)
+        previousScreen = GameScreens.Unavailable;
+        if (currentScreen != null)
         {
-            entering.gameObject.SetActive(true);
-            entering.EnterScreen();
+            currentScreen.LeaveScreen(newOne);
+            previousScreen = currentScreen.screenType;
+        }
+
+        currentScreen = FindScreen(newOne);
+        if (currentScreen != null)
+        {
+            currentScreen.gameObject.SetActive(true);
+            currentScreen.EnterScreen();
         }
     }
 

@@ -18,7 +18,7 @@ namespace Example
             Common("Desert", 6);
             var wormArea = Areas();
             var items = Build.Go("Interactive").transform;
-            for (int i = 0; i < 8; i++) Cash(items, new Vector3(-60 + 15 * i, 0.5f, 40));
+            for (int i = 0; i < 8; i++) Cash(items, new Vector3(-55 + 15 * i, 0.5f, 40));
             for (int i = 0; i < 4; i++) Destructible(items, new Vector3(-30 + 20 * i, 1, 80));
             for (int i = 0; i < 3; i++) Explosive(items, new Vector3(40 + 10 * i, 0.6f, -100));
             Physical(items, new Vector3(-40, 1, -60));
@@ -37,8 +37,8 @@ namespace Example
             Common("Winter", 5);
             var wormArea = Areas();
             var items = Build.Go("Interactive").transform;
-            for (int i = 0; i < 6; i++) Cash(items, new Vector3(-50 + 20 * i, 0.5f, -40));
-            for (int i = 0; i < 3; i++) Destructible(items, new Vector3(-20 + 20 * i, 1, 60));
+            for (int i = 0; i < 6; i++) Cash(items, new Vector3(-40 + 20 * i, 0.5f, -40));
+            for (int i = 0; i < 3; i++) Destructible(items, new Vector3(-20 + 20 * i, 1, 80));
             Explosive(items, new Vector3(50, 0.6f, 50));
             for (int i = 0; i < 3; i++) Pool<IcePool>(items, "IcePool", new Vector3(-100 + 100 * i, 0, 120));
             Spawners();

@@ -341,6 +341,7 @@ namespace Example
             var reload = Screen<ReloadScreen>(c, GameScreens.Reload);
             Example.Build.Blanks(reload);
             reload.reloadSfx.clip = Blank.Clip("Reload");
+            ResultScreen(c);
 
             var shop = Screen<ShopScreen>(c, GameScreens.Shop);
             Shop(shop, inGame);
@@ -395,6 +396,16 @@ namespace Example
             var toggle = Blank.UI(name, parent).AddComponent<Toggle>();
             toggle.onValueChanged.AddListener(action);
             return toggle;
+        }
+
+        /// <summary>The screen a run ends on, and its ways on: another run, the gift screens and the oil shop.</summary>
+        static void ResultScreen(Transform canvas)
+        {
+            var result = Screen<ResultScreen>(canvas, GameScreens.Result);
+            Click("PlayAgainButton", result.transform, result.PlayAgain);
+            Click("GiftButton", result.transform, result.OpenGiftScreen);
+            Click("FreeGiftButton", result.transform, result.OpenFreeGiftScreen);
+            Click("OilButton", result.transform, result.OpenOilScreen);
         }
 
         static GameObject OilDropPrefab(string name)

@@ -46,7 +46,7 @@ namespace Game.Tests
             EngineLoop.Run(3f);
             Assert.Equal("120", free.cashTxt.text);
             free.returnButton.onClick.Invoke();
-            Assert.Equal(GameScreens.Result, ScreenManager.Instance.currentScreen);
+            Assert.Equal(GameScreens.Result, ScreenManager.Instance.currentScreen.screenType);
         }
 
         [Fact]
@@ -139,7 +139,7 @@ namespace Game.Tests
             Assert.True(ItemManager.Instance.IsGearLocked(gear));
             UnlockableManager.Instance.bustedTimes = 5;
             ScreenManager.Instance.ChangeScreen(GameScreens.Reload);
-            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen == GameScreens.InGame, 5f));
+            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen.screenType == GameScreens.InGame, 5f));
             EngineLoop.Run(0.2f);
             Assert.Equal(A.NotAvailable, ItemManager.Instance.gearAvailability[gear]);
 

@@ -29,10 +29,10 @@ namespace Game.Tests
             Assert.Equal("Winter", map.MapName.text);
             Assert.EndsWith("77", map.MapScore.text);
             EventSystem.Click(map.PlayButton.gameObject);
-            Assert.Equal(GameScreens.LoadingScreen, ScreenManager.Instance.currentScreen);
+            Assert.Equal(GameScreens.LoadingScreen, ScreenManager.Instance.currentScreen.screenType);
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal(0f, AudioListener.volume);
-            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen == GameScreens.InGame, 5));
+            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen.screenType == GameScreens.InGame, 5));
             Assert.False(SceneManager.GetSceneByBuildIndex(GameScenes.Desert).isLoaded);
             Assert.True(SceneManager.GetSceneByBuildIndex(GameScenes.Winter).isLoaded);
             Assert.Equal(GameManager.GameScene.Winter, GameManager.LoadedGameScene);
@@ -42,13 +42,13 @@ namespace Game.Tests
             Assert.Contains(spawns.Transforms, t => Vector3.Distance(t.position, CarScript.Instance.transform.position) < 1);
 
             EventSystem.Click(ScrollMapTo(1).PlayButton.gameObject);
-            Assert.Equal(GameScreens.InGame, ScreenManager.Instance.currentScreen);
+            Assert.Equal(GameScreens.InGame, ScreenManager.Instance.currentScreen.screenType);
         }
 
         static void LoadLevel(int slot)
         {
             EventSystem.Click(ScrollMapTo(slot).PlayButton.gameObject);
-            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen == GameScreens.InGame, 5));
+            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen.screenType == GameScreens.InGame, 5));
             EngineLoop.Run(0.5f);
         }
 
@@ -135,18 +135,26 @@ namespace Game.Tests
             Assert.False(barrel.gameObject.activeSelf);
             Assert.True(GameManager.Instance.playerScore > 0);
             GameManager.Instance.carDamage += GameManager.Instance.carMaxDamage;
-            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen == GameScreens.Result, 6));
+            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen is ResultScreen, 6));
+            var result = ScreenManager.Instance.currentScreen;
+            Assert.False(InGameScreen.Instance.gameObject.activeSelf);
 
-            // The result screen (no object in this project) would lead on to the reload screen.
-            ScreenManager.Instance.ChangeScreen(GameScreens.Reload);
-            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen == GameScreens.InGame, 1.5f));
+            // The result screen leads to the oil shop and back, and on to another run.
+            Program.RunSecond("OilButton");
+            Assert.IsType<OilScreen>(ScreenManager.Instance.currentScreen);
+            Assert.False(result.gameObject.activeSelf);
+            Program.RunSecond("BackButton");
+            Assert.Same(result, ScreenManager.Instance.currentScreen);
+            Program.RunSecond("PlayAgainButton");
+            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen.screenType == GameScreens.InGame, 1.5f));
+            Assert.False(result.gameObject.activeSelf);
             EngineLoop.Run(0.2f);
             Assert.Equal(1f, Time.timeScale);
             Assert.Empty(enemies);
             Assert.Equal(0, Arena.Instance.kills);
             Assert.True(barrel.gameObject.activeSelf && barrel.transform.position == barrelAt);
             Assert.True(trap == null && Object.FindObjectOfType<BarrelTrap>() != null);
-            Assert.Contains(SpawnPoints.Instance.Transforms, t => (t.position - CarScript.Instance.transform.position).magnitude < 1);
+            Assert.Contains(SpawnPoints.Instance.Transforms, t => Vector3.Cross(CarScript.Instance.transform.position - t.position, t.forward).magnitude < 1);
             Assert.Equal(0, GameManager.Instance.playerScore);
             Assert.Equal(GameManager.GameStatus.Start, GameManager.gameStatus);
             Assert.Equal(runs + 1, GameManager.runsSinceGameOpened);
@@ -155,7 +163,7 @@ namespace Game.Tests
             LoadLevel(3);
             EngineLoop.Run(1f);
             ScreenManager.Instance.ChangeScreen(GameScreens.Reload);
-            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen == GameScreens.InGame, 1.5f));
+            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen.screenType == GameScreens.InGame, 1.5f));
             EngineLoop.Run(1.1f);
             AssertStartingTilesShown();
         }

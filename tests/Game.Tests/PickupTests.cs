@@ -89,7 +89,7 @@ namespace Game.Tests
             Assert.Equal(2 * GameParams.acidPoolDamage, gm.carDamage);
 
             gm.ChangeScene(GameManager.GameScene.Winter);
-            Assert.True(Example.GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen == GameScreens.InGame, 5));
+            Assert.True(Example.GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen.screenType == GameScreens.InGame, 5));
             EventSystem.Click(GameObject.Find("StartButton"));
             var controller = CarScript.Instance.CarController;
             float grip = controller.m_WheelColliders[0].sidewaysFriction.stiffness;

@@ -37,13 +37,17 @@ namespace Game.Tests
             Assert.StartsWith(ItemManager.Instance.carMesh[PlayerPrefs.GetInt("ActiveCar", 0)].name, Gm.activeCar.name);
             Assert.StartsWith(ItemManager.Instance.gearMesh[PlayerPrefs.GetInt("ActiveGear", 5)].name, Gm.activeGear.name);
             var at = Car.transform.position;
-            Assert.Contains(SpawnPoints.Instance.Transforms, t => (t.position - at).magnitude < 1f);
+            Assert.Contains(SpawnPoints.Instance.Transforms, t => Vector3.Cross(at - t.position, t.forward).magnitude < 1f); // on its way from the point
             Assert.Same(Car.gameObject, CameraScript.Instance.car);
 
             var screen = InGameScreen.Instance;
             Assert.True(screen.isActiveAndEnabled && screen.startButtons.activeSelf && !screen.driveInfo.activeSelf);
-            Boot.Run(3f);
-            Assert.Equal(at, Car.transform.position); // the car stands until the run starts
+            // The car drives on through a long wait on the menu, so the run it starts is not taken for blocked.
+            Boot.Run(6f);
+            Assert.Equal(0, Car.carBlockedCounter);
+            screen.StartGame();
+            Boot.Run(0.5f);
+            Assert.Equal(GameManager.GameStatus.During, GameManager.gameStatus);
             Assert.Equal(0, Gm.carDamage);
         }
 
@@ -109,7 +113,7 @@ namespace Game.Tests
             Assert.Equal(score, GameServices.ReportedScores.Skip(reported).Single().Value);
             Boot.Run(1.2f);
             Assert.InRange(Time.timeScale, 0.3f, 0.4f);
-            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen == GameScreens.Result, 5f));
+            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen.screenType == GameScreens.Result, 5f));
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace Game.Tests
             Boot.ToPreStart();
             var inGame = InGameScreen.Instance;
             Screens.ChangeScreen(GameScreens.Settings);
-            Assert.Equal((GameScreens.InGame, GameScreens.Settings), (Screens.previousScreen, Screens.currentScreen));
+            Assert.Equal((GameScreens.InGame, GameScreens.Settings), (Screens.previousScreen, Screens.currentScreen.screenType));
             Assert.False(inGame.gameObject.activeSelf);
             Assert.True(Object.FindObjectOfType<SettingsScreen>().gameObject.activeSelf);
 

@@ -72,14 +72,13 @@ namespace Game.Tests
             for (int i = 0; i < 100; i++) if (gifts.AddCoins(101, 0)) wins++;
             Assert.InRange(wins, 1, 99);
 
-            // Sessions 3 and 5 each try for 20 coins; the halving lasts five sessions.
-            for (int s = 1; s <= 4; s++) gifts.playerSessions = s;
+            // Each opening is a session, counted on from the kept prefs: sessions 3 and 5 each try for
+            // 20 coins; the halving lasts five sessions.
+            for (int s = 2; s <= 5; s++) Boot.ToPreStart(path);
+            gifts = GiftManager.Instance;
+            Assert.Equal(5, gifts.playerSessions);
             Assert.Equal(1, gifts.halvePercentualsCounter);
-            Assert.Contains(gifts.coinsQueue, new[] { 5, 25 });
-
-            Boot.ToPreStart(path);
-            Assert.Equal(1, GiftManager.Instance.halvePercentualsCounter);
-            Assert.Equal(gifts.coinsQueue, GiftManager.Instance.coinsQueue);
+            Assert.Contains(gifts.coinsQueue, new[] { 5, 25, 45 });
         }
     }
 }

@@ -99,8 +99,8 @@ namespace Game.Tests
         public static void ToPreStart(string prefsPath = null)
         {
             Start(prefsPath);
-            Xunit.Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance != null
-                && ScreenManager.Instance.currentScreen == GameScreens.InGame
+            Xunit.Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance != null && ScreenManager.Instance.currentScreen != null
+                && ScreenManager.Instance.currentScreen.screenType == GameScreens.InGame
                 && GameManager.gameStatus == GameManager.GameStatus.Start, 15f));
             EngineLoop.Run(0.5f);
         }
