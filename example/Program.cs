@@ -37,6 +37,7 @@ namespace Example
                 RunSecond(held);
                 Console.WriteLine(StateLine(second));
             }
+            Application.Quit(); // the player closes the game when its seconds have run out
             return 0;
         }
 

@@ -114,7 +114,11 @@ namespace UnityEngine
 
         /// <summary>Host check: every URL the game asked to open.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
-        public static void OpenURL(string url) => OpenedUrls.Add(url);
+        public static void OpenURL(string url)
+        {
+            OpenedUrls.Add(url);
+            Debug.Log("[Application] OpenURL " + url);
+        }
         /// <summary>Host check: the game asked to quit.</summary>
         public static bool QuitRequested { get; set; }
         public static void Quit() => Quit(0);
