@@ -72,14 +72,13 @@ namespace Game.Tests
             var enemy = em.activeEnemyCars[em.activeEnemyCars.Count - 1];
             EngineLoop.Frame();
 
-            // Just behind the car, driving into it: the physics step finds the contact.
+            // Just behind the car, driving into it: the physics step finds the contact and stops it there.
             enemy.transform.position = car.transform.position - car.transform.forward * 4.5f;
             enemy.Rigidbody.velocity = car.transform.forward * 20;
             EngineLoop.Frame();
-            float damage = enemy.CarDamage; // (relative speed + carBaseDamage 0) × 1.5 t
-            Assert.Equal(Mathf.RoundToInt(enemy.Rigidbody.velocity.magnitude * 1.5f), damage);
+            Assert.Equal(30, enemy.CarDamage); // (relative speed 20 + carBaseDamage 0) × 1.5 t
             EngineLoop.Run(0.1f);
-            Assert.Equal(damage, enemy.CarDamage);
+            Assert.Equal(30, enemy.CarDamage);
         }
 
         [Fact]

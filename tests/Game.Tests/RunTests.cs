@@ -117,18 +117,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AListedEnemyStayingAtASlowCarBustsIt()
+        public void AListedEnemyDrivingIntoTheStandingCarStopsAtItAndBustsIt()
         {
             StartRun();
             EnemyManager.Instance.SpawnEnemy(EnemyManager.Enemy.DeathBuggy);
             Assert.True(GameScenes.RunUntil(() => Object.FindObjectsOfType<EnemyCar>().Any(e => e.gameObject.activeInHierarchy), 5f));
             var enemy = Object.FindObjectsOfType<EnemyCar>().First(e => e.gameObject.activeInHierarchy);
             Car.Rigidbody.constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionZ;
-            enemy.Rigidbody.isKinematic = true;
-            enemy.transform.position = Car.transform.position + Car.transform.right * 4;
+            Gm.activeGear.SetActive(false); // only the ram hurts the enemy
+            // Beside the car, facing it and driving at it: the physics step stops it at the car's side.
+            enemy.transform.position = Car.transform.position + Car.transform.right * 8;
+            enemy.transform.rotation = Quaternion.LookRotation(-Car.transform.right);
+            enemy.Rigidbody.velocity = -Car.transform.right * 15;
+            Boot.Run(0.5f);
+            float damage = enemy.CarDamage;
+            Assert.True(damage > 0 && enemy.Collider.bounds.Intersects(Car.GetComponent<Collider>().bounds));
+            Assert.InRange(Vector3.Dot(enemy.Rigidbody.velocity, -Car.transform.right), -1f, 1f);
 
-            Boot.Run(GameParams.timeToBusted - 0.5f);
+            Boot.Run(GameParams.timeToBusted - 1f);
             Assert.Equal(GameManager.GameStatus.During, GameManager.gameStatus);
+            Assert.Equal(damage, enemy.CarDamage); // one ram for the contact
             Boot.Run(1f);
             Assert.Equal(GameManager.GameStatus.Finish, GameManager.gameStatus);
             Assert.Equal(1, UnlockableManager.Instance.bustedTimes);

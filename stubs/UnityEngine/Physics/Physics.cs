@@ -1,9 +1,10 @@
 // Stand-in for UnityEngine's Physics (engine module, see README). Queries answer from the world
 // bounds of live colliders and, for rays, from the flat open plane y = 0. StepWorld (called by the
 // core after each fixed step's FixedUpdate) starts play-on-awake audio and particles that went
-// live, drives wheels, integrates rigidbodies, moves NavMeshAgents, and sends
-// OnTriggerEnter/Stay/Exit and OnCollisionEnter/Stay/Exit from overlapping bounds. The host may
-// also deliver contacts with DeliverCollision* and triggers with DeliverTrigger.
+// live, drives wheels, integrates rigidbodies, moves NavMeshAgents, sends OnTriggerEnter/Stay/Exit
+// and OnCollisionEnter/Stay/Exit from overlapping bounds, and pushes overlapping solid bodies apart
+// until they just touch (no bounce, momentum kept). The host may also deliver contacts with
+// DeliverCollision* and triggers with DeliverTrigger.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -245,6 +246,52 @@ namespace UnityEngine
                         now.Add(d.c.GetInstanceID() < o.c.GetInstanceID() ? (d.c, o.c) : (o.c, d.c));
             }
             contacts = Report(now, contacts, SendCollision, "OnCollision");
+            foreach (var pair in now) Separate(pair.Item1, pair.Item2);
+        }
+
+        /// <summary>How far solid bodies are left inside each other, so that bodies pressed together stay one contact.</summary>
+        const float Skin = 0.01f;
+
+        /// <summary>Solid bodies do not pass through each other: two that overlap are pushed apart along the shortest way
+        /// out of each other's bounds until they just touch, and lose the part of their velocities that drives one into
+        /// the other. Both share the push and the loss by inverse mass (momentum kept); a kinematic or static side, or an
+        /// axis its constraints freeze, holds and leaves it all to the other.</summary>
+        static void Separate(Collider a, Collider b)
+        {
+            if (!Live(a) || !Live(b) || a.isTrigger || b.isTrigger) return;
+            Bounds ba = a.bounds, bb = b.bounds;
+            if (!ba.Intersects(bb)) return;
+            int axis = 0; float depth = float.PositiveInfinity, side = 1f;
+            for (int i = 0; i < 3; i++)
+            {
+                float below = ba.max[i] - bb.min[i], above = bb.max[i] - ba.min[i]; // a's way out below b, or above it
+                if (below < depth) { depth = below; axis = i; side = 1f; }
+                if (above < depth) { depth = above; axis = i; side = -1f; }
+            }
+            Vector3 n = Vector3.zero; n[axis] = side; // from a toward b
+            Rigidbody ra = Mobile(a, axis), rb = Mobile(b, axis);
+            float wa = ra != null ? 1f / ra.mass : 0f, wb = rb != null ? 1f / rb.mass : 0f;
+            if (wa + wb <= 0f) return;
+            float push = Mathf.Max(0f, depth - Skin) / (wa + wb);
+            float approach = Vector3.Dot((ra != null ? ra.velocity : Vector3.zero) - (rb != null ? rb.velocity : Vector3.zero), n) / (wa + wb);
+            if (ra != null)
+            {
+                ra.transform.position -= n * (push * wa);
+                if (approach > 0f) ra.velocity -= n * (approach * wa);
+            }
+            if (rb != null)
+            {
+                rb.transform.position += n * (push * wb);
+                if (approach > 0f) rb.velocity += n * (approach * wb);
+            }
+        }
+
+        /// <summary>The collider's Rigidbody where contacts may move it along the axis: non-kinematic, the axis not frozen.</summary>
+        static Rigidbody Mobile(Collider c, int axis)
+        {
+            Rigidbody rb = c.attachedRigidbody;
+            if (rb == null || rb.isKinematic) return null;
+            return (rb.constraints & (RigidbodyConstraints)((int)RigidbodyConstraints.FreezePositionX << axis)) != 0 ? null : rb;
         }
 
         /// <summary>Sends a message to a collider's object, and to its Rigidbody's object when that is another one.</summary>
