@@ -43,9 +43,9 @@ public class GAutoRecyclePool <T> where T : new()
     public void Recycle(T item)
     {
         // List removal is a linear search, so recycling costs more as the number of outstanding
-        // items grows.
-        recycler.Remove(item);
-        pool.Enqueue(item);
+        // items grows. An item RecycleAll already took back is not queued again.
+        if (recycler.Remove(item))
+            pool.Enqueue(item);
     }
 
     /// <summary>

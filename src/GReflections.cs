@@ -82,10 +82,6 @@ public static class GReflections
         if (stackTraceSteps < 1)
             stackTraceSteps = 1;
 
-        // Frame 0 is this method, so one extra step is needed to reach the requested number of
-        // callers.
-        stackTraceSteps += 1;
-
         StackTrace stackTrace = new StackTrace();
         // Clamped so GetFrame stays inside the stack; with a shallow stack fewer callers are
         // listed.
@@ -95,8 +91,8 @@ public static class GReflections
         var sb = new StringBuilder();
         sb.Append("CallerLog: ");
 
-        // Frames are pushed nearest first and popped last, which reverses them so the oldest
-        // caller prints first.
+        // Frame 0 is this method, so the callers are frames 1 to stackTraceSteps. Frames are pushed
+        // nearest first and popped last, which reverses them so the oldest caller prints first.
         Stack<StackFrame> processfFrames = new Stack<StackFrame>();
         for (int i = 1; i <= stackTraceSteps; i++)
             processfFrames.Push(stackTrace.GetFrame(i));
@@ -182,7 +178,7 @@ public static class GReflections
                                 break;
                             }
                         }
-                        else if (tipo == Types.Enum)
+                        else if (tipo.IsEnum)
                         {
                             Enum enumScr = (Enum)prop.GetValue(l, null);
                             Enum enumDst = (Enum)prop.GetValue(itemToSet, null);
@@ -273,7 +269,7 @@ public static class GReflections
                                 break;
                             }
                         }
-                        else if (tipo == Types.Enum)
+                        else if (tipo.IsEnum)
                         {
                             Enum enumScr = (Enum)field.GetValue(l);
                             Enum enumDst = (Enum)field.GetValue(itemToSet);
@@ -345,8 +341,8 @@ public static class GReflections
     }
 
     /// <summary>
-    /// Copies every writable property and every field, public or not, from other onto component and
-    /// returns component; the exact runtime types must match.
+    /// Copies every writable instance property and every instance field, public or not, from other
+    /// onto component and returns component; the exact runtime types must match.
     /// </summary>
     public static T GetCopyOf<T>(this T component, T other) where T : Component
     {
@@ -357,7 +353,7 @@ public static class GReflections
             return null;
         }
 
-        BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Default;
+        BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Default;
         PropertyInfo[] pinfos = type.GetProperties(flags);
         foreach (var pinfo in pinfos)
         {

@@ -7,13 +7,13 @@ public struct GTimer
     private float targetTime;
 
     /// <summary>
-    /// A negative target is stored as its absolute value; currentTime is clamped to the raw
-    /// argument, so a negative target gives a start time of 0.
+    /// A negative target is stored as its absolute value; currentTime is clamped to that stored
+    /// target, so a negative target with the default start time gives 0.
     /// </summary>
     public GTimer(float targetTime = 0, float currentTime = 0)
     {
         this.targetTime = Mathf.Abs(targetTime);
-        this.currentTime = Mathf.Clamp(currentTime, 0, targetTime);
+        this.currentTime = Mathf.Clamp(currentTime, 0, this.targetTime);
     }
 
     public float CurrentTime { 

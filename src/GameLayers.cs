@@ -30,8 +30,8 @@ public class GameLayers {
 
     public static int GetCollisionMask(Layer layer) {
         int layerCollisionMask = 0;
-        // Checks layers 0 to 30 only; layer 31 never appears in the result.
-        for (int i = 0; i < 31; ++i) {
+        // Checks every layer, 0 to 31.
+        for (int i = 0; i < 32; ++i) {
             if (!Physics.GetIgnoreLayerCollision(layer.Value, i)) {
                 layerCollisionMask = layerCollisionMask | (1 << i);
             }

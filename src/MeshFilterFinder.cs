@@ -33,7 +33,7 @@ public class MeshFilterFinder : Singleton<MeshFilterFinder> {
                 {
                     CheckMeshCollider(item.gameObject);
                 }
-                else if (item.GetComponent<MeshRenderer>() == null && item.childCount == 0 && gameObject.GetComponent<ParticleSystem>() != null)
+                else if (item.GetComponent<MeshRenderer>() == null && item.childCount == 0 && item.GetComponent<ParticleSystem>() != null)
                 {
                     DestroyImmediate(item.gameObject);
                 }
@@ -75,7 +75,7 @@ public class MeshFilterFinder : Singleton<MeshFilterFinder> {
 
     /// <summary>
     /// Needs the list filled by CheckRoot first. Only objects tagged "Undestructable" whose name
-    /// does not contain "terrain", in any case, are converted.
+    /// does not contain "terrain", in any case, and that carry a MeshCollider are converted.
     /// </summary>
     public void ReplaceCollider()
     {
@@ -87,10 +87,11 @@ public class MeshFilterFinder : Singleton<MeshFilterFinder> {
         {
             foreach (string name in GosWithMeshCollider)
             {
+                i = 0;
                 foreach (GameObject go in FindObjectsWithName(name))
                 {
-                    Debug.Log("Processing " + i + "/" + FindObjectsWithName(name).Length);
-                    if (go.tag == "Undestructable" && !go.name.ToLower().Contains("terrain"))
+                    Debug.Log("Processing " + i++ + "/" + FindObjectsWithName(name).Length);
+                    if (go.tag == "Undestructable" && !go.name.ToLower().Contains("terrain") && go.GetComponent<MeshCollider>() != null)
                     {
                         go.AddComponent<BoxCollider>();
                         DestroyImmediate(go.GetComponent<MeshCollider>());
@@ -102,8 +103,8 @@ public class MeshFilterFinder : Singleton<MeshFilterFinder> {
     }
 
     /// <summary>
-    /// Matches names exactly and only sees objects FindObjectsOfType returns, which excludes
-    /// inactive ones. The array is sized for every object, then trimmed to the j matches.
+    /// Matches names up to the first space, as CheckMeshCollider keys them, and only sees objects
+    /// FindObjectsOfType returns, which excludes inactive ones. The array is sized for every object, then trimmed to the j matches.
     /// </summary>
     private GameObject[] FindObjectsWithName(string name)
     {
@@ -112,7 +113,7 @@ public class MeshFilterFinder : Singleton<MeshFilterFinder> {
         int j = 0;
         for (int i = 0; i < count; i++)
         {
-            if (FindObjectsOfType<GameObject>()[i].name == name)
+            if (FindObjectsOfType<GameObject>()[i].name.Split(' ')[0] == name)
             {
                 goArray[j] = FindObjectsOfType<GameObject>()[i];
                 j++;

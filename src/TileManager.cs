@@ -41,7 +41,7 @@ public class TileManager : Singleton<TileManager>
     
     /// <summary>
     /// Non-tile children get a temporary BoxCollider so their bounds can be measured. Each one is
-    /// moved under the tile whose collider bounds intersect those bounds.
+    /// moved under the first tile whose collider bounds intersect those bounds.
     /// </summary>
     public void ReparentObstacles()
     {
@@ -72,9 +72,10 @@ public class TileManager : Singleton<TileManager>
                 if(_tileBounds.Intersects(_boxBounds))
                 {
                     obstacle.transform.SetParent(_tileCollider.tile.transform);
-                    DestroyImmediate(obstacle.GetComponent<BoxCollider>());
+                    break;
                 }
             }
+            DestroyImmediate(obstacle.GetComponent<BoxCollider>());
         }
 
     }

@@ -426,7 +426,7 @@ public partial class Utils
 
         // "N" without a precision uses the culture's NumberDecimalDigits, not decimalLength. Whole
         // values with decimalLength 0 print without decimals.
-        if (((decimalLength > 0) || (c - conv) > 0))
+        if (((decimalLength > 0) || (c - conv) != 0))
             return string.Format(cultureInfo, "{0:N}", c);
         else
             return string.Format(cultureInfo, "{0:N0}", conv);

@@ -108,7 +108,7 @@ public class VolumeSpawner: MonoBehaviour {
 
     /// <summary>
     /// Only renderers with exactly one shared material can be grouped; the spawned group is
-    /// destroyed at the end.
+    /// destroyed at the end of a merge.
     /// </summary>
     void MergeMeshes() {
         // Get from the container game object 
@@ -154,6 +154,11 @@ public class VolumeSpawner: MonoBehaviour {
                 materialToMeshFilterMap.Add(material, new List<MeshFilter> { meshFilters[i] });
             }       
        }
+        // No spawned prop has a mesh to merge (e.g. no location was found); the empty group stays.
+        if (materialToMeshFilterMap.Count == 0) {
+            parentOfObjectsToCombine.transform.position = originalParentPosition;
+            return;
+        }
 
         // Go through each material from the material dictionary
         foreach (KeyValuePair<Material, List<MeshFilter>> materialPair in materialToMeshFilterMap) {
@@ -212,9 +217,9 @@ public class VolumeSpawner: MonoBehaviour {
         // Go back to our original position. 
         parentOfObjectsToCombine.transform.position = originalParentPosition;
         finalMeshHolder.transform.position = originalParentPosition;
-        for (int i = 0; i < finalMeshHolder.transform.childCount; i++){
-            finalMeshHolder.transform.GetChild(i).GetComponent<Renderer>().shadowCastingMode = !castShadow ? UnityEngine.Rendering.ShadowCastingMode.Off : UnityEngine.Rendering.ShadowCastingMode.On;
-            finalMeshHolder.transform.GetChild(i).GetComponent<Renderer>().receiveShadows = receiveShadows ? true : false;
+        for (int i = 0; i < destroyObjects.Count; i++){
+            destroyObjects[i].GetComponent<Renderer>().shadowCastingMode = !castShadow ? UnityEngine.Rendering.ShadowCastingMode.Off : UnityEngine.Rendering.ShadowCastingMode.On;
+            destroyObjects[i].GetComponent<Renderer>().receiveShadows = receiveShadows ? true : false;
         }
 
         // Removes the original props within the same frame, which also works from editor code.

@@ -38,6 +38,10 @@ namespace Game.Tests
             auto.RecycleAll();
             Assert.True(auto.AllRecycled);
             Assert.Same(a, auto.Get());
+            // An item still held at RecycleAll and recycled by its user later is handed out once.
+            auto.RecycleAll();
+            auto.Recycle(a);
+            Assert.Equal(3, new[] { auto.Get(), auto.Get(), auto.Get() }.Distinct().Count());
             var yAuto = new YAutoRecyclePool<List<int>>(0);
             a = yAuto.Get();
             yAuto.Recycle(a);
@@ -83,13 +87,14 @@ namespace Game.Tests
             var differ = new List<string>();
             GReflections.SetPublicMembersInCommon(ref common, new[]
             {
-                new MissionManager.ActQuest { prize = 30, counter = 4, completed = true },
-                new MissionManager.ActQuest { prize = 30, counter = 9, completed = true },
+                new MissionManager.ActQuest { prize = 30, counter = 4, completed = true, type = MissionManager.QuestType.CollectOil },
+                new MissionManager.ActQuest { prize = 30, counter = 9, completed = true, type = MissionManager.QuestType.GetBarrelExplosion },
             }, ref differ);
             Assert.Equal(30, common.prize);
             Assert.True(common.completed);
             Assert.Equal(0, common.counter);
-            Assert.Equal(new[] { "counter" }, differ);
+            Assert.Equal(MissionManager.QuestType.None, common.type);
+            Assert.Equal(new[] { "type", "counter" }, differ);
 
             var modals = GReflections.GetInheritingClasses<ModalScreen>();
             Assert.Contains(typeof(ModalPause), modals);
@@ -100,6 +105,11 @@ namespace Game.Tests
             var copy = new GameObject("Copy").AddComponent(gear);
             Assert.Equal(4, copy.protectionFactor);
             Assert.NotSame(gear.gameObject, copy.gameObject);
+            // GiftSpawner declares a constant (its spawn time); the copy skips it and goes on.
+            GameObject Idle(string name) { var go = new GameObject(name); go.SetActive(false); return go; }
+            var spawner = Idle("Spawner").AddComponent<GiftSpawner>();
+            spawner.FinalsGift = 8;
+            Assert.Equal(8, Idle("SpawnerCopy").AddComponent(spawner).FinalsGift);
 
             var near = new GameObject("Near").AddComponent<Marker>();
             var far = new GameObject("Far").AddComponent<Marker>();
@@ -121,6 +131,7 @@ namespace Game.Tests
             Assert.Equal("2:05", Utils.FormatMinutesAndSeconds(125));
             Assert.Equal("1,234,567", Utils.formatCurrency(1234567));
             Assert.Equal("1,234.50", Utils.formatCurrency(1234.5, 2));
+            Assert.Equal("-3.50", Utils.formatCurrency(-3.5));
             Assert.Equal("FF8800", Utils.ColorToHex(new Color32(255, 136, 0, 255)));
             Assert.Equal(new Color(0.2f, 0.4f, 0.8f), Utils.HexToColor("3366CC"));
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Utils.md5("abc"));

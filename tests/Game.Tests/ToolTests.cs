@@ -36,12 +36,16 @@ namespace Game.Tests
             var level = Build.Go("Level");
             var rock = Build.Go("Rock", Build.Go("Rocks", level.transform).transform, typeof(MeshCollider));
             rock.tag = "Undestructable";
+            var rockCopy = Build.Go("Rock (1)", rock.transform.parent, typeof(MeshCollider));
+            rockCopy.tag = "Undestructable";
             var finder = Build.Add<MeshFilterFinder>("Finder", null);
             finder.CheckRoot(level);
             Assert.Equal(new[] { "Rock" }, finder.GosWithMeshCollider);
             finder.ReplaceCollider();
             Assert.Null(rock.GetComponent<MeshCollider>());
             Assert.NotNull(rock.GetComponent<BoxCollider>());
+            Assert.Null(rockCopy.GetComponent<MeshCollider>());
+            Assert.NotNull(rockCopy.GetComponent<BoxCollider>());
 
             var dunes = Build.Go("Dunes", null, new Vector3(500, 100, 0), typeof(MeshFilter), typeof(MeshRenderer));
             dunes.transform.localScale = new Vector3(40, 1, 40);
@@ -64,6 +68,13 @@ namespace Game.Tests
             var merged = props.GetComponent<MeshFilter>().sharedMesh;
             Assert.Equal(12, merged.vertexCount);
             Assert.All(merged.vertices, v => Assert.Equal(0f, v.y, 3));
+            // The spawner's shadow settings (both off) reach the merged mesh.
+            Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.Off, props.GetComponent<MeshRenderer>().shadowCastingMode);
+            Assert.False(props.GetComponent<MeshRenderer>().receiveShadows);
+            // Dunes sunk below the ground and a mask no collider is on: no location, nothing to merge.
+            dunes.transform.position = new Vector3(500, -100, 0);
+            spawner.layerMask = 0;
+            spawner.PopulateLocations();
 
             // Effects placed in the scenes, after a turn on the motorbike: skid trails under its wheels,
             // its body leaning, the acid's flowing surface.
