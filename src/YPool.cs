@@ -73,10 +73,10 @@ public class YAutoRecyclePool<T> where T : new() {
     }
 
     public void Recycle(T item) {
-        // Remove drops only the first match and does nothing if the item was never handed out; the
-        // item is queued either way.
-        recycler.Remove(item);
-        pool.Enqueue(item);
+        // Remove drops only the first match; an item that is not out (never handed out, or already
+        // taken back by RecycleAll) is not queued again.
+        if (recycler.Remove(item))
+            pool.Enqueue(item);
     }
 
     public void RecycleAll() {

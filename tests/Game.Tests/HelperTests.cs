@@ -47,6 +47,10 @@ namespace Game.Tests
             yAuto.Recycle(a);
             Assert.True(yAuto.AllRecycled);
             Assert.Same(a, yAuto.Get());
+            yAuto.Get();
+            yAuto.RecycleAll();
+            yAuto.Recycle(a);
+            Assert.Equal(3, new[] { yAuto.Get(), yAuto.Get(), yAuto.Get() }.Distinct().Count());
 
             var prefab = Example.Build.Prefab("Crate", typeof(BoxCollider));
             var crates = new GGameObjectPool<Crate>(prefab, 1);
