@@ -57,8 +57,16 @@ public class CameraScript : Singleton<CameraScript>, IPUpdate
 		DefaultPUpdate.RemoveConstantPUpdate(this);
 	}
 
+	protected void OnDestroy()
+	{
+		ModalPause.ResumeGame -= StopShake;
+		GameManager.WillChangeScene -= SetActiveScene;
+	}
+
 	public void Init()
 	{
+		// Init runs again on each ResetCamera; removing first keeps one subscription.
+		GameManager.WillChangeScene -= SetActiveScene;
 		GameManager.WillChangeScene += SetActiveScene;
 		startDistance = 100;
 		distanceSpeed = 100;

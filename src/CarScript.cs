@@ -462,14 +462,14 @@ public class CarScript : MonoBehaviour
         Vector3 frontPosition = transform.position;
         NavMeshHit hit;
         float mult = 1;
-        // Casts straight down 10 units from the car's own position; no hit counts as outside the
-        // walkable area.
-        if (!NavMesh.Raycast(frontPosition, frontPosition + Vector3.down * 10f, out hit, NavMesh.AllAreas))
+        // Casts straight down 10 units from the car's own position; a ray stopped short of its end
+        // (no mesh under the car to trace on) counts as outside the walkable area.
+        if (NavMesh.Raycast(frontPosition, frontPosition + Vector3.down * 10f, out hit, NavMesh.AllAreas))
         {
             mult = -1;
         }
 
-        // The timer rises while a NavMesh hit lies below and falls otherwise, so the flag flips
+        // The timer rises while the car is on the NavMesh and falls otherwise, so the flag flips
         // only after the car has stayed on one side long enough to cross zero.
         walkableAreaTimer += Time.deltaTime * mult;
         // Clamping bounds the lag to at most StopScoreTimeWhenInNonWalkableArea seconds in either

@@ -9,8 +9,8 @@ public class Gear : MonoBehaviour {
 
     private void AttachSockets()
     {
-        // Always uses the first socket; the CarSocket field is not consulted here.
-        var socket = CarScript.Instance.sockets[0];
+        // The socket named by CarSocket; the enum follows the order of CarScript.sockets.
+        var socket = CarScript.Instance.sockets[(int)CarSocket];
         transform.SetParent(socket);
         transform.localPosition = Vector3.zero;
     }

@@ -45,7 +45,7 @@ public class GearDropPhysics : MonoBehaviour, IPUpdate
 			if (EnemyCar.GetCar(go, out car))
 			{
 				car.AddDamage(this.damage, true);
-				car.Rigidbody.AddExplosionForce(600f, collision.transform.position, 100f, 0f, ForceMode.Impulse);
+				car.Rigidbody.AddExplosionForce(600f, this.transform.position, 100f, 0f, ForceMode.Impulse);
 				// Only collisions raise ExplosiveDetonated, and only for HelicopterBarrel. A
 				// timeout goes straight to Explode.
 				Detonated();

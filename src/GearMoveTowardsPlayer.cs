@@ -62,7 +62,7 @@ public class GearMoveTowardsPlayer : MonoBehaviour, IPUpdate
 			}
 
 			if (collider.attachedRigidbody != null && collider != null)
-				collider.attachedRigidbody.AddExplosionForce(30000f, Vector3.zero, 100f, 0f, ForceMode.Impulse);
+				collider.attachedRigidbody.AddExplosionForce(30000f, this.transform.position, 100f, 0f, ForceMode.Impulse);
 
 			Singleton<ParticleManager>.Instance.NewParticle(ParticleManager.Type.CarExplosion, this.transform.position, null, true);
 			// Parenting makes the shrinking projectile move with the car it hit.

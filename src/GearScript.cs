@@ -582,10 +582,10 @@ public partial class GearScript : MonoBehaviour, IPUpdate
                                                     // gives instances, the prefab name plus "(Clone)".
                                                     if (car.nitroParticleCount == 0)
                                                     {
-                                                        Instantiate(optionalParticle, car.transform);
+                                                        GameObject nitroParticle = Instantiate(optionalParticle, car.transform);
 
                                                         //Deactivates nitro particle, configures duration & count updates.
-                                                        ParticleSystem ps = optionalParticle.GetComponent<ParticleSystem>();
+                                                        ParticleSystem ps = nitroParticle.GetComponent<ParticleSystem>();
                                                         ps.Stop();
                                                         ParticleSystem.MainModule main = ps.main;
                                                         main.duration = GetComponent<NytroLauncher>().nitroTime;
@@ -899,7 +899,7 @@ public partial class GearScript : MonoBehaviour, IPUpdate
                             }
                             else
                             {
-                                secondLineRenderer.SetPosition(1, _dir * _distance);
+                                secondLineRenderer.SetPosition(1, castFrom + _dir.normalized * _distance);
                             }
 
                             break;
@@ -1020,7 +1020,7 @@ public partial class GearScript : MonoBehaviour, IPUpdate
                             HideParticle();
                             cooldownTimer += Time.deltaTime;
 
-                            if (cooldownTimer - 1 > cooldown)
+                            if (cooldownTimer > cooldown - 1)
                             {
                                 ShowParticle();
                             }

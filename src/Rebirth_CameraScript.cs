@@ -83,6 +83,7 @@ public class Rebirth_CameraScript : Singleton<Rebirth_CameraScript>
         if (CarScript.Instance == null) return;
 
         car = CarScript.Instance.gameObject;
+        carRigidbody = CarScript.Instance.Rigidbody;
 
         Quaternion rot = transform.rotation;
         Vector3 pos = transform.position;

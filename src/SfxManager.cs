@@ -454,7 +454,7 @@ public class SfxManager : Singleton<SfxManager> {
             tempGO.SetActive(true);
             tempGO.transform.position = pos;
             aSource = requestedSfx.GetComponent<AudioSource>();
-
+            aSource.clip = clip;
         }
 
         if (everywhere) {

@@ -53,6 +53,19 @@ namespace Game.Tests
             Assert.True(far.CarDamage >= before + 50 + 20 + 60);
         }
 
+        [Fact]
+        public void ARocketPushesTheCarItHitsAwayFromTheBlast()
+        {
+            var car = StartRun();
+            var enemy = Enemy(EnemyManager.Enemy.CommonA, car, 30);
+            enemy.Rigidbody.isKinematic = false;
+            enemy.Rigidbody.velocity = Vector3.zero;
+            var rocket = Object.Instantiate(ItemManager.Instance.gearMesh[7].GetComponent<GearScript>().particle, enemy.transform.position - car.transform.forward * 3, car.transform.rotation);
+            Physics.DeliverTrigger(rocket.GetComponent<Collider>(), enemy.Collider);
+            EngineLoop.Frame();
+            Assert.True(Vector3.Dot(enemy.Rigidbody.velocity, car.transform.forward) > 10f);
+        }
+
         static string GearPrefs(int gear)
         {
             PlayerPrefs.FilePath = Boot.NewPrefsPath();
@@ -95,9 +108,13 @@ namespace Game.Tests
         public void NytroBoostsTheHitEnemyStunnerStunsNearEnemiesAndArmorKitChangesTheCarStats()
         {
             var car = StartRun(GearPrefs(18));
+            var nitro = GameManager.Instance.activeGear.GetComponent<GearScript>().optionalParticle.GetComponent<ParticleSystem>();
+            float duration = nitro.main.duration;
             var enemy = Enemy(EnemyManager.Enemy.CommonA, car, 12);
             EngineLoop.Run(3f);
             Assert.True(enemy.nitroEnabled);
+            Assert.Equal(duration, nitro.main.duration); // the prefab keeps its own; the car's copy lasts the nitro time
+            Assert.Equal(3f, enemy.transform.Find("NitroParticle(Clone)").GetComponent<ParticleSystem>().main.duration);
             Assert.True(enemy.CarController.m_Topspeed > enemy.normalSpeed);
             Assert.Equal(enemy.normalSpeed * 1.5f, enemy.nitroSpeed);
             enemy.transform.position += car.transform.forward * 60;
@@ -115,6 +132,12 @@ namespace Game.Tests
             Assert.Equal(0.9f, car.CarController.MaxSpeedMultiplier);
             Assert.Equal(prefab.carResistance + 100, car.carResistance);
             Assert.Equal(prefab.carBaseDamage + 10, car.carBaseDamage);
+
+            var kit = new GameObject("Kit");
+            kit.SetActive(false);
+            kit.AddComponent<CarStatsModifierGear>().CarSocket = CarScript.Sockets.RearSocket;
+            kit.SetActive(true);
+            Assert.Same(car.sockets[3], kit.transform.parent);
         }
     }
 }

@@ -86,6 +86,41 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ScoreStopsWhileTheCarIsOffTheNavMesh()
+        {
+            StartRun();
+            int score = Gm.playerScore;
+            Boot.Run(1f);
+            Assert.True(Gm.playerScore > score); // on the mesh
+            Car.Rigidbody.isKinematic = true;
+            Car.transform.position += Vector3.up * 5;
+            Boot.Run(2.5f);
+            score = Gm.playerScore;
+            Boot.Run(1f);
+            Assert.Equal(score, Gm.playerScore);
+        }
+
+        [Fact]
+        public void AFlippedCarGetsItsWheelsBackAndTwoFingersCancelAutoReverseToForward()
+        {
+            StartRun();
+            Car.transform.position += Vector3.up * 5;
+            Car.transform.rotation = Quaternion.Euler(0, 0, 180) * Car.transform.rotation;
+            Boot.Run(0.1f);
+            Assert.False(Car.CarController.WheelsEnabled);
+            Car.transform.rotation = Quaternion.Euler(0, Car.transform.eulerAngles.y, 0);
+            Boot.DriveTo(Car.transform.position - Vector3.up * 5, 1f);
+            Assert.True(Car.CarController.WheelsEnabled && Car.CarController.WheelsNotGrounded == 0);
+
+            var control = Car.CarUserControl;
+            control.autoReverse = true;
+            Input.SetTouches(new Touch { position = new Vector2(Screen.width * 0.25f, 10) }, new Touch { fingerId = 1, position = new Vector2(Screen.width * 0.75f, 10) });
+            Boot.Run(0.5f);
+            Input.ClearAll();
+            Assert.False(control.autoReverse || control.reverse);
+        }
+
+        [Fact]
         public void ACarThatStaysBlockedIsWasted()
         {
             StartRun();

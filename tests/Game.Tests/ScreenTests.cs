@@ -68,6 +68,13 @@ namespace Game.Tests
             Boot.Run(source.clip.length + 0.1f);
             Assert.Contains(source.gameObject, sfx.sfxPoolObj[SfxManager.Type.Explosion]);
             Assert.False(source.gameObject.activeSelf);
+
+            // The pooled source plays the clip chosen now, and returns after its length.
+            sfx.explosions = new[] { new AudioClip("LongBlast", 3f) };
+            sfx.PlaySFXAt(SfxManager.Type.Explosion, 0.5f, at);
+            Assert.Same(sfx.explosions[0], source.clip);
+            Boot.Run(2f);
+            Assert.DoesNotContain(source.gameObject, sfx.sfxPoolObj[SfxManager.Type.Explosion]);
         }
 
         [Fact]

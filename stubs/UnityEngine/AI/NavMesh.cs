@@ -25,20 +25,22 @@ namespace UnityEngine.AI
             return true;
         }
 
-        /// <summary>True when the segment meets the plane on its way down (there the hit is); otherwise it runs free to its end.</summary>
+        /// <summary>Traces along the mesh, as the engine does: both ends are mapped onto the plane and, the plane being open,
+        /// the trace reaches its target (false). A source more than QueryHeight off the plane is on no mesh: the trace stops at once (true).</summary>
         public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask)
         {
-            if (sourcePosition.y >= 0f && targetPosition.y <= 0f && sourcePosition.y != targetPosition.y)
+            if (Mathf.Abs(sourcePosition.y) > QueryHeight)
             {
-                float t = sourcePosition.y / (sourcePosition.y - targetPosition.y);
-                Vector3 p = Vector3.Lerp(sourcePosition, targetPosition, t);
-                p.y = 0f;
-                hit = new NavMeshHit { position = p, normal = Vector3.up, distance = (p - sourcePosition).magnitude, mask = 1, hit = true };
+                hit = new NavMeshHit { position = sourcePosition, distance = 0f, mask = 0, hit = true };
                 return true;
             }
-            hit = new NavMeshHit { position = targetPosition, normal = Vector3.up, distance = (targetPosition - sourcePosition).magnitude, mask = 1 };
+            Vector3 from = new Vector3(sourcePosition.x, 0f, sourcePosition.z), to = new Vector3(targetPosition.x, 0f, targetPosition.z);
+            hit = new NavMeshHit { position = to, normal = Vector3.up, distance = (to - from).magnitude, mask = 1 };
             return false;
         }
+
+        /// <summary>How far above or below the plane a point still maps onto the mesh (an agent's height).</summary>
+        public const float QueryHeight = 2f;
     }
 
     public class NavMeshAgent : Behaviour

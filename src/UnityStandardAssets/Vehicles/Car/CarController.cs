@@ -312,7 +312,8 @@ namespace UnityStandardAssets.Vehicles.Car
         private float drag;
         /// <summary>
         /// Counts airborne wheels. All grounded re-enables the wheels. All airborne while upside
-        /// down disables them. A partly grounded car keeps its current state.
+        /// down disables them, and upright again re-enables them (a disabled wheel never reports
+        /// grounded). A partly grounded car keeps its current state.
         /// </summary>
         private void SteerHelper()
         {
@@ -331,7 +332,7 @@ namespace UnityStandardAssets.Vehicles.Car
 
             if (WheelsNotGrounded == 4)
             {
-                if (UnityEngine.Vector3.Dot(UnityEngine.Vector3.up, this.transformUp) < 0) EnableWheels(false);
+                EnableWheels(UnityEngine.Vector3.Dot(UnityEngine.Vector3.up, this.transformUp) >= 0);
             }
         }
 

@@ -223,12 +223,13 @@ namespace UnityStandardAssets.Vehicles.Car
             {
                 if (!isPressing)
                 {
-                    // During auto-reverse the press cancels it instead of toggling, and isPressing
-                    // stays false, so holding keeps retrying.
+                    // During auto-reverse the press cancels it instead of toggling; isPressing is
+                    // set, so holding on does not toggle reverse on afterwards.
                     if (autoReverse)
                     {
                         reverse = false;
                         autoReverse = false;
+                        isPressing = true;
                     }
                     else
                     {
