@@ -213,8 +213,8 @@ public class Arena : Singleton<Arena>
     }
 
     /// <summary>
-    /// When more enemies are counted than carsInGame allows, the first off-screen car in _enemyCars
-    /// is stopped and exploded.
+    /// When more enemies are counted than carsInGame allows, the first off-screen active enemy car
+    /// is stopped and exploded; while every one is visible, it checks again.
     /// </summary>
     public IEnumerator CheckOverflow()
     {
@@ -222,6 +222,8 @@ public class Arena : Singleton<Arena>
 
         if(enemies > carsInGame)
         {
+            _enemyCars = EnemyManager.Instance.activeEnemyCars.ToArray();
+
             foreach(EnemyCar _enemyCar in _enemyCars)
             {
                 if (!_enemyCar.Renderer.isVisible)
@@ -229,11 +231,11 @@ public class Arena : Singleton<Arena>
                     _enemyCar.CarStop();
                     _enemyCar.Explode();
                     StopCoroutine(CheckOverflow());
-                    break;
+                    yield break;
                 }
-
-                else StartCoroutine(CheckOverflow());
             }
+
+            StartCoroutine(CheckOverflow());
         }
     }
 

@@ -24,6 +24,7 @@ public class BarrelTrap : Singleton<BarrelTrap>
     private void Start()
     {
         position = transform.position;
+        anchor = new Vector3(position.x + x_offset, position.y + y_offset, position.z + z_offset );
         
         _platformPosition = platform.transform.localPosition;
         _platformEulerAngles = platform.transform.localEulerAngles;
@@ -31,7 +32,6 @@ public class BarrelTrap : Singleton<BarrelTrap>
         if (platform.GetComponent<HingeJoint>() != null)
         {
             joint = platform.GetComponent<HingeJoint>();
-            anchor = new Vector3(position.x + x_offset, position.y + y_offset, position.z + z_offset );
         }
         else 
         {

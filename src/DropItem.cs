@@ -97,7 +97,7 @@ public class DropItem : MonoBehaviour, IPUpdate
 
         // Instantiate already places the object here, so only pooled objects need moving. If
         // Prefab is not a GameObject, the cast yields null and nothing drops.
-        if (!TryGetItem(ItemToDrop, out go)) go = Instantiate(Prefab, transform.position, transform.rotation) as GameObject;
+        if (!TryGetItem(ItemToDrop, out go) || go == null) go = Instantiate(Prefab, transform.position, transform.rotation) as GameObject;
         else if(go != null)
         {
             go.transform.position = transform.position;

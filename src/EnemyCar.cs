@@ -152,11 +152,15 @@ public class EnemyCar : MonoBehaviour, IPUpdate
                 stopForSecondsTimer += Time.deltaTime;
 
                 // Constraints set by CarStop or collisions are cleared after more than one second
-                // in total has passed in this state.
+                // has passed in this state.
                 if (stopForSecondsTimer > 1f)
                 {
                     Rigidbody.constraints = RigidbodyConstraints.None;
                 }
+            }
+            else
+            {
+                stopForSecondsTimer = 0f;
             }
 
             if (soundCounter <= 1f)
@@ -257,7 +261,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
                 //Increassing acceleration
                 if (CarController.m_Topspeed < nitroSpeed)
                 {
-                    CarController.m_Topspeed += Time.time;
+                    CarController.m_Topspeed += Time.deltaTime;
                     if (CarController.m_Topspeed > nitroSpeed)
                     {
                         CarController.m_Topspeed = nitroSpeed;
@@ -267,7 +271,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
                 //Increassing torque
                 if (CarController.m_FullTorqueOverAllWheels < nitroTorque)
                 {
-                    CarController.m_FullTorqueOverAllWheels += Time.time;
+                    CarController.m_FullTorqueOverAllWheels += Time.deltaTime;
                     if (CarController.m_FullTorqueOverAllWheels > nitroTorque)
                     {
                         CarController.m_FullTorqueOverAllWheels = nitroTorque;
@@ -279,7 +283,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
                 //Decreassing acceleration
                 if (CarController.m_Topspeed > normalSpeed)
                 {
-                    CarController.m_Topspeed -= Time.time;
+                    CarController.m_Topspeed -= Time.deltaTime;
                     if (CarController.m_Topspeed < normalSpeed)
                     {
                         CarController.m_Topspeed = normalSpeed;
@@ -289,7 +293,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
                 //Decreassing torque
                 if (CarController.m_FullTorqueOverAllWheels > normalTorque)
                 {
-                    CarController.m_FullTorqueOverAllWheels -= Time.time;
+                    CarController.m_FullTorqueOverAllWheels -= Time.deltaTime;
                     if (CarController.m_FullTorqueOverAllWheels < normalTorque)
                     {
                         CarController.m_FullTorqueOverAllWheels = normalTorque;
@@ -772,8 +776,9 @@ public class EnemyCar : MonoBehaviour, IPUpdate
 
     public IEnumerator ReduceAdherence(float seconds)
     {
-        // The current drag is saved here and restored after the wait.
-        oldAngularDrag = Rigidbody.angularDrag;
+        // The current drag is saved here and restored after the wait; a slip that starts while
+        // an earlier one has it at zero keeps the saved drag.
+        if (Rigidbody.angularDrag != 0) oldAngularDrag = Rigidbody.angularDrag;
 
         Rigidbody.angularDrag = 0;
 
@@ -876,7 +881,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
         }
 
         // A collider tagged "Deadly" destroys the car however slow the contact is.
-        if (collision.collider.tag == "Deadly")
+        if (collision.collider.tag == "Deadly" && IsDead == false)
         {
             CarStop();
             Explode();

@@ -183,6 +183,7 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
         {
             if (fireSequence == FireSequence.Search)
             {
+                cooldownTimer = 0;
                 fireSequence = FireSequence.Cooling;
             }
         }
@@ -198,6 +199,7 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
         {
             case FireSequence.Search:
                 cooldownTimer += Time.deltaTime;
+                HideSecondParticle();
 
                 switch (subCategory)
                 {
@@ -234,8 +236,8 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
                 fireRateTimer += Time.deltaTime;
                 shotRateTimer += Time.deltaTime;
 
-                // At most one volley per second. Cooling leaves shotRateTimer at 0.99, so the
-                // first volley fires almost as soon as Firing starts.
+                // At most one volley per second. Cooling leaves shotRateTimer at 1, so the first
+                // volley fires on the first frame of Firing.
                 if (shotRateTimer > 1f)
                 {
                     // RPG launchers skip the ray volley and fire a projectile below instead.
@@ -260,10 +262,9 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
                         // the division is never reached.
                         for (int i = 0; i < fireBullets; i++)
                         {
-                            // This is integer division, in degrees. With fireRadius 30 and
-                            // fireBullets 3, the offsets are -15, -5 and 5, so the spread is not
-                            // centred on the target.
-                            shotPos = -fireRadius / 2 + i * (fireRadius / fireBullets);
+                            // In degrees, each pellet at the middle of its share of the spread. With
+                            // fireRadius 30 and fireBullets 3, the offsets are -10, 0 and 10.
+                            shotPos = -fireRadius / 2f + (i + 0.5f) * fireRadius / fireBullets;
 
                             castFrom = transform.position + adjustment;
                             raycastDir = target.transform.position - transform.position;
@@ -383,16 +384,20 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
                 if (cooldownTimer > cooldown)
                 {
                     fireRateTimer = 0;
-                    shotRateTimer = 0.99f;
+                    shotRateTimer = 1f;
 
                     fireSequence = FireSequence.Firing;
                 }
 
                 // The warning effect shows during the last second of cooldown. With cooldown 4 it
-                // appears after 3 seconds.
-                if (cooldownTimer > cooldown - 1f)
+                // appears after 3 seconds and hides as Firing starts.
+                if (cooldownTimer > cooldown - 1f && fireSequence == FireSequence.Cooling)
                 {
                     ShowSecondParticle();
+                }
+                else
+                {
+                    HideSecondParticle();
                 }
 
                 switch (subCategory)

@@ -139,6 +139,10 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
         DefaultPUpdate.RemoveConstantPUpdate(this);
     }
 
+    protected void OnDestroy() {
+        ReloadScreen.OnLevelReload -= ClearSpawnRequests;
+    }
+
     /// <summary>
     /// Requests are retried only while playing; solved ones are collected first and removed after
     /// the loop, since removing during the indexed loop would skip entries.

@@ -20,6 +20,10 @@ public class EnemyTriggerSpawner : MonoBehaviour {
         EnemyManager.WillResetEnemies += OnWillResetEnemies;
     }
 
+    protected void OnDestroy() {
+        EnemyManager.WillResetEnemies -= OnWillResetEnemies;
+    }
+
     protected void OnWillResetEnemies() {
         spawned = false;
         shaderSpawned = false;
@@ -32,7 +36,7 @@ public class EnemyTriggerSpawner : MonoBehaviour {
         bool canSpawn = SpawnOnce ? !shaderSpawned : !spawned;
         if (canSpawn && GameManager.gameStatus == GameManager.GameStatus.During) {
             spawned = true;
-            shaderSpawned = true;
+            if (SpawnOnce) shaderSpawned = true;
             for (int i = 0; i < Enemies.Count; i++) {
                 if (ConsumableManager.Instance.isConsumableActive) {
                     if (ConsumableManager.Instance.canSpawn(Enemies[i].EnemyToSpawn, ConsumableManager.Instance.enemyIdToCheck)) {

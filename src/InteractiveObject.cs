@@ -40,8 +40,8 @@ public class InteractiveObject : MonoBehaviour
 
     protected virtual void Interact(GameObject go)
     {
-        // Subscribes once per interaction; Restore clears the flag so the next contact subscribes
-        // again.
+        // Subscribes once per interaction; Restore clears the flag and drops the subscription so
+        // the next contact subscribes again.
         if(!interacted)
         {
             interacted = true;
@@ -50,5 +50,9 @@ public class InteractiveObject : MonoBehaviour
         }
     }
 
-    public virtual void Restore() => interacted = false;
+    public virtual void Restore()
+    {
+        interacted = false;
+        GameManager.Instance.RestoreSceneObjects -= Restore;
+    }
 }

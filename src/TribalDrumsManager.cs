@@ -48,7 +48,7 @@ public class TribalDrumsManager : Singleton<TribalDrumsManager>, IPUpdate {
     public void PUpdate() {
         // Moves only a small part of the way toward the target each frame, which smooths the 0.1
         // second distance steps.
-        volume = Mathf.Lerp(rawVolume, volume, Time.deltaTime);
+        volume = Mathf.Lerp(volume, rawVolume, Time.deltaTime);
     }
 
     public void Start() {

@@ -129,7 +129,7 @@ public class Worm : MonoBehaviour, IPUpdate, IPFixedUpdate
                 // target drifts more than TargetArea from the current destination.
                 timer = GetNewTargetTime;
 
-                Agent.SetDestination(target.position);
+                if (target != null) Agent.SetDestination(target.position);
             }
             else if (target != null)
             {

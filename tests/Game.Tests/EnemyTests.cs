@@ -81,6 +81,93 @@ namespace Game.Tests
             Assert.Equal(30, enemy.CarDamage);
         }
 
+        /// <summary>An enemy placed by EnemyManager to the car's right, held still.</summary>
+        static EnemyCar Beside(CarScript car, EnemyManager.Enemy id, float right)
+        {
+            EnemyManager.Instance.InstantiateEnemy(id, car.transform.position + car.transform.right * right, car.transform.rotation);
+            var enemy = EnemyManager.Instance.activeEnemyCars[EnemyManager.Instance.activeEnemyCars.Count - 1];
+            enemy.Rigidbody.isKinematic = true;
+            return enemy;
+        }
+
+        [Fact]
+        public void AGearThatSearchedLongCoolsDownFullyWarnsInItsLastSecondAndFiresAtAHighFrameRate()
+        {
+            var car = StartRun();
+            var enemy = Beside(car, EnemyManager.Enemy.DeathBuggy, 60);
+            var gear = enemy._enemyGear.GetComponent<EnemyGearScript>();
+            gear.gearRate = EnemyGearScript.GearRate.Permanent;
+            EngineLoop.FrameStep = 0.005f;
+            try
+            {
+                EngineLoop.Run(3.5f); // out of range, searching for longer than its cooldown of 3 s
+                enemy.transform.position = car.transform.position + car.transform.right * 30;
+                car.carBlockedCounter = 0;
+                EngineLoop.Run(1.5f);
+                Assert.Equal(0, GameManager.Instance.carDamage);
+                Assert.False(gear.secondParticle.activeSelf);
+                EngineLoop.Run(1f);
+                Assert.True(gear.secondParticle.activeSelf);
+                car.carBlockedCounter = 0;
+                EngineLoop.Run(1f); // one volley at 3 s, then the next cooldown
+                Assert.Equal(gear.damage, GameManager.Instance.carDamage);
+                Assert.False(gear.secondParticle.activeSelf);
+            }
+            finally { EngineLoop.FrameStep = 0.02f; }
+        }
+
+        [Fact]
+        public void SlipsStopsAndADeadlyContactTakeTheEnemyOnlyAsFarAsMeant()
+        {
+            var car = StartRun();
+            var enemy = Beside(car, EnemyManager.Enemy.CommonA, 30);
+            EngineLoop.Frame();
+
+            // Two oil slips a second apart: the drag comes back after both.
+            var oil = ItemManager.Instance.gearMesh[10].GetComponent<GearScript>().particle;
+            Object.Instantiate(oil, enemy.transform.position, Quaternion.identity);
+            EngineLoop.Run(1f);
+            Object.Instantiate(oil, enemy.transform.position, Quaternion.identity);
+            EngineLoop.Run(3f);
+            Assert.Equal(0.05f, enemy.Rigidbody.angularDrag);
+
+            // Rammed by the slow car it stops for a second, and so again on the next ram.
+            car.carBlockedCounter = 0; // held, the car would soon count as blocked and end the run
+            Physics.DeliverCollision(enemy.Collider, car.GetComponent<Collider>());
+            EngineLoop.Run(1.5f);
+            Assert.Equal(RigidbodyConstraints.None, enemy.Rigidbody.constraints);
+            Physics.DeliverCollision(enemy.Collider, car.GetComponent<Collider>());
+            EngineLoop.Run(0.5f);
+            Assert.NotEqual(RigidbodyConstraints.None, enemy.Rigidbody.constraints);
+
+            // A Gargantua (it keeps its collider when it dies) against a deadly wall dies once.
+            var giant = Beside(car, EnemyManager.Enemy.Gargantua, -40);
+            giant.Rigidbody.isKinematic = false;
+            int deaths = 0;
+            giant.OnDeath += () => deaths++;
+            var wall = new GameObject("DeadlyWall") { tag = "Deadly" };
+            wall.transform.position = giant.transform.position + giant.transform.forward * 3;
+            wall.transform.rotation = giant.transform.rotation;
+            Build.Box(wall, new Vector3(0, 1, 0), new Vector3(10, 2, 2));
+            EngineLoop.Run(0.3f);
+            Assert.True(giant.IsDead);
+            Assert.Equal(1, deaths);
+        }
+
+        [Fact]
+        public void APlainTriggerSpawnerLeavesTheSpawnOnceTriggerItsAmbush()
+        {
+            var car = StartRun(true);
+            var em = EnemyManager.Instance;
+            var plain = Object.Instantiate(GameObject.Find("EnemyTriggerSpawner"), new Vector3(0, 0, 80), Quaternion.identity);
+            plain.GetComponent<EnemyTriggerSpawner>().SpawnOnce = false;
+            System.Predicate<EnemyCar> commonB = e => e.carId == EnemyManager.Enemy.CommonB;
+            Boot.DriveTo(new Vector3(0, 0, 80));
+            Assert.Equal(2, em.activeEnemyCars.FindAll(commonB).Count);
+            Boot.DriveTo(new Vector3(0, 0, 150));
+            Assert.Equal(4, em.activeEnemyCars.FindAll(commonB).Count);
+        }
+
         [Fact]
         public void SpawnersPedestriansAndTheHelicopter()
         {

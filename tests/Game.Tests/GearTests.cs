@@ -99,9 +99,10 @@ namespace Game.Tests
             EngineLoop.Run(3f);
             Assert.True(enemy.nitroEnabled);
             Assert.True(enemy.CarController.m_Topspeed > enemy.normalSpeed);
+            Assert.True(enemy.CarController.m_Topspeed < enemy.nitroSpeed); // ramping up, one a second
             Assert.Equal(enemy.normalSpeed * 1.5f, enemy.nitroSpeed);
             enemy.transform.position += car.transform.forward * 60;
-            EngineLoop.Run(6f);
+            EngineLoop.Run(12f);
             Assert.False(enemy.nitroEnabled);
             Assert.Equal(enemy.normalSpeed, enemy.CarController.m_Topspeed);
 

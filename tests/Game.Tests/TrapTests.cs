@@ -17,6 +17,8 @@ namespace Game.Tests
             Assert.True(drums.volume < 0.1f);
             EnemyManager.Instance.InstantiateEnemy(EnemyManager.Enemy.CommonA, car.transform.position + new Vector3(25, 0, 0), Quaternion.identity);
             EngineLoop.Run(0.3f);
+            Assert.InRange(drums.volume, 0.1f, 0.5f); // eased toward the enemy's closeness
+            EngineLoop.Run(1.5f);
             Assert.True(drums.volume > 0.7f);
 
             // A wall rises once the car has passed its trap; TrapManager sinks it and rebuilds the barrel trap.
@@ -34,6 +36,8 @@ namespace Game.Tests
             var newTrap = Object.FindObjectOfType<BarrelTrap>();
             Assert.Equal(trapAt, newTrap.transform.position);
             Assert.NotNull(newTrap.platform.GetComponent<HingeJoint>());
+            var hingeAt = trapAt + new Vector3(-2.462186f, 1.903641f, -0.6582329f);
+            Assert.True(Vector3.Distance(hingeAt, newTrap.platform.GetComponent<HingeJoint>().connectedAnchor) < 0.001f);
 
             // The pit kills an enemy inside it and says which one.
             var pit = GameObject.Find("DeadlyPit");
