@@ -116,9 +116,10 @@ namespace Game.Tests
             Assert.Equal(duration, nitro.main.duration); // the prefab keeps its own; the car's copy lasts the nitro time
             Assert.Equal(3f, enemy.transform.Find("NitroParticle(Clone)").GetComponent<ParticleSystem>().main.duration);
             Assert.True(enemy.CarController.m_Topspeed > enemy.normalSpeed);
+            Assert.True(enemy.CarController.m_Topspeed < enemy.nitroSpeed); // ramping up, one a second
             Assert.Equal(enemy.normalSpeed * 1.5f, enemy.nitroSpeed);
             enemy.transform.position += car.transform.forward * 60;
-            EngineLoop.Run(6f);
+            EngineLoop.Run(12f);
             Assert.False(enemy.nitroEnabled);
             Assert.Equal(enemy.normalSpeed, enemy.CarController.m_Topspeed);
 
