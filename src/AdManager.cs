@@ -76,11 +76,11 @@ public class AdManager
 
     /// <summary>
     /// Keeps at most MAX_LIST_COUNTER campaigns with status 1 whose app is not installed; an empty
-    /// result leaves the previous list in place.
+    /// result, or a reply that is no list, leaves the previous list (and cache) in place.
     /// </summary>
     private void ParseJson(JSONNode json, bool shouldCache)
     {
-        if (json == null)
+        if (!(json is JSONArray))
             return;
 
         var newAdList = new List<AdCampaign>();

@@ -128,6 +128,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AReplyThatIsNoCampaignListIsNotCachedAndTheNextStartAsksAgain()
+        {
+            var log = new ConcurrentQueue<string>();
+            using var server = Serve(log, (root, path) => System.Text.Encoding.UTF8.GetBytes("{\"error\":\"busy\"}"), out string url);
+            Environment.SetEnvironmentVariable("AD_PROMOTIONS_URL", url + "campaigns");
+            var prefs = Boot.NewPrefsPath();
+            try
+            {
+                Boot.Start(prefs);
+                Assert.True(Until(() => !log.IsEmpty));
+                var watch = Stopwatch.StartNew();
+                Until(() => watch.Elapsed.TotalSeconds > 1); // the reply reaches the game
+                Assert.Equal("", PlayerPrefs.GetString("CACHED_JSON"));
+                Boot.Start(prefs);
+                Assert.NotNull(symeFenSDKManager.Instance.adManager);
+                Assert.True(Until(() => log.Count == 2));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("AD_PROMOTIONS_URL", null);
+            }
+        }
+
+        [Fact]
         public void DeviceServicesSignInReportScoresLoadPricesAndScheduleOneReminder()
         {
             NPBinding.NotificationService.ScheduleLocalNotification(new CrossPlatformNotification()); // left by an earlier run
