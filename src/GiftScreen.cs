@@ -107,6 +107,8 @@ public class GiftScreen : GameScreen
 				buyButtonObj.GetComponent<Image>().color = normalAlphaColor;
 				buyButtonObj.GetComponent<Image>().DOFade(0.1f, 0.5f).SetEase(Ease.InSine).SetLoops(-1, LoopType.Yoyo);
 			}
+			else
+				buyButtonObj.SetActive(false);
 
 			// Owned car and gear ids are joined into one list. The defaults apply when nothing is
 			// saved.
@@ -190,7 +192,7 @@ public class GiftScreen : GameScreen
 		else
 			buyButtonObj.SetActive(false);
 
-		Singleton<ItemManager>.Instance.itemsOwned = PlayerPrefs.GetString("CarsOwned", "0").Split(new char[] {','});
+		Singleton<ItemManager>.Instance.itemsOwned = PlayerPrefs.GetString("CarsOwned", "0").Split(new char[] {','}).Concat(PlayerPrefs.GetString("GearsOwned", "0,5").Split(new char[] {','})).ToArray();
 		Debug.Log(Singleton<ItemManager>.Instance.itemsOwned.Length);
 
 		bgImage.color = newBgColor;
@@ -342,7 +344,7 @@ public class GiftScreen : GameScreen
 	public void GetItemFromPot() 
 	{
 		//randomize pot
-		itemPot.Sort((x, y) => Random.value < 0.5f ? -1 : 1);
+		itemPot.ListShuffle();
 		
 		// The first entry after the shuffle is the draw, so an item with more entries is more
 		// likely to win. The pot must not be empty here; the buy button only shows when it has

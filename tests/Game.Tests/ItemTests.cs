@@ -50,6 +50,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GiftScreenOffersNoDrawUnder100AndDrawsByThePotsEntries()
+        {
+            Boot.ToPreStart();
+            var game = GameManager.Instance;
+            game.playerCash = 150;
+            ScreenManager.Instance.ChangeScreen(GameScreens.Gift);
+            var gift = Object.FindObjectOfType<GiftScreen>();
+            gift.backButton.onClick.Invoke();
+            game.playerCash = 50;
+            ScreenManager.Instance.ChangeScreen(GameScreens.Gift);
+            Assert.False(gift.buyButtonObj.activeSelf);
+
+            // Car 59 (mysterious, one entry) against gear 0 (common, eight entries).
+            var items = ItemManager.Instance;
+            int car = 0;
+            for (int n = 0; n < 270; n++)
+            {
+                for (int i = 0; i < MainScene.CarCount; i++) items.carAvailability[i] = i == 59 ? A.NotAvailable : A.Available;
+                for (int i = 0; i < MainScene.GearCount; i++) items.gearAvailability[i] = i == 0 ? A.NotAvailable : A.Available;
+                gift.AddItemsToPot();
+                gift.GetItemFromPot();
+                if (gift.wonItemNameTxt.text == "CAR 59") car++;
+                gift.GetItemFromPot();
+            }
+            Assert.InRange(car, 15, 45);
+        }
+
+        [Fact]
         public void ItemManagerReadsAndWritesOwnedAndUnlockedItems()
         {
             var path = Boot.NewPrefsPath();
