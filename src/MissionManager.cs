@@ -489,13 +489,13 @@ public class MissionManager : Singleton<MissionManager>
     }
 
     /// <summary>
-    /// Each call counts one event toward every unfinished slot of that type.
+    /// Each call counts one event toward every unfinished slot of that type that is not lost.
     /// </summary>
     public void DecreaseCounter(QuestType questType)
     {
         for (int i = 0; i < 3; i++)
         {
-            if (!actQuest[i].completed && actQuest[i].type == questType)
+            if (!actQuest[i].completed && !actQuest[i].lost && actQuest[i].type == questType)
             {
                 DecreaseMissionCounter(i);
             }
@@ -785,6 +785,7 @@ public class MissionManager : Singleton<MissionManager>
 
             GetNewMissions();
             SetDate();
+            timeForMissionsRegen = GameParams.secondsForMissionsRefresh;
         }
     }
 

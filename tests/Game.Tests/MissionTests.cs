@@ -71,6 +71,11 @@ namespace Game.Tests
             Assert.Equal("60", modal.completedMissionPrizeText.text);
 
             for (int i = 0; i < 20; i++) mm.DecreaseCounter(Q.CollectOil);
+            // The lost mission counts nothing more in this run; the next one (Reload) starts it again.
+            for (int i = 0; i < 200; i++) mm.DecreaseCounter(Q.DistanceWithoutHit);
+            Assert.False(mm.actQuest[0].completed);
+            Assert.Equal(cash + 80, GameManager.Instance.playerCash);
+            mm.Reload();
             for (int i = 0; i < 200; i++) mm.DecreaseCounter(Q.DistanceWithoutHit);
             // Prizes 30 + 60 + 20, and 120% of them once: round(132).
             Assert.Equal(cash + 110 + 132, GameManager.Instance.playerCash);
