@@ -264,8 +264,8 @@ public class GameManager : Singleton<GameManager>
             int currentWidth, height = Screen.currentResolution.height;
             currentWidth = Screen.currentResolution.width;
             PlayerPrefs.SetString("ScreenRes", currentWidth.ToString() + "x" + height.ToString());
-            deviceScreenResolution = PlayerPrefs.GetString("ScreenRes");
         }
+        deviceScreenResolution = PlayerPrefs.GetString("ScreenRes");
 
 
         //#################### ADVERTISING MANAGEMENT ####################
@@ -392,10 +392,11 @@ public class GameManager : Singleton<GameManager>
     protected Version GetOSVersion()
     {
         string os = SystemInfo.operatingSystem;
-        // Reads from the first digit on. "iOS 12.4.1" gives 12.4. A major or minor part longer
-        // than two digits gives 0 for that part and the parts after it.
+        // Reads from the first digit on. "iOS 12.4.1" gives 12.4, "iOS 12" 12.0, no digit 0.0. A
+        // major or minor part longer than two digits gives 0 for that part and the parts after it.
         int index = os.IndexOfAny("0123456789".ToCharArray());
-        os = os.Substring(index);
+        if (index < 0) { return new Version(0, 0); }
+        os = os.Substring(index) + ".0.";
         index = os.IndexOf(".", StringComparison.Ordinal);
         if (index > 2) { return new Version(0, 0); }
         int major = int.Parse(os.Substring(0, index));
@@ -506,7 +507,8 @@ public class GameManager : Singleton<GameManager>
             if (_error == true)
             {
                 Debug.LogError("[ERROR] Something's gone wrong: " + _errorMsg + " Last scene was reloaded");
-                ChangeScene(LoadedGameScene);
+                ScreenManager.Instance.ChangeScreen(GameScreens.LoadingScreen);
+                StartCoroutine(LoadScene(LoadedGameScene));
                 StopCoroutine(CheckForStartingError());
             }
             else
