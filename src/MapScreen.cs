@@ -151,7 +151,7 @@ public class MapScreen : GameScreen
         }
     }
 
-    protected void FixedUpdate()
+    protected void LateUpdate()
     {
         //for touch and for mouse
         if (Input.touchCount > 0)

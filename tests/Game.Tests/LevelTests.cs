@@ -45,6 +45,28 @@ namespace Game.Tests
             Assert.Equal(GameScreens.InGame, ScreenManager.Instance.currentScreen.screenType);
         }
 
+        [Fact]
+        public void ATapOnTheMapStartsItsLevelWhateverTheFrameRate()
+        {
+            Boot.ToPreStart();
+            ScrollMapTo(1);
+            var at = new Vector2(Screen.width * 0.5f, Screen.height * 0.3f);
+            EngineLoop.FrameStep = 0.01f; // a 100 fps device: a fixed step every second frame
+            try
+            {
+                foreach (var phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+                {
+                    Input.SetTouches(new Touch { fingerId = 0, position = at, phase = phase });
+                    EngineLoop.Frame();
+                }
+                Input.SetTouches();
+            }
+            finally { EngineLoop.FrameStep = 0.02f; }
+            Assert.Equal(GameScreens.LoadingScreen, ScreenManager.Instance.currentScreen.screenType);
+            Assert.True(GameScenes.RunUntil(() => ScreenManager.Instance.currentScreen.screenType == GameScreens.InGame, 5));
+            Assert.Equal(GameManager.GameScene.Winter, GameManager.LoadedGameScene);
+        }
+
         static void LoadLevel(int slot)
         {
             EventSystem.Click(ScrollMapTo(slot).PlayButton.gameObject);
