@@ -6,9 +6,14 @@ public class FirebaseDebug : MonoBehaviour
 {
     public void Start()
     {
-        // Subscribed in Start and never removed; the static event keeps this component referenced
-        // after it is destroyed.
+        // Subscribed in Start and removed in OnDestroy, so the static event does not keep this
+        // component referenced after it is destroyed.
         FirebaseMessaging.TokenReceived += OnTokenReceived;
+    }
+
+    public void OnDestroy()
+    {
+        FirebaseMessaging.TokenReceived -= OnTokenReceived;
     }
 
     public void OnTokenReceived(object sender, Firebase.Messaging.TokenReceivedEventArgs token)

@@ -261,14 +261,14 @@ public class InGameScreen : GameScreen, IPUpdate
 		    tempLogoColor.a = 1;
 		    _logo.color = tempLogoColor;
 	    _logo.DOFade(0, 0.5f);
-        // SmokyGear increments nitroSelection and NitroGear increments smokeSelection.
+        // SmokyGear increments smokeSelection and NitroGear increments nitroSelection.
         if(PlayerPrefs.GetInt("ActiveGear", 0) == (int)GearScript.Perks.SmokyGear)
         {
-            Singleton<UnlockableManager>.Instance.nitroSelection ++;
+            Singleton<UnlockableManager>.Instance.smokeSelection ++;
         }
         if(PlayerPrefs.GetInt("ActiveGear", 0) == (int)GearScript.Perks.NitroGear)
         {
-            Singleton<UnlockableManager>.Instance.smokeSelection ++;
+            Singleton<UnlockableManager>.Instance.nitroSelection ++;
         }
 
 		GameManager.gameStatus = GameManager.GameStatus.During;

@@ -215,7 +215,7 @@ public class MissionsModal : MonoBehaviour
             // Literal matches maskWidth; the two must change together.
             maskTransform.anchoredPosition = new Vector2(-717, 0);
             ScrollRect.horizontalNormalizedPosition = 0f;
-            containerTransform.anchoredPosition = new Vector2(0, missionHeight);
+            containerTransform.anchoredPosition = new Vector2(0, 0);
 		}
 
         #endregion

@@ -137,8 +137,9 @@ namespace Game.Tests
             Assert.Equal(-717f, modal.maskTransform.anchoredPosition.x, 0);
             Boot.Run(0.6f);
             Assert.Equal(0f, modal.maskTransform.anchoredPosition.x, 0);
+            Boot.Run(0.5f); // the container rises from 0.5 to 1 s
             Assert.Equal(45f, modal.containerTransform.anchoredPosition.y, 0);
-            Boot.Run(3f);
+            Boot.Run(2.5f);
             Assert.Equal(-717f * 1.5f, modal.maskTransform.anchoredPosition.x, 0);
 
             // Three Deathbuggies destroyed complete the third mission.
