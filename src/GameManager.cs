@@ -507,8 +507,7 @@ public class GameManager : Singleton<GameManager>
             if (_error == true)
             {
                 Debug.LogError("[ERROR] Something's gone wrong: " + _errorMsg + " Last scene was reloaded");
-                ScreenManager.Instance.ChangeScreen(GameScreens.LoadingScreen);
-                StartCoroutine(LoadScene(LoadedGameScene));
+                ChangeScene(LoadedGameScene);
                 StopCoroutine(CheckForStartingError());
             }
             else
