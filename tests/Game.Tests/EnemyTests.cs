@@ -81,20 +81,11 @@ namespace Game.Tests
             Assert.Equal(30, enemy.CarDamage);
         }
 
-        /// <summary>An enemy placed by EnemyManager to the car's right, held still.</summary>
-        static EnemyCar Beside(CarScript car, EnemyManager.Enemy id, float right)
-        {
-            EnemyManager.Instance.InstantiateEnemy(id, car.transform.position + car.transform.right * right, car.transform.rotation);
-            var enemy = EnemyManager.Instance.activeEnemyCars[EnemyManager.Instance.activeEnemyCars.Count - 1];
-            enemy.Rigidbody.isKinematic = true;
-            return enemy;
-        }
-
         [Fact]
         public void AGearThatSearchedLongCoolsDownFullyWarnsInItsLastSecondAndFiresAtAHighFrameRate()
         {
             var car = StartRun();
-            var enemy = Beside(car, EnemyManager.Enemy.DeathBuggy, 60);
+            var enemy = GearTests.Enemy(EnemyManager.Enemy.DeathBuggy, car, 0, 60);
             var gear = enemy._enemyGear.GetComponent<EnemyGearScript>();
             gear.gearRate = EnemyGearScript.GearRate.Permanent;
             EngineLoop.FrameStep = 0.005f;
@@ -120,8 +111,7 @@ namespace Game.Tests
         public void SlipsStopsAndADeadlyContactTakeTheEnemyOnlyAsFarAsMeant()
         {
             var car = StartRun();
-            var enemy = Beside(car, EnemyManager.Enemy.CommonA, 30);
-            EngineLoop.Frame();
+            var enemy = GearTests.Enemy(EnemyManager.Enemy.CommonA, car, 0, 30);
 
             // Two oil slips a second apart: the drag comes back after both.
             var oil = ItemManager.Instance.gearMesh[10].GetComponent<GearScript>().particle;
@@ -141,7 +131,7 @@ namespace Game.Tests
             Assert.NotEqual(RigidbodyConstraints.None, enemy.Rigidbody.constraints);
 
             // A Gargantua (it keeps its collider when it dies) against a deadly wall dies once.
-            var giant = Beside(car, EnemyManager.Enemy.Gargantua, -40);
+            var giant = GearTests.Enemy(EnemyManager.Enemy.Gargantua, car, 0, -40);
             giant.Rigidbody.isKinematic = false;
             int deaths = 0;
             giant.OnDeath += () => deaths++;

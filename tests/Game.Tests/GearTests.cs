@@ -12,10 +12,10 @@ namespace Game.Tests
             return CarScript.Instance;
         }
 
-        /// <summary>An enemy placed by EnemyManager ahead of the car, held still.</summary>
-        static EnemyCar Enemy(EnemyManager.Enemy id, CarScript car, float ahead)
+        /// <summary>An enemy placed by EnemyManager ahead of the car (and to its right), held still.</summary>
+        internal static EnemyCar Enemy(EnemyManager.Enemy id, CarScript car, float ahead, float right = 0)
         {
-            EnemyManager.Instance.InstantiateEnemy(id, car.transform.position + car.transform.forward * ahead, car.transform.rotation);
+            EnemyManager.Instance.InstantiateEnemy(id, car.transform.position + car.transform.forward * ahead + car.transform.right * right, car.transform.rotation);
             var enemy = EnemyManager.Instance.activeEnemyCars[EnemyManager.Instance.activeEnemyCars.Count - 1];
             enemy.Rigidbody.isKinematic = true;
             EngineLoop.Frame();
