@@ -316,13 +316,13 @@ public class GameManager : Singleton<GameManager>
                 {
                     // Parses the two characters after the first '-' in the OS string. It throws if
                     // there is no '-' or if they aren't digits.
-                    int iosVersion = int.Parse(SystemInfo.operatingSystem.Split('-')[1].Substring(0, 2));
+                    int apiLevel = int.Parse(SystemInfo.operatingSystem.Split('-')[1].Substring(0, 2));
 
                     // Any single test below its threshold puts the device on the low-quality path.
                     if (SystemInfo.graphicsShaderLevel < 50 ||
                         SystemInfo.graphicsMemorySize < 1024 ||
                         SystemInfo.processorCount < 5 ||
-                        iosVersion < 24)
+                        apiLevel < 24)
                     {
                         SupportHQ = false;
                         PlayerPrefs.SetInt("SupportHQ", 0);
