@@ -545,20 +545,20 @@ public class GameManager : Singleton<GameManager>
 
         // The car and gear are parented under the first root of scene 0, so they are not removed
         // with level unloads.
-        var ps = SceneManager.GetSceneAt(0).GetRootGameObjects()[0];
+        var persistentRoot = SceneManager.GetSceneAt(0).GetRootGameObjects()[0];
 
         activeCar = Instantiate(
             Singleton<ItemManager>.Instance.carMesh[_activeCar],
             Vector3.zero,
             Quaternion.identity,
-            ps.transform
+            persistentRoot.transform
             );
 
         activeGear = Instantiate(
             Singleton<ItemManager>.Instance.gearMesh[_activeGear],
             Vector3.zero,
             Quaternion.identity,
-            ps.transform
+            persistentRoot.transform
             );
 
         if (activeCar != null)
