@@ -156,7 +156,7 @@ public class GameManager : Singleton<GameManager>
                 // Health is the fraction of resistance left. With carMaxDamage 200, damage 90
                 // gives 0.55 (white smoke) and 130 gives 0.35 (black smoke only). carMaxDamage
                 // must be nonzero.
-                health = (carMaxDamage - carDamage) / ((float)carMaxDamage / 1);
+                health = (carMaxDamage - carDamage) / carMaxDamage;
 
                 if (health == 1) { CarScript.Instance.HideWhiteSmoke(); CarScript.Instance.HideBlackSmoke(); }
                 if (health < 0.6f) { CarScript.Instance.ShowWhiteSmoke(); }
