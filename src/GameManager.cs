@@ -385,8 +385,7 @@ public class GameManager : Singleton<GameManager>
 
     protected void OnApplicationQuit()
     {
-        // 2 is the integer value of GameStatus.Finish.
-        PlayerPrefs.SetInt("GameStatus", 2);
+        PlayerPrefs.SetInt("GameStatus", (int)GameStatus.Finish);
     }
 
     protected Version GetOSVersion()
