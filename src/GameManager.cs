@@ -500,7 +500,7 @@ public class GameManager : Singleton<GameManager>
         if (SceneManager.GetSceneAt(1).isLoaded)
         {
             // A car already flagged as started right after the load counts as a starting error.
-            _error = CarScript.Instance.started ? true : false;
+            _error = CarScript.Instance.started;
             _errorMsg = "Car has started.";
 
             if (_error == true)
