@@ -104,10 +104,10 @@ public class InGameScreen : GameScreen, IPUpdate
 		if (PlayerPrefs.GetInt("BatterySaver", 0) == 1)
 		{
             if (PlayerPrefs.GetInt("SupportHQ") == 1)
-                Application.targetFrameRate = 60;
+                Application.targetFrameRate = GameManager.HQ_Framerate;
             else
-                Application.targetFrameRate = 30;
-			Application.targetFrameRate = 30;
+                Application.targetFrameRate = GameManager.LQ_Framerate;
+			Application.targetFrameRate = GameManager.LQ_Framerate;
 			QualitySettings.shadows = ShadowQuality.Disable;
 			Singleton<GameManager>.Instance.batterySaver = true;
 		}
@@ -115,9 +115,9 @@ public class InGameScreen : GameScreen, IPUpdate
 		{
             // SupportHQ defaults to 0 when missing, which gives 30 fps.
             if (PlayerPrefs.GetInt("SupportHQ") == 1)
-                Application.targetFrameRate = 60;
+                Application.targetFrameRate = GameManager.HQ_Framerate;
             else
-                Application.targetFrameRate = 30;
+                Application.targetFrameRate = GameManager.LQ_Framerate;
 			QualitySettings.shadows = ShadowQuality.HardOnly;
 			Singleton<GameManager>.Instance.batterySaver = false;
 		}
