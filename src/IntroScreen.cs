@@ -63,7 +63,7 @@ public class IntroScreen : MonoBehaviour
             else if(logoGameImg.enabled && !logoMMImg.enabled)
             {
                 // startTimer is cleared so the load is requested only once.
-                SceneManager.LoadScene(1);
+                SceneManager.LoadScene((int)GameManager.GameScene.Main);
                 startTimer = false;
             }
         }
