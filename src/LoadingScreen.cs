@@ -16,10 +16,10 @@ public class LoadingScreen : GameScreen
         var radians = timer * Mathf.PI * 2 / PulseTime;
         // Alpha swings from 0.5 to 1.5. With PulseTime 3, a timer of 0.75 gives 1.5 and a timer of
         // 2.25 gives 0.5.
-        var a = 1f + Mathf.Sin(radians) * 0.5f;
+        var alpha = 1f + Mathf.Sin(radians) * 0.5f;
 
         var color = Image.color;
-        color.a = a;
+        color.a = alpha;
         Image.color = color;
     }
     float timer = 0;
