@@ -9,13 +9,13 @@ public class FontFixes : MonoBehaviour
     public float russianFontHeightFix;
     public float chineseFontHeightFix;
 
-    private Vector2 originalSize;
+    private Vector2 originalPosition;
     
     private void Awake()
     {
         // The base position is stored once so the language offset is added to it rather than
         // stacking.
-        originalSize = textRect.anchoredPosition;
+        originalPosition = textRect.anchoredPosition;
     }
 
     void Start()
@@ -30,14 +30,14 @@ public class FontFixes : MonoBehaviour
         switch (LocalizationManager.CurrentLanguageCode)
         {
             case "ru":
-                textRect.anchoredPosition = originalSize + new Vector2(0, russianFontHeightFix);
+                textRect.anchoredPosition = originalPosition + new Vector2(0, russianFontHeightFix);
                 break;
             case "zh" :
             case "ja" :
-                textRect.anchoredPosition = originalSize + new Vector2(0, chineseFontHeightFix);
+                textRect.anchoredPosition = originalPosition + new Vector2(0, chineseFontHeightFix);
                 break;
             default :
-                textRect.anchoredPosition = originalSize + new Vector2(0, europeanFontHeightFix);
+                textRect.anchoredPosition = originalPosition + new Vector2(0, europeanFontHeightFix);
                 break;
         }
     }
