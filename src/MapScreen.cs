@@ -45,7 +45,7 @@ public class MapScreen : GameScreen
     };
 
     private bool firstElementSelected;
-    private readonly Dictionary<GameManager.GameScene, MapData> sceneToName = new Dictionary<GameManager.GameScene, MapData>();
+    private readonly Dictionary<GameManager.GameScene, MapData> sceneToMapData = new Dictionary<GameManager.GameScene, MapData>();
 
     protected void Awake()
     {
@@ -53,7 +53,7 @@ public class MapScreen : GameScreen
         {
             // Dictionary.Add throws on a duplicate key, so two MapData entries with the same Scene
             // stop Awake partway.
-            sceneToName.Add(mapData.Scene, mapData);
+            sceneToMapData.Add(mapData.Scene, mapData);
         }
     }
     
@@ -83,7 +83,7 @@ public class MapScreen : GameScreen
         MapData data;
         var scene = indexToScene[currentIndex];
         // A scene with no MapData leaves the name, score and play button showing the previous map.
-        if (sceneToName.TryGetValue(scene, out data))
+        if (sceneToMapData.TryGetValue(scene, out data))
         {
             MapName.text = data.Name;
             MapDescription.text = data.Description;
@@ -198,7 +198,7 @@ public class MapScreen : GameScreen
     {
         MapData data;
         var scene = indexToScene[currentIndex];
-        if (sceneToName.TryGetValue(scene, out data))
+        if (sceneToMapData.TryGetValue(scene, out data))
         {
             if (!data.Locked)
             {
