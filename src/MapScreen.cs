@@ -17,7 +17,7 @@ public class MapScreen : GameScreen
     public int DragTherehsold;
     public Image[] Elements;
     public float Size = 950f;
-    private bool isDragging;
+    private bool snapStarted;
     public Text MapDescription;
     public Text MapName;
     public Text MapScore;
@@ -118,12 +118,12 @@ public class MapScreen : GameScreen
             //nullify the velocity
             ScrollRect.velocity = Vector2.zero;
             // Clearing this lets the snap start again once the touch is released.
-            isDragging = false;
+            snapStarted = false;
             // After the first touch the index comes from the panel position and no longer stays
             // fixed at 0.
             firstElementSelected = false;
         }
-        else if (Mathf.Abs(ScrollRect.velocity.magnitude) < DragTherehsold && !isDragging)
+        else if (Mathf.Abs(ScrollRect.velocity.magnitude) < DragTherehsold && !snapStarted)
         {
             //first kill the scroll
             ScrollRect.velocity = Vector2.zero;
@@ -131,11 +131,11 @@ public class MapScreen : GameScreen
             var newPos = Panel.anchoredPosition;
             //we want the middle of this element as the position
             newPos.y = (currentIndex * elementSize - (size - elementSize) * 0.5f);
-            // Only one snap starts per release, because isDragging is set below and cleared only
+            // Only one snap starts per release, because snapStarted is set below and cleared only
             // by a new touch.
             tween = Panel.DOAnchorPos(newPos, 1);
             //set flag
-            isDragging = true;
+            snapStarted = true;
         }
 
         //clamp anchor position
