@@ -211,14 +211,14 @@ public class MapScreen : GameScreen
         DiekarGameplay.instance.Setup();
     }
 
-    private Color MoveTowardsColor(Color a, Color b, float delta)
+    private Color MoveTowardsColor(Color current, Color target, float delta)
     {
         // Each channel moves at most delta toward the target and never overshoots.
         return new Color(
-            Mathf.MoveTowards(a.r, b.r, delta),
-            Mathf.MoveTowards(a.g, b.g, delta),
-            Mathf.MoveTowards(a.b, b.b, delta),
-            Mathf.MoveTowards(a.a, b.a, delta));
+            Mathf.MoveTowards(current.r, target.r, delta),
+            Mathf.MoveTowards(current.g, target.g, delta),
+            Mathf.MoveTowards(current.b, target.b, delta),
+            Mathf.MoveTowards(current.a, target.a, delta));
     }
 
     [Serializable]
