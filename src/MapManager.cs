@@ -26,10 +26,10 @@ public class MapManager : ItemManager {
             colTxt = rowTxt[i].Split(',');
             for (int j = 0; j < WIDTH; j++)
             {
-                int num = int.Parse(colTxt[j]);
+                int tileIndex = int.Parse(colTxt[j]);
                 Vector3 tilePosition = new Vector3(i * tileSize, 0, j * tileSize);
-                tileId[i, j] = num;
-                GameObject go = Instantiate(tiles[num], tilePosition, Quaternion.Euler(new Vector3(90, 0, 0)));
+                tileId[i, j] = tileIndex;
+                GameObject go = Instantiate(tiles[tileIndex], tilePosition, Quaternion.Euler(new Vector3(90, 0, 0)));
                 go.transform.localScale = new Vector3(tileSize, tileSize, 1);
             }
         } 
