@@ -34,7 +34,7 @@ public class ModalBundle : ModalScreen
         SetupModal(true);
     }
 
-    protected virtual void SetupModal(bool setupIsOKCancelBut2tons = true)
+    protected virtual void SetupModal(bool setupIsOKCancelButtons = true)
     {
         // Without item data the price is blank and buying is disabled.
         if (NativeOSManager.Instance.itemDataAvailable)
