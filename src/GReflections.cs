@@ -57,7 +57,7 @@ public static class GReflections
             return t.IsClass && (!ignoreAbstract || !t.IsAbstract) && !t.IsInterface && typeofT.IsAssignableFrom(t);
         }).Select<Type, KeyValuePair<string, string>>((Type s) =>
         {
-            return new KeyValuePair<string, string>(((object)s).ToString(), ((object)s).ToString() + ", " + typeofT.Assembly.FullName);
+            return new KeyValuePair<string, string>(s.ToString(), s.ToString() + ", " + typeofT.Assembly.FullName);
         }).ToArray<KeyValuePair<string, string>>();
     }
 
@@ -379,7 +379,7 @@ public static class GReflections
             field.SetValue(component, field.GetValue(other));
         }
 
-        return component as T;
+        return component;
     }
 
     /// <summary>
