@@ -93,19 +93,19 @@ public static class GReflections
 
         // Frame 0 is this method, so the callers are frames 1 to stackTraceSteps. Frames are pushed
         // nearest first and popped last, which reverses them so the oldest caller prints first.
-        Stack<StackFrame> processfFrames = new Stack<StackFrame>();
+        Stack<StackFrame> callerFrames = new Stack<StackFrame>();
         for (int i = 1; i <= stackTraceSteps; i++)
-            processfFrames.Push(stackTrace.GetFrame(i));
+            callerFrames.Push(stackTrace.GetFrame(i));
 
-        while (processfFrames.Count > 0)
+        while (callerFrames.Count > 0)
         {
-            StackFrame sf = processfFrames.Pop();
+            StackFrame sf = callerFrames.Pop();
             MethodBase mb = sf.GetMethod();
             sb.Append(mb.DeclaringType);
             sb.Append(".");
             sb.Append(mb.Name);
             sb.Append("()");
-            if (processfFrames.Count > 0)
+            if (callerFrames.Count > 0)
                 sb.Append(" -> ");
         }
 
