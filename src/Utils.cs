@@ -453,7 +453,7 @@ public partial class Utils
     {
         // This returns a fraction, not a percentage: 25 of 100 gives 0.25. A zero val2 gives
         // infinity or NaN instead of throwing.
-        return (float)(val1 / val2);
+        return val1 / val2;
     }
     #endregion
 
