@@ -682,13 +682,13 @@ public partial class Utils
     #region BACK_BUTTONS_CALLBACK
     public static Action AddNativeBackButtonOp(Action action, bool substitution = false)
     {
-        Action a = null;
+        Action replaced = null;
 
         if (substitution)
         {
             // Substitution pops the top entry and returns it, so the new action replaces it. Pop
             // throws on an empty stack.
-            a = _nativeButtonsCallbacks.Pop();
+            replaced = _nativeButtonsCallbacks.Pop();
         }
 
         // The duplicate check compares only the delegate's Method, not its Target. A callback with
@@ -697,7 +697,7 @@ public partial class Utils
         {
             _nativeButtonsCallbacks.Push(action);
         }
-        return a;
+        return replaced;
     }
     public static Action RemoveLastNativeBackButtonOp()
     {
