@@ -93,11 +93,11 @@ public class VolumeSpawner: MonoBehaviour {
             // Each axis angle falls in [0, Rotation]; a limit of 0 leaves that axis unrotated.
             PropRotation.eulerAngles = new Vector3(Random.Range(0, RotationX), Random.Range(0, RotationY), Random.Range(0, RotationZ));
             // The int overload's upper bound is exclusive, so any prop index can be picked.
-            GameObject ss = Instantiate(propList[Random.Range(0, propList.Count)], locations[i], PropRotation, MainGO.transform);
+            GameObject prop = Instantiate(propList[Random.Range(0, propList.Count)], locations[i], PropRotation, MainGO.transform);
 
             // scale
             float scale = Random.Range(minScale, maxScale);
-            ss.transform.localScale = new Vector3(scale, scale, scale);
+            prop.transform.localScale = new Vector3(scale, scale, scale);
         }
         locations.Clear();
         if (combineMesh){
