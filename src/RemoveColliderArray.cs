@@ -10,11 +10,11 @@ public class RemoveColliderArray : MonoBehaviour
     /// </summary>
     public void RemoveCollider()
     {
-        foreach (var col in lista)
+        foreach (var item in lista)
         {
-            if (col.GetComponent<Collider>())
+            if (item.GetComponent<Collider>())
             {
-                DestroyImmediate(col.GetComponent<Collider>());
+                DestroyImmediate(item.GetComponent<Collider>());
             }
              
             
