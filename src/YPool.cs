@@ -60,16 +60,16 @@ public class YAutoRecyclePool<T> where T : new() {
     }
     
     public T Get() {
-       T p;
+       T item;
 
         if (pool.Count > 0) {
-            p = pool.Dequeue();
+            item = pool.Dequeue();
         } else {
-            p = new T();
+            item = new T();
         }
 
-        recycler.Add(p);
-        return p;
+        recycler.Add(item);
+        return item;
     }
 
     public void Recycle(T item) {
@@ -135,9 +135,9 @@ public class YGameObjectPool<T> where T : YGameObjectContainer<T>, new() {
     	++parity;
 
         if (pool.Count > 0) {
-        	T p1 = pool.Dequeue();
-            p1.Element.SetActive(true);
-        	return p1;
+        	T pooled = pool.Dequeue();
+            pooled.Element.SetActive(true);
+        	return pooled;
         }
 
         // A new instance keeps the prefab's active state, and parity is already counted even if
@@ -145,9 +145,9 @@ public class YGameObjectPool<T> where T : YGameObjectContainer<T>, new() {
         GameObject go = Object.Instantiate(prefab) as GameObject;
         if (go != null) {
             go.transform.SetParent(parent.transform);
-            T p2 = new T();
-            p2.Set(go);
-            return p2;
+            T created = new T();
+            created.Set(go);
+            return created;
         }
 
         return null;
