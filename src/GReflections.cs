@@ -165,12 +165,12 @@ public static class GReflections
 
                     for (int i = 1; i < items.Length; i++)
                     {
-                        T l = items [i];
+                        T item = items [i];
                         // Only bool, enum, float, int, string, uint and Color members are
                         // compared; other types keep the first item's value.
                         if (tipo == Types.Bool)
                         {
-                            if ((bool)prop.GetValue(l, null) != (bool)prop.GetValue(itemToSet, null))
+                            if ((bool)prop.GetValue(item, null) != (bool)prop.GetValue(itemToSet, null))
                             {
                                 prop.SetValue(itemToSet, null , null);
                                 if(differentMembers != null)
@@ -180,7 +180,7 @@ public static class GReflections
                         }
                         else if (tipo.IsEnum)
                         {
-                            Enum enumScr = (Enum)prop.GetValue(l, null);
+                            Enum enumScr = (Enum)prop.GetValue(item, null);
                             Enum enumDst = (Enum)prop.GetValue(itemToSet, null);
 
                             if (!enumScr.Equals(enumDst))
@@ -193,7 +193,7 @@ public static class GReflections
                         }
                         else if (tipo == Types.Float)
                         {
-                            if (!Mathf.Approximately((float)prop.GetValue(l, null), (float)prop.GetValue(itemToSet, null)))
+                            if (!Mathf.Approximately((float)prop.GetValue(item, null), (float)prop.GetValue(itemToSet, null)))
                             {
                                 prop.SetValue(itemToSet, null , null);
                                 if(differentMembers != null)
@@ -203,7 +203,7 @@ public static class GReflections
                         }
                         else if (tipo == Types.Int)
                         {
-                            if ((int)prop.GetValue(l, null) != (int)prop.GetValue(itemToSet, null))
+                            if ((int)prop.GetValue(item, null) != (int)prop.GetValue(itemToSet, null))
                             {
                                 // Differing ints fall back to 0, uints to 0u, colours to white and
                                 // strings to null.
@@ -215,7 +215,7 @@ public static class GReflections
                         }
                         else if (tipo == Types.String)
                         {
-                            if ((string)prop.GetValue(l, null) != (string)prop.GetValue(itemToSet, null))
+                            if ((string)prop.GetValue(item, null) != (string)prop.GetValue(itemToSet, null))
                             {
                                 prop.SetValue(itemToSet, null , null);
                                 if(differentMembers != null)
@@ -225,7 +225,7 @@ public static class GReflections
                         }
                         else if (tipo == Types.Uint)
                         {
-                            if ((uint)prop.GetValue(l, null) != (uint)prop.GetValue(itemToSet, null))
+                            if ((uint)prop.GetValue(item, null) != (uint)prop.GetValue(itemToSet, null))
                             {
                                 prop.SetValue(itemToSet, 0u , null);
                                 if(differentMembers != null)
@@ -235,7 +235,7 @@ public static class GReflections
                         }
                         else if(tipo == Types.UnityColor)
                         {
-                            if((Color)prop.GetValue(l, null) != (Color)prop.GetValue(itemToSet, null))
+                            if((Color)prop.GetValue(item, null) != (Color)prop.GetValue(itemToSet, null))
                             {
                                 prop.SetValue(itemToSet, Color.white , null);
                                 if(differentMembers != null)
@@ -257,11 +257,11 @@ public static class GReflections
 
                     // Unlike the property loop, this starts at items[0], which always equals the
                     // seeded value and so never counts as a difference.
-                    foreach (T l in items)
+                    foreach (T item in items)
                     {
                         if (tipo == Types.Bool)
                         {
-                            if ((bool)field.GetValue(l) != (bool)field.GetValue(itemToSet))
+                            if ((bool)field.GetValue(item) != (bool)field.GetValue(itemToSet))
                             {
                                 field.SetValue(itemToSet, false);
                                 if(differentMembers != null)
@@ -271,7 +271,7 @@ public static class GReflections
                         }
                         else if (tipo.IsEnum)
                         {
-                            Enum enumScr = (Enum)field.GetValue(l);
+                            Enum enumScr = (Enum)field.GetValue(item);
                             Enum enumDst = (Enum)field.GetValue(itemToSet);
 
                             if (!enumScr.Equals(enumDst))
@@ -286,7 +286,7 @@ public static class GReflections
                         {
                             // Approximately treats floats within a tiny tolerance as equal, so
                             // near-identical values keep the first item's value.
-                            if (!Mathf.Approximately((float)field.GetValue(l), (float)field.GetValue(itemToSet)))
+                            if (!Mathf.Approximately((float)field.GetValue(item), (float)field.GetValue(itemToSet)))
                             {
                                 field.SetValue(itemToSet, 0f);
                                 if(differentMembers != null)
@@ -296,7 +296,7 @@ public static class GReflections
                         }
                         else if (tipo == Types.Int)
                         {
-                            if ((int)field.GetValue(l) != (int)field.GetValue(itemToSet))
+                            if ((int)field.GetValue(item) != (int)field.GetValue(itemToSet))
                             {
                                 field.SetValue(itemToSet, 0);
                                 if(differentMembers != null)
@@ -306,7 +306,7 @@ public static class GReflections
                         }
                         else if (tipo == Types.String)
                         {
-                            if ((string)field.GetValue(l) != (string)field.GetValue(itemToSet))
+                            if ((string)field.GetValue(item) != (string)field.GetValue(itemToSet))
                             {
                                 field.SetValue(itemToSet, null);
                                 if(differentMembers != null)
@@ -316,7 +316,7 @@ public static class GReflections
                         }
                         else if (tipo == Types.Uint)
                         {
-                            if ((uint)field.GetValue(l) != (uint)field.GetValue(itemToSet))
+                            if ((uint)field.GetValue(item) != (uint)field.GetValue(itemToSet))
                             {
                                 field.SetValue(itemToSet, 0u);
                                 if(differentMembers != null)
@@ -326,7 +326,7 @@ public static class GReflections
                         }
                         else if(tipo == Types.UnityColor)
                         {
-                            if((Color)field.GetValue(l) != (Color)field.GetValue(itemToSet))
+                            if((Color)field.GetValue(item) != (Color)field.GetValue(itemToSet))
                             {
                                 field.SetValue(itemToSet, Color.white);
                                 if(differentMembers != null)
