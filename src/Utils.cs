@@ -78,15 +78,15 @@ public partial class Utils
     public static T GetComponentInParent<T>(Transform t) where T : MonoBehaviour
     {
 
-        T f = null;
+        T found = null;
         // The search starts at t itself and walks up to the root. It returns null if no level has
         // T.
-        while (f == null && t != null)
+        while (found == null && t != null)
         {
-            f = t.GetComponent<T>();
+            found = t.GetComponent<T>();
             t = t.parent;
         }
-        return f;
+        return found;
     }
     /// <summary>
     /// Hex to color.
