@@ -98,7 +98,7 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
     /// <summary>
     /// Indexed by (int)Enemy; each queue holds only inactive cars of that type.
     /// </summary>
-    Queue<EnemyCar>[] enemyCarsPool2 = new Queue<EnemyCar>[(int)Enemy.SIZE];
+    Queue<EnemyCar>[] enemyCarsPool = new Queue<EnemyCar>[(int)Enemy.SIZE];
     public List<EnemyCar> activeEnemyCars = new List<EnemyCar>();
 
     Vector3 adjustment = new Vector3(0, 0.1f, 0);
@@ -301,9 +301,9 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
     }
 
     private void InitializePool() {
-        for (var i = 0; i < enemyCarsPool2.Length; i++) {
+        for (var i = 0; i < enemyCarsPool.Length; i++) {
             // Prewarms each type's pool so instantiating during play is rare.
-            enemyCarsPool2[i] = new Queue<EnemyCar>(enemiesToInstantiate[i]);
+            enemyCarsPool[i] = new Queue<EnemyCar>(enemiesToInstantiate[i]);
 
             //Instancia cada enemigo, dependiendo la colección del array
             for (var j = 0; j < enemiesToInstantiate[i]; j++) {
@@ -333,7 +333,7 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
             var enemy = newObj.GetComponent<EnemyCar>();
             enemy.carId = id;
 
-            enemyCarsPool2[(int)id].Enqueue(enemy);
+            enemyCarsPool[(int)id].Enqueue(enemy);
         }
     }
 
@@ -350,7 +350,7 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
 
         car.gameObject.SetActive(false);
 
-        enemyCarsPool2[(int)car.carId].Enqueue(car);
+        enemyCarsPool[(int)car.carId].Enqueue(car);
         activeEnemyCars.Remove(car);
     }
 
@@ -456,12 +456,12 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
         var enemyActive = (int) id;
 
         //Si no hay, lo instancia (para evitar lags cuando la cantidad de autos es baja)
-        if (enemyCarsPool2[enemyActive].Count == 0) {
+        if (enemyCarsPool[enemyActive].Count == 0) {
             AddNewEnemyCar(id);
         }
 
         //toma el primer elemento inactivo de la colección para usarlo (queue)
-        enemy = enemyCarsPool2[enemyActive].Dequeue();
+        enemy = enemyCarsPool[enemyActive].Dequeue();
         activeEnemyCars.Add(enemy);
 
         enemy.CarAIControl.SetTarget(GetRandomSocket());
