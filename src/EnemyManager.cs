@@ -418,7 +418,7 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
     }
 
     private EnemyCar GetClosestEnemy(Vector3 position, bool onlyAlive) {
-        EnemyCar closes = null;
+        EnemyCar closest = null;
         var minDistance = float.PositiveInfinity;
 
         for (int i = 0; i < activeEnemyCars.Count; i++) {
@@ -429,11 +429,11 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
             var distance = (enemy.transform.position - position).sqrMagnitude;
             if (distance < minDistance) {
                 minDistance = distance;
-                closes = enemy;
+                closest = enemy;
             }
         }
 
-        return closes;
+        return closest;
     }
 
     public float GetClosestEnemyDistanceFromPlayer() {
