@@ -355,10 +355,10 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
     }
 
     public Transform GetRandomSocket() {
-        var r = possibleSockets[UnityEngine.Random.Range (0, possibleSockets.Length)];
+        var socketIndex = possibleSockets[UnityEngine.Random.Range (0, possibleSockets.Length)];
 
         //Retorna el transform a partir de un point object (socket)
-        return CarScript.Instance.sockets[r];
+        return CarScript.Instance.sockets[socketIndex];
     }
 
     public void SpawnEnemy(Enemy name) {
