@@ -453,15 +453,15 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
         EnemyCar enemy;
 
         //Toma el index del array y determina la cantidad de autos
-        var enemyActive = (int) id;
+        var poolIndex = (int) id;
 
         //Si no hay, lo instancia (para evitar lags cuando la cantidad de autos es baja)
-        if (enemyCarsPool[enemyActive].Count == 0) {
+        if (enemyCarsPool[poolIndex].Count == 0) {
             AddNewEnemyCar(id);
         }
 
         //toma el primer elemento inactivo de la colección para usarlo (queue)
-        enemy = enemyCarsPool[enemyActive].Dequeue();
+        enemy = enemyCarsPool[poolIndex].Dequeue();
         activeEnemyCars.Add(enemy);
 
         enemy.CarAIControl.SetTarget(GetRandomSocket());
