@@ -361,8 +361,8 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
         return CarScript.Instance.sockets[socketIndex];
     }
 
-    public void SpawnEnemy(Enemy name) {
-        spawnRequests.Add(SpawnRequest.GetRequest(waitTimeForTeleportTry, name));
+    public void SpawnEnemy(Enemy id) {
+        spawnRequests.Add(SpawnRequest.GetRequest(waitTimeForTeleportTry, id));
     }
 
     /// <summary>
