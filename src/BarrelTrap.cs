@@ -82,7 +82,7 @@ public class BarrelTrap : Singleton<BarrelTrap>
         DestroyImmediate(gameObject);
 
         var _clone =
-            Instantiate(TrapManager.Instance.barrelTrapPrefab, originalPos, originalRot, TrapManager.Instance.transform) as GameObject;
+            Instantiate(TrapManager.Instance.barrelTrapPrefab, originalPos, originalRot, TrapManager.Instance.transform);
 
         trapClone = _clone.GetComponent<BarrelTrap>();
         DestroyImmediate(trapClone.platform.GetComponent<HingeJoint>());

@@ -323,7 +323,7 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
     }
 
     private void AddNewEnemyCar(Enemy id) {
-        var newObj = Instantiate(ItemManager.Instance.enemyCarMesh[(int)id], Vector3.zero, Quaternion.identity) as GameObject;
+        var newObj = Instantiate(ItemManager.Instance.enemyCarMesh[(int)id], Vector3.zero, Quaternion.identity);
         if (newObj != null) {
             //Se asigna el objeto en el transform de enemigos
             newObj.transform.parent = enemyPool;
