@@ -81,10 +81,10 @@ public class BarrelTrap : Singleton<BarrelTrap>
 
         DestroyImmediate(gameObject);
 
-        var _clone =
+        var clone =
             Instantiate(TrapManager.Instance.barrelTrapPrefab, originalPos, originalRot, TrapManager.Instance.transform);
 
-        trapClone = _clone.GetComponent<BarrelTrap>();
+        trapClone = clone.GetComponent<BarrelTrap>();
         DestroyImmediate(trapClone.platform.GetComponent<HingeJoint>());
     }
 }
