@@ -14,7 +14,7 @@ public class EnemyTriggerSpawner : MonoBehaviour {
     }
 
     private bool spawned;
-    private static bool shaderSpawned;
+    private static bool sharedSpawned;
 
     protected void Awake() {
         EnemyManager.WillResetEnemies += OnWillResetEnemies;
@@ -26,17 +26,17 @@ public class EnemyTriggerSpawner : MonoBehaviour {
 
     protected void OnWillResetEnemies() {
         spawned = false;
-        shaderSpawned = false;
+        sharedSpawned = false;
     }
 
     protected void OnTriggerEnter(Collider collider)
     {
         // With SpawnOnce, a shared static flag means only the first SpawnOnce trigger of any
         // instance fires until enemies are reset; otherwise each trigger fires once per reset.
-        bool canSpawn = SpawnOnce ? !shaderSpawned : !spawned;
+        bool canSpawn = SpawnOnce ? !sharedSpawned : !spawned;
         if (canSpawn && GameManager.gameStatus == GameManager.GameStatus.During) {
             spawned = true;
-            if (SpawnOnce) shaderSpawned = true;
+            if (SpawnOnce) sharedSpawned = true;
             for (int i = 0; i < Enemies.Count; i++) {
                 if (ConsumableManager.Instance.isConsumableActive) {
                     if (ConsumableManager.Instance.canSpawn(Enemies[i].EnemyToSpawn, ConsumableManager.Instance.enemyIdToCheck)) {
