@@ -84,20 +84,20 @@ public class GiftSpawner : MonoBehaviour, IPUpdate
         // retry finds the new inactive gift.
         for (int i = 0; i < gifts.Count; ++i)
         {
-            Item itemlol = gifts[i];
-            if (!itemlol.Io.gameObject.activeSelf)
+            Item item = gifts[i];
+            if (!item.Io.gameObject.activeSelf)
             {
-                itemlol.Io.transform.position = SpawnPoint.position;
-                itemlol.Io.transform.rotation = SpawnPoint.rotation;
-                itemlol.Io.gameObject.SetActive(true);
-                itemlol.Io.Restore();
+                item.Io.transform.position = SpawnPoint.position;
+                item.Io.transform.rotation = SpawnPoint.rotation;
+                item.Io.gameObject.SetActive(true);
+                item.Io.Restore();
                 Vector3 force = Vector3.up * UpForce;
                 // The sine spreads the sideways push from -SideForce to SideForce along the spawn
                 // point's local x axis.
                 float angle = Random.Range(-Mathf.PI, Mathf.PI);
                 force += new Vector3(Mathf.Sin(angle), 0f, 0f) * SideForce;
-                force = itemlol.Io.transform.rotation * force;
-                itemlol.Rb.AddForce(force, ForceMode.Impulse);
+                force = item.Io.transform.rotation * force;
+                item.Rb.AddForce(force, ForceMode.Impulse);
                 return;
             }
         }
