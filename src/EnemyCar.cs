@@ -8,7 +8,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
 {
     public delegate void CarDestroyedHandler(EnemyManager.Enemy car);
 
-    public delegate void CarApproachHandler(EnemyManager.Enemy car, float sqrtDistance);
+    public delegate void CarApproachHandler(EnemyManager.Enemy car, float sqrDistance);
 
     public delegate void OnCarDamagedHandler(bool friendlyFire, float damage);
 
@@ -219,11 +219,11 @@ public class EnemyCar : MonoBehaviour, IPUpdate
             }
 
             Vector3 enemyPosition = transform.position;
-            float sqrtDistance = (enemyPosition - CarScript.Instance.transform.position).sqrMagnitude;
+            float sqrDistance = (enemyPosition - CarScript.Instance.transform.position).sqrMagnitude;
             // Squared distances are compared to skip a square root; 120 gives 14400.
-            float teleportSqrtDistance = TeleportDistance * TeleportDistance;
+            float teleportSqrDistance = TeleportDistance * TeleportDistance;
 
-            if (sqrtDistance > teleportSqrtDistance)
+            if (sqrDistance > teleportSqrDistance)
             {
                 RequestTeleport();
             }
