@@ -649,10 +649,9 @@ public class EnemyCar : MonoBehaviour, IPUpdate
                 _secondEnemyGear.SetActive(false);
             }
 
-            int carIndex = (int) carId;
             // CarScore is indexed by the enum value of carId, so its entries must follow the order
             // of EnemyManager.Enemy; an id of 14 or above throws here.
-            Singleton<GameManager>.Instance.playerScore += CarScore[carIndex];
+            Singleton<GameManager>.Instance.playerScore += CarScore[(int) carId];
 
             if (CarDestroyed != null)
             {
