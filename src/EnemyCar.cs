@@ -536,7 +536,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
             // just above 150. CarResistance must be above zero: with zero, the SetDamage(0) call
             // in Init already meets CarDamage >= CarMaxDamage and explodes the car while a game is
             // running.
-            health = (CarMaxDamage - CarDamage) / (CarMaxDamage / 1f);
+            health = (CarMaxDamage - CarDamage) / CarMaxDamage;
 
             if (health < 0.5f)
             {
