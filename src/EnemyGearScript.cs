@@ -103,7 +103,7 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
 
     private EnemyCar _targetEnemyScript;
 
-    private GameObject obj;
+    private GameObject mine;
 
     protected void OnEnable()
     {
@@ -493,12 +493,12 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
             case EnemyGearScript.SubCategory.Mines:
                 if (particle != null)
                 {
-                    obj = Instantiate(particle, this.transform.position, Quaternion.identity);
+                    mine = Instantiate(particle, this.transform.position, Quaternion.identity);
 
-                    if (obj != null)
+                    if (mine != null)
                     {
-                        obj.name = "EnemyMine";
-                        obj.SetActive(true);
+                        mine.name = "EnemyMine";
+                        mine.SetActive(true);
                         Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.Mines, 0.25f, Vector3.zero, true, false);
                     }
                 }
