@@ -104,13 +104,13 @@ public class FlyingVeichle : MonoBehaviour, IPUpdate, IPFixedUpdate
         Vector3 velocity = Rigidbody.velocity;
         velocity.y = 0;
 
-        Vector3 utr = movement - velocity;
+        Vector3 deltaV = movement - velocity;
 
         // This is the force that reaches the wanted horizontal velocity in one step. For example,
         // mass 100, delta 2 and dt 0.02 give 10000, which is then capped at Force.
-        Vector3 f = Rigidbody.mass * utr / Time.fixedDeltaTime;
+        Vector3 addForce = Rigidbody.mass * deltaV / Time.fixedDeltaTime;
 
-        Vector3 actualForce = Mathf.Min(f.magnitude, Force) * f.normalized;
+        Vector3 actualForce = Mathf.Min(addForce.magnitude, Force) * addForce.normalized;
         Rigidbody.AddForce(actualForce, ForceMode.Force);
     }
 
