@@ -197,9 +197,9 @@ public class FlyingVeichle : MonoBehaviour, IPUpdate, IPFixedUpdate
 
         float deltaAngle = Random.Range(-45f, 45f);
 
-        Quaternion test = Quaternion.AngleAxis(deltaAngle, Vector3.up);
+        Quaternion turn = Quaternion.AngleAxis(deltaAngle, Vector3.up);
 
-        Vector3 newTargetPositon = target.position + test * dir * distance;
+        Vector3 newTargetPositon = target.position + turn * dir * distance;
         
         // Moves of 5 or less keep the current path, and SetDestination is called only on an
         // enabled agent that is on the NavMesh.
