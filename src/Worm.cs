@@ -254,10 +254,10 @@ public class Worm : MonoBehaviour, IPUpdate, IPFixedUpdate
 
         Vector3 averageVelocity = Agent.desiredVelocity;
 
-        float nearness = (transform.position - Agent.destination).magnitude;
+        float distanceFromCurrentDestination = (transform.position - Agent.destination).magnitude;
         // At 3 units or less from the destination it uses the target's velocity. At 9 or more it
         // uses the agent's. Example: 6 units gives a 50/50 blend.
-        float lerp = (nearness - 3) / 6;
+        float lerp = (distanceFromCurrentDestination - 3) / 6;
         lerp = Mathf.Clamp01(lerp);
         averageVelocity = Vector3.Lerp(target.velocity, averageVelocity, lerp);
         averageVelocity.y = 0f;
