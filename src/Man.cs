@@ -41,10 +41,10 @@ public class Man : MonoBehaviour, IPUpdate
 
     protected void OnTriggerEnter(Collider collider)
     {
-        var layer = GameLayers.EnemyCarsLayer.Mask | GameLayers.CarsLayer.Mask | GameLayers.UndestructableLayer.Mask;
+        var mask = GameLayers.EnemyCarsLayer.Mask | GameLayers.CarsLayer.Mask | GameLayers.UndestructableLayer.Mask;
         // The layer is a bit index, so shifting 1 by it gives a single-layer mask to test against
         // the combined mask.
-        if (((1 << collider.gameObject.layer) & layer) != 0)
+        if (((1 << collider.gameObject.layer) & mask) != 0)
         {
             Car.AddDamage(1000,false);
         }

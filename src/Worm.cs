@@ -185,10 +185,10 @@ public class Worm : MonoBehaviour, IPUpdate, IPFixedUpdate
         Agent.transform.localPosition = Agent.transform.localPosition.y * Vector3.up;
 
         RaycastHit hit;
-        const int layer = 34816;
+        const int mask = 34816;
         // The ray starts 6 units up and reaches 40, so it finds ground up to 34 units below. On a
         // miss the particles stay at the pivot.
-        if (Physics.Raycast(transform.position + Vector3.up * 6, Vector3.down, out hit, 40, layer))
+        if (Physics.Raycast(transform.position + Vector3.up * 6, Vector3.down, out hit, 40, mask))
         {
             Vector3 pos = transform.position;
             pos.y = hit.point.y;
