@@ -212,8 +212,7 @@ public class MissionsModal : MonoBehaviour
 		/// </summary>
 		public void ResetMissionPanel()
 		{
-            // Literal matches maskWidth; the two must change together.
-            maskTransform.anchoredPosition = new Vector2(-717, 0);
+            maskTransform.anchoredPosition = new Vector2(-maskWidth, 0);
             ScrollRect.horizontalNormalizedPosition = 0f;
             containerTransform.anchoredPosition = new Vector2(0, 0);
 		}

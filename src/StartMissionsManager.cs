@@ -169,7 +169,7 @@ public class StartMissionsManager : MonoBehaviour
 
         for (int i = 0; i < ScrollRects.Length; i++)
         {
-            sequence.Insert(time, ScrollRects[i].DOHorizontalNormalizedPos(0, 1.0f));
+            sequence.Insert(time, ScrollRects[i].DOHorizontalNormalizedPos(0, scrollTime));
         }
 
         // The panel object is turned off once the whole sequence finishes.
