@@ -353,18 +353,18 @@ public class MissionManager : Singleton<MissionManager>
                 break;
             }
 
-            int tempId = PlayerPrefs.GetInt("MissionId" + i);
+            int id = PlayerPrefs.GetInt("MissionId" + i);
             // Prize, goal and type come from the catalogue by id, so editing the catalogue changes
             // saved missions.
-            bool tempCompleted = Convert.ToBoolean(PlayerPrefs.GetInt("MissionCompleted" + i));
+            bool completed = Convert.ToBoolean(PlayerPrefs.GetInt("MissionCompleted" + i));
 
-            actQuest[i].id = tempId;
-            actQuest[i].type = quest[tempId].type;
-            actQuest[i].counter = quest[tempId].counter;
-            actQuest[i].prize = quest[tempId].prize;
-            actQuest[i].goal = quest[tempId].counter;
-            actQuest[i].difficulty = quest[tempId].difficulty;
-            actQuest[i].completed = tempCompleted;
+            actQuest[i].id = id;
+            actQuest[i].type = quest[id].type;
+            actQuest[i].counter = quest[id].counter;
+            actQuest[i].prize = quest[id].prize;
+            actQuest[i].goal = quest[id].counter;
+            actQuest[i].difficulty = quest[id].difficulty;
+            actQuest[i].completed = completed;
             actQuest[i].lost = false;
         }
 
