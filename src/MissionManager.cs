@@ -449,7 +449,7 @@ public class MissionManager : Singleton<MissionManager>
             case QuestType.Distance:
             case QuestType.DistanceWithoutHit:
                 {
-                    return questCategorySprite[0];
+                    return questCategorySprite[(int)QuestCategory.Distance];
                 }
             case QuestType.DestroyEnemy:
             case QuestType.DestroyObject:
@@ -462,19 +462,19 @@ public class MissionManager : Singleton<MissionManager>
             case QuestType.DestroyPeacebringer:
             case QuestType.DestroyLeviathan:
                 {
-                    return questCategorySprite[1];
+                    return questCategorySprite[(int)QuestCategory.Destroy];
                 }
             // Barrel explosions use the collect icon here, though GetQuestCategory files them
             // under Destroy.
             case QuestType.CollectOil:
             case QuestType.GetBarrelExplosion:
                 {
-                    return questCategorySprite[2];
+                    return questCategorySprite[(int)QuestCategory.Collect];
                 }
             case QuestType.Time:
             case QuestType.TimeWithoutHit:
                 {
-                    return questCategorySprite[3];
+                    return questCategorySprite[(int)QuestCategory.Time];
                 }
         }
         return null;
