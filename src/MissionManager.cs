@@ -320,15 +320,15 @@ public class MissionManager : Singleton<MissionManager>
     /// <summary>
     /// Case when the user remains without missions. Find a new random mission and save the id in memory
     /// </summary>
-    /// <param name="diff"></param>
+    /// <param name="difficulty"></param>
     /// <returns></returns>
-    int RQuest(QuestDifficulty diff)
+    int RQuest(QuestDifficulty difficulty)
     {
         // Rejection sampling over the whole catalogue; it only ends if some quest has the given
         // difficulty.
         rQuestId = UnityEngine.Random.Range(0, quest.Length);
 
-        while (quest[rQuestId].difficulty != diff)
+        while (quest[rQuestId].difficulty != difficulty)
         {
             rQuestId = UnityEngine.Random.Range(0, quest.Length);
         }
