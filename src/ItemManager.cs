@@ -198,11 +198,11 @@ public class ItemManager : Singleton<ItemManager> {
     /// </summary>
     public void CheckCarLocks()
     {
-        string locked = PlayerPrefs.GetString("CarsUnlocked", "0");
+        string unlocked = PlayerPrefs.GetString("CarsUnlocked", "0");
 
-        if (locked != string.Empty)
+        if (unlocked != string.Empty)
         {
-            string[] subs = locked.Split(',');
+            string[] subs = unlocked.Split(',');
             List<int> index = new List<int>();
 
             for (int i = 0; i < subs.Length; i++)
@@ -228,11 +228,11 @@ public class ItemManager : Singleton<ItemManager> {
     /// </summary>
     public void CheckGearLocks()
     {
-        string locked = PlayerPrefs.GetString("GearsUnlocked", "0");
+        string unlocked = PlayerPrefs.GetString("GearsUnlocked", "0");
 
-        if (locked != string.Empty)
+        if (unlocked != string.Empty)
         {
-            string[] subs = locked.Split(',');
+            string[] subs = unlocked.Split(',');
             List<int> index = new List<int>();
 
             for (int i = 0; i < subs.Length; i++)
@@ -321,17 +321,17 @@ public class ItemManager : Singleton<ItemManager> {
     {
         if (!IsCarLocked(index)) return;
 
-        string owned = PlayerPrefs.GetString("CarsUnlocked", "0");
-        string newOwned;
-        if (owned == string.Empty)
+        string unlocked = PlayerPrefs.GetString("CarsUnlocked", "0");
+        string newUnlocked;
+        if (unlocked == string.Empty)
         {
-            newOwned = owned + index;
+            newUnlocked = unlocked + index;
         }
         else
         {
-            newOwned = owned + "," + index;
+            newUnlocked = unlocked + "," + index;
         }
-        PlayerPrefs.SetString("CarsUnlocked", newOwned);
+        PlayerPrefs.SetString("CarsUnlocked", newUnlocked);
         // Re-reads the unlocks so the car leaves Locked immediately.
         CheckCarLocks();
     }
@@ -353,17 +353,17 @@ public class ItemManager : Singleton<ItemManager> {
     {
         if (!IsGearLocked(index)) return;
 
-        string owned = PlayerPrefs.GetString("GearsUnlocked", "0");
-        string newOwned;
-        if (owned == string.Empty)
+        string unlocked = PlayerPrefs.GetString("GearsUnlocked", "0");
+        string newUnlocked;
+        if (unlocked == string.Empty)
         {
-            newOwned = owned + index;
+            newUnlocked = unlocked + index;
         }
         else
         {
-            newOwned = owned + "," + index;
+            newUnlocked = unlocked + "," + index;
         }
-        PlayerPrefs.SetString("GearsUnlocked", newOwned);
+        PlayerPrefs.SetString("GearsUnlocked", newUnlocked);
         CheckGearLocks();
     }
     #endregion
