@@ -140,18 +140,18 @@ public class ItemManager : Singleton<ItemManager> {
         if (owned != string.Empty)
         {
             string[] subs = owned.Split(',');
-            List<int> index = new List<int>();
+            List<int> indices = new List<int>();
 
             for(int i=0; i<subs.Length; i++)
             {
                 // int.Parse throws on any entry that is not an integer, including the empty piece
                 // a trailing comma leaves.
-                index.Add(int.Parse(subs[i]));
+                indices.Add(int.Parse(subs[i]));
             }
 
             for (int u = 0; u < carName.Length; u++)
             {
-                if (index.Exists(x => x == u))
+                if (indices.Exists(x => x == u))
                 {
                     carAvailability[u] = ItemAvailability.Available;
                 }
@@ -170,16 +170,16 @@ public class ItemManager : Singleton<ItemManager> {
         if (owned != string.Empty)
         {
             string[] subs = owned.Split(',');
-            List<int> index = new List<int>();
+            List<int> indices = new List<int>();
 
             for (int i = 0; i < subs.Length; i++)
             {
-                index.Add(int.Parse(subs[i]));
+                indices.Add(int.Parse(subs[i]));
             }
 
             for (int u = 0; u < gearName.Length; u++)
             {
-                if (index.Exists(x => x == u))
+                if (indices.Exists(x => x == u))
                 {
                     if (gearAvailability[u] == ItemAvailability.Locked)
                     {
@@ -203,16 +203,16 @@ public class ItemManager : Singleton<ItemManager> {
         if (unlocked != string.Empty)
         {
             string[] subs = unlocked.Split(',');
-            List<int> index = new List<int>();
+            List<int> indices = new List<int>();
 
             for (int i = 0; i < subs.Length; i++)
             {
-                index.Add(int.Parse(subs[i]));
+                indices.Add(int.Parse(subs[i]));
             }
 
             for (int u = 0; u < carName.Length; u++)
             {
-                if (index.Exists(x => x == u)) 
+                if (indices.Exists(x => x == u)) 
                 {
                     if (carAvailability[u] != ItemAvailability.Available)
                     {
@@ -233,16 +233,16 @@ public class ItemManager : Singleton<ItemManager> {
         if (unlocked != string.Empty)
         {
             string[] subs = unlocked.Split(',');
-            List<int> index = new List<int>();
+            List<int> indices = new List<int>();
 
             for (int i = 0; i < subs.Length; i++)
             {
-                index.Add(int.Parse(subs[i]));
+                indices.Add(int.Parse(subs[i]));
             }
 
             for (int u = 0; u < gearName.Length; u++)
             {
-                if (index.Exists(x => x == u))
+                if (indices.Exists(x => x == u))
                 {
                     if (gearAvailability[u] != ItemAvailability.Available)
                     {
