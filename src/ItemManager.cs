@@ -378,11 +378,11 @@ public class ItemManager : Singleton<ItemManager> {
     {
         Rarity lastRarity = Rarity.Common;
 
-        for (int o = 0; o < 6; o++)
+        for (int pass = 0; pass < 6; pass++)
         {
             for (int i = 0; i < carMesh.Length; i++)
             {
-                switch (o)
+                switch (pass)
                 {
                     case 0:
                         {
@@ -459,11 +459,11 @@ public class ItemManager : Singleton<ItemManager> {
     {
         Rarity lastRarity = Rarity.Common;
 
-        for (int o = 0; o < 6; o++)
+        for (int pass = 0; pass < 6; pass++)
         {
             for (int i = 0; i < gearMesh.Length; i++)
             {
-                switch (o)
+                switch (pass)
                 {
                     case 0:
                         {
