@@ -166,8 +166,8 @@ public class GiftManager : Singleton<GiftManager>
 		currentDate = UnbiasedTime.Instance.Now();
 
 		string lastSysString = PlayerPrefs.GetString("sysString");
-		long temp = Convert.ToInt64(lastSysString);
-		DateTime lastDate = DateTime.FromBinary(temp);
+		long binary = Convert.ToInt64(lastSysString);
+		DateTime lastDate = DateTime.FromBinary(binary);
 
 		// Every opening is a session; the count is kept across openings.
 		playerSessions = PlayerPrefs.GetInt("PlayerSessions", 0) + 1;
@@ -179,8 +179,8 @@ public class GiftManager : Singleton<GiftManager>
 		currentDate = UnbiasedTime.Instance.Now();
 
 		string lastSysString = PlayerPrefs.GetString("sysString");
-		long temp = Convert.ToInt64(lastSysString);
-		DateTime lastDate = DateTime.FromBinary(temp);
+		long binary = Convert.ToInt64(lastSysString);
+		DateTime lastDate = DateTime.FromBinary(binary);
 
 		TimeSpan timeDif = currentDate.Subtract(lastDate);
 
