@@ -182,9 +182,7 @@ public class GiftManager : Singleton<GiftManager>
 		long binary = Convert.ToInt64(lastSysString);
 		DateTime lastDate = DateTime.FromBinary(binary);
 
-		TimeSpan timeDif = currentDate.Subtract(lastDate);
-
-		return timeDif;
+		return currentDate.Subtract(lastDate);
 	}
 
 	public void SetDate()
