@@ -12,7 +12,7 @@ using I2.Loc;
 public class FreeGiftScreen : GameScreen {
 	
 	#region PROPERTIES
-	private float someProperty;
+	private float shownCash;
 
 	private int giftedCash;
 	private int playerCash;
@@ -64,8 +64,8 @@ public class FreeGiftScreen : GameScreen {
 	{
 		// Counts from the old to the new balance over 1.4s, e.g. 500 plus 100 runs 500 to 600.
 		// Each drop reads the counter, and OnComplete writes the exact total.
-		someProperty = playerCash;
-		DOTween.To(x=> someProperty = x, (float)playerCash, (float)(playerCash + giftedCash), 1.4f).
+		shownCash = playerCash;
+		DOTween.To(x=> shownCash = x, (float)playerCash, (float)(playerCash + giftedCash), 1.4f).
 			OnComplete(()=> 
 			{
 				cashTxt.text = (playerCash + giftedCash).ToString();
@@ -78,7 +78,7 @@ public class FreeGiftScreen : GameScreen {
 			float waitTime = Random.Range(0.1f,0.3f);
 			float xPos = Random.Range(-20f,-30f);
 
-			cashTxt.text = Mathf.RoundToInt(someProperty).ToString();
+			cashTxt.text = Mathf.RoundToInt(shownCash).ToString();
 
 			GameObject drop = Instantiate(oilDrop, Vector3.zero, Quaternion.identity);
 			
