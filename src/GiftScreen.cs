@@ -112,9 +112,9 @@ public class GiftScreen : GameScreen
 
 			// Owned car and gear ids are joined into one list. The defaults apply when nothing is
 			// saved.
-			string[] split = PlayerPrefs.GetString("CarsOwned", "0").Split(new char[] {','});
-			string[] split2 = PlayerPrefs.GetString("GearsOwned", "0,5").Split(new char[] {','});
-			string[] concat = split.Concat(split2).ToArray();
+			string[] ownedCars = PlayerPrefs.GetString("CarsOwned", "0").Split(new char[] {','});
+			string[] ownedGears = PlayerPrefs.GetString("GearsOwned", "0,5").Split(new char[] {','});
+			string[] concat = ownedCars.Concat(ownedGears).ToArray();
 
 			Singleton<ItemManager>.Instance.itemsOwned = concat;
 			
