@@ -114,9 +114,8 @@ public class GiftScreen : GameScreen
 			// saved.
 			string[] ownedCars = PlayerPrefs.GetString("CarsOwned", "0").Split(new char[] {','});
 			string[] ownedGears = PlayerPrefs.GetString("GearsOwned", "0,5").Split(new char[] {','});
-			string[] concat = ownedCars.Concat(ownedGears).ToArray();
 
-			Singleton<ItemManager>.Instance.itemsOwned = concat;
+			Singleton<ItemManager>.Instance.itemsOwned = ownedCars.Concat(ownedGears).ToArray();
 			
 			Debug.Log("itemsowned="+Singleton<ItemManager>.Instance.itemsOwned.Length);
 
