@@ -49,11 +49,11 @@ public class OilScreen : GameScreen
         // the top.
         Scrollbar.value = 0.99f; // don't 1f because OnScrollChange doesn't trigger
         GetPricesData();
-        Vector3 tmp = LayoutGroup.localPosition;
+        Vector3 position = LayoutGroup.localPosition;
         // Resets the list's vertical offset on every entry, so the previous scroll position is not
         // kept.
-        tmp.y = -90;
-        LayoutGroup.localPosition = tmp;
+        position.y = -90;
+        LayoutGroup.localPosition = position;
     }
 
     public override void LeaveScreen(GameScreens newOne)
