@@ -185,16 +185,16 @@ public class MissionsModal : MonoBehaviour
             // resting spot so it is off screen.
             var time = animDuration + messageTime;
 			
-			Vector2 vectorFrom = new Vector2(-maskWidth * 1.5f, 0);
+			Vector2 vectorTo = new Vector2(-maskWidth * 1.5f, 0);
 
-            sequence.Insert(time, maskTransform.DOAnchorPos(vectorFrom, animDuration).SetEase(easeType)).SetUpdate(UpdateType.Normal, true);
+            sequence.Insert(time, maskTransform.DOAnchorPos(vectorTo, animDuration).SetEase(easeType)).SetUpdate(UpdateType.Normal, true);
 			
 			// From 3.5 s the container and scroll are put back, ready for the next banner.
 			time += animDuration;
 			
-			vectorFrom = new Vector2(0f, missionHeight);
+			vectorTo = new Vector2(0f, missionHeight);
 			
-			sequence.Insert(time, containerTransform.DOAnchorPos(vectorFrom, animDuration)).SetUpdate(UpdateType.Normal, true);
+			sequence.Insert(time, containerTransform.DOAnchorPos(vectorTo, animDuration)).SetUpdate(UpdateType.Normal, true);
 			
 			sequence.Insert(time, ScrollRect.DOHorizontalNormalizedPos(0f, scrollTime)).SetUpdate(UpdateType.Normal, true);
         }
