@@ -75,7 +75,7 @@ public class FreeGiftScreen : GameScreen {
 
 		for(int i = 0; i < 20; i++) 
 		{
-			float waitTime = Random.Range(0.1f,0.3f);
+			float fallTime = Random.Range(0.1f,0.3f);
 			float xPos = Random.Range(-20f,-30f);
 
 			cashTxt.text = Mathf.RoundToInt(shownCash).ToString();
@@ -85,7 +85,7 @@ public class FreeGiftScreen : GameScreen {
 			drop.GetComponent<RectTransform>().SetParent(freeGiftPanel, false);
 			drop.GetComponent<RectTransform>().anchoredPosition = new Vector2(xPos, 55f);
 
-			drop.GetComponent<RectTransform>().DOAnchorPos(new Vector2(xPos, -160f), waitTime);
+			drop.GetComponent<RectTransform>().DOAnchorPos(new Vector2(xPos, -160f), fallTime);
 
 			yield return new WaitForSeconds(0.1f);
 
