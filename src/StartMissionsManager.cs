@@ -62,14 +62,14 @@ public class StartMissionsManager : MonoBehaviour
         // differ.
         for (int i = 0; i < 3; i++)
         {
-            var mission = MissionManagerV2.Instance.GetMissionStatus(i);
+            var status = MissionManagerV2.Instance.GetMissionStatus(i);
 
-            if (!mission.Completed)
+            if (!status.Completed)
             {
 
 
-                missionsText[pos].text = mission.Text.ToUpper();
-                missionsPrize[pos].text = mission.Mission.Prize.ToString();
+                missionsText[pos].text = status.Text.ToUpper();
+                missionsPrize[pos].text = status.Mission.Prize.ToString();
                 missionsIconsImg[pos].sprite = MissionManagerV2.Instance.GetMissionSprite(i);
                 missionsCanvasGroup[pos].alpha = 1;
                 missionsCompletedImg[pos].enabled = false;
