@@ -561,8 +561,7 @@ public partial class GearScript : MonoBehaviour, IPUpdate
 
                                         if (go.layer == GameLayers.EnemyCarsLayer.Value)
                                         {
-                                            bool aU = EnemyCar.GetCar(go, out EnemyCar car);
-                                            if (aU)
+                                            if (EnemyCar.GetCar(go, out EnemyCar car))
                                             {
                                                 car.AddDamage(damage);
                                                 if (subCategory == SubCategory.SniperRifle)
@@ -649,8 +648,7 @@ public partial class GearScript : MonoBehaviour, IPUpdate
                                         GameObject go = hits[n].collider.gameObject;
                                         if (go.layer == GameLayers.EnemyCarsLayer.Value)
                                         {
-                                            bool aU = EnemyCar.GetCar(go, out EnemyCar car);
-                                            if (aU)
+                                            if (EnemyCar.GetCar(go, out EnemyCar car))
                                             {
                                                 car.AddDamage(damage);
                                                 // StopEnemyCar acts on the current target, not on
