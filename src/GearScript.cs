@@ -249,27 +249,27 @@ public partial class GearScript : MonoBehaviour, IPUpdate
     {
         car = CarScript.Instance;
 
-        // Socket indices 0 to 5 follow the enum order Front to Top. With NA, carSocketPos stays
+        // Each position takes the car socket of the same name. With NA, carSocketPos stays
         // unset, and every category then uses it.
         switch (gearSocketPos)
         {
             case GearSocketPos.Front:
-                carSocketPos = car.sockets[0];
+                carSocketPos = car.sockets[(int)CarScript.Sockets.FrontSocket];
                 break;
             case GearSocketPos.SideL:
-                carSocketPos = car.sockets[1];
+                carSocketPos = car.sockets[(int)CarScript.Sockets.SideSocketL];
                 break;
             case GearSocketPos.SideR:
-                carSocketPos = car.sockets[2];
+                carSocketPos = car.sockets[(int)CarScript.Sockets.SideSocketR];
                 break;
             case GearSocketPos.Rear:
-                carSocketPos = car.sockets[3];
+                carSocketPos = car.sockets[(int)CarScript.Sockets.RearSocket];
                 break;
             case GearSocketPos.Center:
-                carSocketPos = car.sockets[4];
+                carSocketPos = car.sockets[(int)CarScript.Sockets.CenterSocket];
                 break;
             case GearSocketPos.Top:
-                carSocketPos = car.sockets[5];
+                carSocketPos = car.sockets[(int)CarScript.Sockets.TopSocket];
                 break;
         }
 
@@ -317,7 +317,7 @@ public partial class GearScript : MonoBehaviour, IPUpdate
                 // The laser and nitro launcher keep their second particle at the rear socket.
                 if (subCategory == SubCategory.Laser || subCategory == SubCategory.NytroLauncher)
                 {
-                    secondParticle.transform.position = car.sockets[3].position;
+                    secondParticle.transform.position = car.sockets[(int)CarScript.Sockets.RearSocket].position;
                 }
 
                 break;
@@ -1078,8 +1078,8 @@ public partial class GearScript : MonoBehaviour, IPUpdate
                 Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.Mines, 0.5f, Vector3.zero, true, false);
                 break;
             case SubCategory.Barrel:
-                sideSocketL = car.sockets[1].transform.position;
-                sideSocketR = car.sockets[2].transform.position;
+                sideSocketL = car.sockets[(int)CarScript.Sockets.SideSocketL].transform.position;
+                sideSocketR = car.sockets[(int)CarScript.Sockets.SideSocketR].transform.position;
 
                 // Two barrels spawn 2 units outside the left and right side sockets, offset in the
                 // gear's rotation, and are thrown outward at 10 units/s.
