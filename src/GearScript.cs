@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public partial class GearScript : MonoBehaviour, IPUpdate
 {
-    private GearMoveTowardsPlayer gmtp;
+    private GearMoveTowardsPlayer rocket;
 
     public static GearScript Instance { get; private set; }
 
@@ -712,11 +712,11 @@ public partial class GearScript : MonoBehaviour, IPUpdate
                             rpg.SetActive(true);
 
                             //Sets damage & speed
-                            GearMoveTowardsPlayer.GMTPRef.TryGetValue(rpg, out gmtp);
-                            gmtp.damage = damage;
-                            gmtp.speed = projectileSpeed;
+                            GearMoveTowardsPlayer.GMTPRef.TryGetValue(rpg, out rocket);
+                            rocket.damage = damage;
+                            rocket.speed = projectileSpeed;
 
-                            gmtp.TargetLayer = GameLayers.EnemyCarsLayer.Value;
+                            rocket.TargetLayer = GameLayers.EnemyCarsLayer.Value;
 
                             if (projectileSpeed > 1.6f)
                             {
