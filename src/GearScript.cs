@@ -131,7 +131,7 @@ public partial class GearScript : MonoBehaviour, IPUpdate
     public float cooldownTimer = 0f;
     private float ricochetTimer;
 
-    private float shotPos;
+    private float shotAngle;
     private Vector3 castFrom;
     private Vector3 raycastDir;
     private Quaternion spreadAngle;
@@ -539,12 +539,12 @@ public partial class GearScript : MonoBehaviour, IPUpdate
                                 // For example, fireRadius 30 and fireBullets 3 give angles -15, -5
                                 // and 5. With fireBullets 0 the loop never runs, so this division
                                 // is never reached.
-                                shotPos = -(fireRadius / 2) + (i * (fireRadius / fireBullets));
+                                shotAngle = -(fireRadius / 2) + (i * (fireRadius / fireBullets));
 
                                 castFrom = transform.position + adjustment;
                                 raycastDir = (target.transform.position - transform.position);
                                 // Rotates about world up, in degrees.
-                                spreadAngle = Quaternion.AngleAxis(shotPos, new Vector3(0, 1, 0));
+                                spreadAngle = Quaternion.AngleAxis(shotAngle, new Vector3(0, 1, 0));
                                 _dir = spreadAngle * raycastDir;
 
 
