@@ -1210,12 +1210,12 @@ public partial class GearScript : MonoBehaviour, IPUpdate
             GameObject go = hits[i].gameObject;
             if (go.layer == GameLayers.EnemyCarsLayer.Value && EnemyCar.GetCar(go, out EnemyCar car))
             {
-                // emForce is the distance to the car, and dir has that same length. So the push
+                // carDistance is the distance to the car, and dir has that same length. So the push
                 // magnitude is 300000·d/(1+d). For example, d=4 gives 240000 and d=9 gives 270000,
                 // so nearer cars are pushed less and a car at the centre is not pushed at all.
-                float emForce = (transform.position - hits[i].transform.position).magnitude;
+                float carDistance = (transform.position - hits[i].transform.position).magnitude;
                 Vector3 dir = (go.transform.position - transform.position);
-                Vector3 pushVector = dir * (300000 / (1 + emForce));
+                Vector3 pushVector = dir * (300000 / (1 + carDistance));
 
                 Singleton<ParticleManager>.Instance.NewParticle(ParticleManager.Type.DamageEmp, hits[i].transform.position, null);
                 car.AddDamage(60);
