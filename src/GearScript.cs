@@ -1083,20 +1083,20 @@ public partial class GearScript : MonoBehaviour, IPUpdate
 
                 // Two barrels spawn 2 units outside the left and right side sockets, offset in the
                 // gear's rotation, and are thrown outward at 10 units/s.
-                GameObject go = Instantiate(particle, sideSocketL + transform.rotation * adjustmentL, Quaternion.identity);
-                GameObject go2 = Instantiate(particle, sideSocketR + transform.rotation * adjustmentR, Quaternion.identity);
+                GameObject leftBarrel = Instantiate(particle, sideSocketL + transform.rotation * adjustmentL, Quaternion.identity);
+                GameObject rightBarrel = Instantiate(particle, sideSocketR + transform.rotation * adjustmentR, Quaternion.identity);
 
-                go.GetComponent<Rigidbody>().velocity = -transform.right * 10f;
-                go2.GetComponent<Rigidbody>().velocity = transform.right * 10f;
+                leftBarrel.GetComponent<Rigidbody>().velocity = -transform.right * 10f;
+                rightBarrel.GetComponent<Rigidbody>().velocity = transform.right * 10f;
 
-                go.GetComponent<GearDropPhysics>().damage = damage;
-                go.GetComponent<GearDropPhysics>().persistence = persistence;
-                go2.GetComponent<GearDropPhysics>().damage = damage;
-                go2.GetComponent<GearDropPhysics>().persistence = persistence;
+                leftBarrel.GetComponent<GearDropPhysics>().damage = damage;
+                leftBarrel.GetComponent<GearDropPhysics>().persistence = persistence;
+                rightBarrel.GetComponent<GearDropPhysics>().damage = damage;
+                rightBarrel.GetComponent<GearDropPhysics>().persistence = persistence;
 
                 // Activated only after damage and persistence are set.
-                go.SetActive(true);
-                go2.SetActive(true);
+                leftBarrel.SetActive(true);
+                rightBarrel.SetActive(true);
                 Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.Nitroglycerin, 0.8f, Vector3.zero, true, true);
                 break;
             case SubCategory.NailsRain:
