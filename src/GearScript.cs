@@ -1193,9 +1193,9 @@ public partial class GearScript : MonoBehaviour, IPUpdate
     {
         // Color is a struct, so it is copied, changed and assigned back. Writing material.color.a
         // directly does not compile.
-        Color tempColor = material.color;
-        tempColor.a = value;
-        material.color = tempColor;
+        Color color = material.color;
+        color.a = value;
+        material.color = color;
     }    
 
     #region Scripted Treatment
