@@ -67,17 +67,17 @@ public class GearMoveTowardsPlayer : MonoBehaviour, IPUpdate
 			Singleton<ParticleManager>.Instance.NewParticle(ParticleManager.Type.CarExplosion, this.transform.position, null, true);
 			// Parenting makes the shrinking projectile move with the car it hit.
 			gameObject.transform.SetParent(collider.transform);
-			BulletTouchedPlayer();
+			BulletHit();
 		}
 		else if (layer != GameLayers.EnemyCarsLayer.Value && layer != GameLayers.CarsLayer.Value)
 		{
 			Singleton<ParticleManager>.Instance.NewParticle(ParticleManager.Type.CarExplosion, this.transform.position, null, true);
 			Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.Explosion, 0.5f, this.transform.position, false, true);
-			BulletTouchedPlayer();
+			BulletHit();
 		}
 	}
 
-	void BulletTouchedPlayer()
+	void BulletHit()
 	{
 		Destroy(GetComponent<BoxCollider>());
 		stop = true;
