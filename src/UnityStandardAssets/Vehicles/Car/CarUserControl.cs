@@ -87,15 +87,15 @@ namespace UnityStandardAssets.Vehicles.Car
             // unchanged.
             if (Input.touchCount == 1)
             {
-                var tch = Input.touches[0];
+                var touch = Input.touches[0];
 
-                if (tch.position.x < halfScreen)
+                if (touch.position.x < halfScreen)
                 {
                     if (touchPressureActive)
                     {
                         // Pressure steering maps up to 1.6 times full lock; values above 1 rely on
                         // the controller's handling.
-                        h = -(tch.pressure * 1.6f / tch.maximumPossiblePressure);
+                        h = -(touch.pressure * 1.6f / touch.maximumPossiblePressure);
                     }
                     else
                     {
@@ -103,11 +103,11 @@ namespace UnityStandardAssets.Vehicles.Car
                     }
                 }
                 else
-                if (tch.position.x > halfScreen)
+                if (touch.position.x > halfScreen)
                 {
                     if (touchPressureActive)
                     {
-                        h = (tch.pressure * 1.6f / tch.maximumPossiblePressure);
+                        h = (touch.pressure * 1.6f / touch.maximumPossiblePressure);
                     }
                     else
                     {
