@@ -172,11 +172,11 @@ namespace UnityStandardAssets.Vehicles.Car
             var _reverse = autoReverse || reverse;
             float drive = 0;
             float handbrake = 0;
-            var vel = rigidbody.velocity.sqrMagnitude;
+            var sqrSpeed = rigidbody.velocity.sqrMagnitude;
 
             // Moving against the chosen direction faster than 1 m/s brakes with the handbrake
             // instead of driving, so a direction change first stops the car.
-            if (Vector3.Dot(transform.forward * (_reverse ? -1 : 1), rigidbody.velocity) < 0 && vel > 1)
+            if (Vector3.Dot(transform.forward * (_reverse ? -1 : 1), rigidbody.velocity) < 0 && sqrSpeed > 1)
             {
                 handbrake = 1;
             }
@@ -203,7 +203,7 @@ namespace UnityStandardAssets.Vehicles.Car
                     // Reverse boost scales with how far squared speed sits below TurboSpeed
                     // squared, e.g. TurboSpeed 5 at rest gives 1 clamped, so multiplier 6; it
                     // falls to 1 as speed nears 5.
-                    _turbo = (Mathf.Clamp01((TurboSpeed * TurboSpeed - vel) / TurboSpeed));
+                    _turbo = (Mathf.Clamp01((TurboSpeed * TurboSpeed - sqrSpeed) / TurboSpeed));
                     _turbo = _turbo * TurboSpeed + 1;
                 }
 
