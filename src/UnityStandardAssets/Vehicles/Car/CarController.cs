@@ -227,8 +227,7 @@ namespace UnityStandardAssets.Vehicles.Car
         private float CapSpeed()
         {
             var capSpeed = this.MaxSpeed;
-            var speedType = this.m_SpeedType;
-            switch (speedType)
+            switch (this.m_SpeedType)
             {
                 case Rebirth_SpeedType.MPH:
 
