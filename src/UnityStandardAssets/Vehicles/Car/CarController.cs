@@ -352,10 +352,8 @@ namespace UnityStandardAssets.Vehicles.Car
         {
             // helps the car stay on track when friction is low
 
-            var transformForward = this.transformForward;
-            var velocity = this.velocity3;
             if (this.velocity < 5) return steering;
-            Quaternion velRotation = UnityEngine.Quaternion.LookRotation(velocity, Vector3.up);
+            Quaternion velRotation = UnityEngine.Quaternion.LookRotation(this.velocity3, Vector3.up);
             Quaternion transRotation = UnityEngine.Quaternion.LookRotation(transformForward, Vector3.up);
             var angle = UnityEngine.Quaternion.Angle(velRotation, transRotation);
             var angularVelocity = this.m_Rigidbody.angularVelocity;
