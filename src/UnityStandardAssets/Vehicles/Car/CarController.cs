@@ -408,12 +408,12 @@ namespace UnityStandardAssets.Vehicles.Car
             c = UnityEngine.Mathf.Lerp(0, c, UnityEngine.Mathf.Clamp01(this.velocity / 5));
             for (int i = 2; i < 4; i++)
             {
-                bool grounded = false;
+                bool slipping = false;
                 WheelHit wheelHit;
                 m_WheelColliders[i].GetGroundHit(out wheelHit);
-                var leftSlip = UnityEngine.Mathf.Abs(wheelHit.sidewaysSlip) - m_SlipLimit;
-                if (leftSlip >= 0) grounded = true;
-                if (grounded)
+                var excessSlip = UnityEngine.Mathf.Abs(wheelHit.sidewaysSlip) - m_SlipLimit;
+                if (excessSlip >= 0) slipping = true;
+                if (slipping)
                 {
                     if (!AnySkidSoundPlaying())
                     {
