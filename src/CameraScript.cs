@@ -14,7 +14,7 @@ public class CameraScript : Singleton<CameraScript>, IPUpdate
 	protected Quaternion lastStartRotation;
 	protected float lerpTimer = 0f;
 	public float distance;
-	float distanceSpeed;
+	float currentDistance;
 	float startDistance;
 
 	public float cameraShakeAmount;
@@ -69,12 +69,12 @@ public class CameraScript : Singleton<CameraScript>, IPUpdate
 		GameManager.WillChangeScene -= SetActiveScene;
 		GameManager.WillChangeScene += SetActiveScene;
 		startDistance = 100;
-		distanceSpeed = 100;
+		currentDistance = 100;
 
 		if (GameManager.LoadedGameScene == GameManager.GameScene.Arena)
-			adjustment = new Vector3(distanceSpeed / 1.5f, distanceSpeed, distanceSpeed / 1.5f);
+			adjustment = new Vector3(currentDistance / 1.5f, currentDistance, currentDistance / 1.5f);
 		else
-			adjustment = new Vector3(distanceSpeed / 1.5f, distanceSpeed, -distanceSpeed / 1.5f);
+			adjustment = new Vector3(currentDistance / 1.5f, currentDistance, -currentDistance / 1.5f);
 
 		if (CarScript.Instance == null)
 		{
@@ -121,12 +121,12 @@ public class CameraScript : Singleton<CameraScript>, IPUpdate
 
 				// A 5% step per frame smooths the zoom. At 40 m/s the target distance is 30 + 40 ×
 				// 0.75 = 60.
-				distanceSpeed = Mathf.Lerp(distanceSpeed, distance, 0.05f);
+				currentDistance = Mathf.Lerp(currentDistance, distance, 0.05f);
 
 				if (GameManager.LoadedGameScene == GameManager.GameScene.Arena)
-					adjustment = new Vector3(distanceSpeed / 1.5f, distanceSpeed, distanceSpeed / 1.5f);
+					adjustment = new Vector3(currentDistance / 1.5f, currentDistance, currentDistance / 1.5f);
 				else
-					adjustment = new Vector3(distanceSpeed / 1.5f, distanceSpeed, -distanceSpeed / 1.5f);
+					adjustment = new Vector3(currentDistance / 1.5f, currentDistance, -currentDistance / 1.5f);
 
 				// Outside this height band the target stays at the current pose, so the camera
 				// freezes rather than following the car.

@@ -18,7 +18,7 @@ public class Rebirth_CameraScript : Singleton<Rebirth_CameraScript>
     Vector3 adjustment = new Vector3(25f, 50, -25);
     float startDistance;
     public float distance;
-    float distanceSpeed;
+    float currentDistance;
     readonly float distMultiplier = 0.75f;
     #endregion
 
@@ -61,7 +61,7 @@ public class Rebirth_CameraScript : Singleton<Rebirth_CameraScript>
     public void Init()
     {
         startDistance = 100f;
-        distanceSpeed = 100;
+        currentDistance = 100;
 
         // With startDistance 100 the offset is about (66.7, 100, -66.7); Update later uses a
         // positive Z offset.
@@ -100,9 +100,9 @@ public class Rebirth_CameraScript : Singleton<Rebirth_CameraScript>
 
         // Eases 5% toward the target each frame, so the zoom smooths sudden speed changes at a
         // frame-rate-dependent rate.
-        distanceSpeed = Mathf.Lerp(distanceSpeed, distance, 0.05f);
+        currentDistance = Mathf.Lerp(currentDistance, distance, 0.05f);
 
-        adjustment = new Vector3(distanceSpeed / 1.5f, distanceSpeed, distanceSpeed / 1.5f);
+        adjustment = new Vector3(currentDistance / 1.5f, currentDistance, currentDistance / 1.5f);
 
         // The follow position updates only while the car's height lies between -10 and 40; outside
         // it the camera keeps its current pose.
