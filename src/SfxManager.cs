@@ -412,12 +412,12 @@ public class SfxManager : Singleton<SfxManager> {
 
         // Volume and pitch are set after Play, so they override anything left on a reused source
         // from its previous use.
-        AudioSource tmp = PlayClipAt(sfx, pos, isEverywhere, minDistance, type);
-        tmp.volume = vol;
+        AudioSource source = PlayClipAt(sfx, pos, isEverywhere, minDistance, type);
+        source.volume = vol;
         if (variablePitch) {
             // A pitch of 0.9 to 1.1 varies repeated shots; a reused source keeps the last pitch
             // when variablePitch is false.
-            tmp.pitch = Random.Range(0.9f, 1.1f);
+            source.pitch = Random.Range(0.9f, 1.1f);
         }
     }
 
