@@ -428,7 +428,7 @@ public class SfxManager : Singleton<SfxManager> {
     AudioSource aSource;
 
     GameObject requestedSfx;
-    GameObject tempGO;
+    GameObject sfxObject;
 
     /// <summary>
     /// Reuses an idle object for this type or creates a new one, sets 3D settings and mute, plays,
@@ -440,19 +440,19 @@ public class SfxManager : Singleton<SfxManager> {
         GameObject requestedSfx = GetSFXFromPool(type);
 
         if (requestedSfx == null) {
-            tempGO = new GameObject("TempAudio");
+            sfxObject = new GameObject("TempAudio");
             // create the temp object
-            tempGO.transform.parent = poolParent;
-            tempGO.transform.position = pos;
+            sfxObject.transform.parent = poolParent;
+            sfxObject.transform.position = pos;
             // set its position
-            aSource = tempGO.AddComponent<AudioSource>();
+            aSource = sfxObject.AddComponent<AudioSource>();
             // add an audio source
             aSource.clip = clip;
         }
         else {
-            tempGO = requestedSfx;
-            tempGO.SetActive(true);
-            tempGO.transform.position = pos;
+            sfxObject = requestedSfx;
+            sfxObject.SetActive(true);
+            sfxObject.transform.position = pos;
             aSource = requestedSfx.GetComponent<AudioSource>();
             aSource.clip = clip;
         }
@@ -485,7 +485,7 @@ public class SfxManager : Singleton<SfxManager> {
 
         // The wait uses the clip length at normal pitch, so a lowered pitch can still be sounding
         // when the object is disabled.
-        StartCoroutine(RecycleSFX(tempGO, type, clip.length));
+        StartCoroutine(RecycleSFX(sfxObject, type, clip.length));
 
         return aSource;
     }
