@@ -94,8 +94,8 @@ public class WheelTrailRenderer : MonoBehaviour
     {
         // Runs after AddStep, so index is the oldest slot. Alpha ramps up from the oldest quad,
         // and the newest FadeStartSteps quads get full BaseColor.
-        var alpha = Steps + index;
-        var fadeStart = alpha - FadeStartSteps;
+        var end = Steps + index;
+        var fadeStart = end - FadeStartSteps;
 
 
         // Alpha rises twice per quad. With alpha 1 and Steps 100: +0.04 per quad, full after 25
@@ -115,7 +115,7 @@ public class WheelTrailRenderer : MonoBehaviour
             colors[startI + 3] = currentDiffColor;
         }
 
-        for (int i = fadeStart; i < alpha; i++)
+        for (int i = fadeStart; i < end; i++)
         {
             for (int f = 0; f < 4; f++)
             {
