@@ -262,7 +262,7 @@ public class ParticleManager : Singleton<ParticleManager>
         return requestedParticle;
     }
 
-    IEnumerator RecycleParticle(GameObject obj, Queue<GameObject> qgo, float lenght)
+    IEnumerator RecycleParticle(GameObject obj, Queue<GameObject> queue, float lenght)
     {
         yield return new WaitForSeconds(lenght);
         // An object destroyed in the meantime, for example together with the car it was attached
@@ -273,7 +273,7 @@ public class ParticleManager : Singleton<ParticleManager>
             // Moved back under the shared parent, so destroying its last parent cannot take the
             // pooled object with it.
             obj.transform.SetParent(particlesParent);
-            qgo.Enqueue(obj);
+            queue.Enqueue(obj);
         }
     }
     #endregion
