@@ -459,12 +459,12 @@ public class CarScript : MonoBehaviour
     public float StopScoreTimeWhenInNonWalkableArea = 2f;
     protected void UpdateIsInWalkableArea()
     {
-        Vector3 frontPosition = transform.position;
+        Vector3 carPosition = transform.position;
         NavMeshHit hit;
         float mult = 1;
         // Casts straight down 10 units from the car's own position; a ray stopped short of its end
         // (no mesh under the car to trace on) counts as outside the walkable area.
-        if (NavMesh.Raycast(frontPosition, frontPosition + Vector3.down * 10f, out hit, NavMesh.AllAreas))
+        if (NavMesh.Raycast(carPosition, carPosition + Vector3.down * 10f, out hit, NavMesh.AllAreas))
         {
             mult = -1;
         }
