@@ -85,13 +85,13 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
 
     private EnemyGearScript.FireSequence fireSequence;
 
-    private GearMoveTowardsPlayer gmtp;
+    private GearMoveTowardsPlayer rocket;
 
     private float _gearRate;
     private float fireRateTimer;
     private float shotRateTimer;
     private float cooldownTimer;
-    private float shotPos;
+    private float shotAngle;
     private Vector3 castFrom;
     private Vector3 raycastDir;
     private Quaternion spreadAngle;
@@ -264,13 +264,13 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
                         {
                             // In degrees, each pellet at the middle of its share of the spread. With
                             // fireRadius 30 and fireBullets 3, the offsets are -10, 0 and 10.
-                            shotPos = -fireRadius / 2f + (i + 0.5f) * fireRadius / fireBullets;
+                            shotAngle = -fireRadius / 2f + (i + 0.5f) * fireRadius / fireBullets;
 
                             castFrom = transform.position + adjustment;
                             raycastDir = target.transform.position - transform.position;
 
                             // Spread rotates about world up, so pellets fan out horizontally only.
-                            spreadAngle = Quaternion.AngleAxis(shotPos, new Vector3(0, 1f, 0));
+                            spreadAngle = Quaternion.AngleAxis(shotAngle, new Vector3(0, 1f, 0));
                             _dir = spreadAngle * raycastDir;
 
                             // Only the direction of this vector counts. This overload casts with
@@ -329,9 +329,9 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
 
                         // Damage and target layer are set on the projectile's component, looked up
                         // by its instance.
-                        GearMoveTowardsPlayer.GMTPRef.TryGetValue(proj, out gmtp);
-                        gmtp.damage = damage;
-                        gmtp.TargetLayer = GameLayers.CarsLayer.Value;
+                        GearMoveTowardsPlayer.GMTPRef.TryGetValue(proj, out rocket);
+                        rocket.damage = damage;
+                        rocket.TargetLayer = GameLayers.CarsLayer.Value;
 
                         Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.RPG, 0.3f, transform.position, false, true);
 
