@@ -230,10 +230,8 @@ public class AdManager
     /// </summary>
     private bool IsTimeOver()
     {
-        var elapsed = symeFenSDKManager.Instance.utils.GetTimestamp(TIMESTAMP_TAG) != default(DateTime) ? 
+        return symeFenSDKManager.Instance.utils.GetTimestamp(TIMESTAMP_TAG) != default(DateTime) ? 
         DateTime.Now > symeFenSDKManager.Instance.utils.GetTimestamp(TIMESTAMP_TAG).AddMinutes(symeFenSDKManager.Instance.constants.configs.kInternalInterstitialInterval) : true;
-
-        return elapsed;
     }
 
     private bool AreAllRepeatCountersCapped()
