@@ -87,8 +87,7 @@ public class MapScreen : GameScreen
         {
             MapName.text = data.Name;
             MapDescription.text = data.Description;
-            var score = GameManager.GetTopScore(scene);
-            MapScore.text = ScriptLocalization.Get("UI/TopScore") + " " + score;
+            MapScore.text = ScriptLocalization.Get("UI/TopScore") + " " + GameManager.GetTopScore(scene);
             PlayButton.gameObject.SetActive(!data.Locked);
             MapScore.gameObject.SetActive(!data.Locked);
             // Colours and scales ease by 3 units per unscaled second, so they keep animating while
@@ -156,16 +155,16 @@ public class MapScreen : GameScreen
         //for touch and for mouse
         if (Input.touchCount > 0)
         {
-            var t = Input.GetTouch(0);
+            var touch = Input.GetTouch(0);
             firstElementSelected = false;
 
-            if (t.phase == TouchPhase.Began)
+            if (touch.phase == TouchPhase.Began)
             {
-                startPosition = t.position;
+                startPosition = touch.position;
             }
             // Counts as a tap only when the release point matches the press point exactly. Any
             // drag at all suppresses the play action.
-            if (t.phase == TouchPhase.Ended && Vector2.Distance(startPosition, t.position) < Mathf.Epsilon)
+            if (touch.phase == TouchPhase.Ended && Vector2.Distance(startPosition, touch.position) < Mathf.Epsilon)
             {
                 ButtonPressed();
             }
