@@ -36,9 +36,9 @@ public class ReloadScreen : GameScreen
         logoTransform.localScale = new Vector3(0.9f,0.9f,1f);
         logoImg.color = new Color(1f, 1f, 1f, 0f);
         bgImg.color = new Color32(51, 51, 51, 0);
-        var c = haloImg.color;
-        c.a = 0f;
-        haloImg.color = c;
+        var haloColor = haloImg.color;
+        haloColor.a = 0f;
+        haloImg.color = haloColor;
 
         introSequence = DOTween.Sequence();
         // SetUpdate(true) uses unscaled time, so the intro runs even while the game is paused.
