@@ -493,19 +493,19 @@ public class GameManager : Singleton<GameManager>
         yield return new WaitForEndOfFrame();
         Debug.Log("[CHECK] Checking for starting error.");
 
-        bool _error = false;
-        string _errorMsg = string.Empty;
+        bool error = false;
+        string errorMsg = string.Empty;
         // Until scene 1 reports loaded, a fresh copy of this check is started for the next end of
         // frame.
         if (SceneManager.GetSceneAt(1).isLoaded)
         {
             // A car already flagged as started right after the load counts as a starting error.
-            _error = CarScript.Instance.started;
-            _errorMsg = "Car has started.";
+            error = CarScript.Instance.started;
+            errorMsg = "Car has started.";
 
-            if (_error == true)
+            if (error == true)
             {
-                Debug.LogError("[ERROR] Something's gone wrong: " + _errorMsg + " Last scene was reloaded");
+                Debug.LogError("[ERROR] Something's gone wrong: " + errorMsg + " Last scene was reloaded");
                 ChangeScene(LoadedGameScene);
                 StopCoroutine(CheckForStartingError());
             }
@@ -629,10 +629,10 @@ public class GameManager : Singleton<GameManager>
         // jump from 90 to 260 spawns both enemies in one call.
         while (this.spawnEventIndex < spawnEvents.Length)
         {
-            var e = spawnEvents[spawnEventIndex];
-            if (e.TargetScore >= previousScore && e.TargetScore < newScore)
+            var spawnEvent = spawnEvents[spawnEventIndex];
+            if (spawnEvent.TargetScore >= previousScore && spawnEvent.TargetScore < newScore)
             {
-                EnemyManager.Instance.SpawnEnemy(e.EnemyToSpawn);
+                EnemyManager.Instance.SpawnEnemy(spawnEvent.EnemyToSpawn);
                 spawnEventIndex++;
             }
             else { break; }
