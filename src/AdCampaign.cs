@@ -75,8 +75,8 @@ public class AdCampaign {
         }
     }
 
-    private void StorePNG (byte[] bArr) {
-        File.WriteAllBytes (this.PNGCachePath, bArr);
+    private void StorePNG (byte[] bytes) {
+        File.WriteAllBytes (this.PNGCachePath, bytes);
         symeFenSDKManager.Instance.utils.DebugLog ("PNG successfully saved to " + this.PNGCachePath);
     }
 
@@ -135,10 +135,10 @@ public class AdCampaign {
     }
 
     private bool ValidRepeatCounter () {
-        int cValue = PlayerPrefs.GetInt (this.repeatCounterKey, 0);
+        int counter = PlayerPrefs.GetInt (this.repeatCounterKey, 0);
         // Once ShiftRepeatCounter has reached repeatValue, this returns false until
         // ResetRepeatValue.
-        return cValue < repeatValue;
+        return counter < repeatValue;
     }
 
     public void ResetRepeatValue () {
