@@ -39,13 +39,13 @@ public class AdManager
 
             if (lastCacheTime == default(DateTime) ||
                 DateTime.Now >= lastCacheTime.AddMinutes(symeFenSDKManager.Instance.constants.configs.kJsonCacheLimit))
-                RequestJsonFormServer();
+                RequestJsonFromServer();
         }
         else
-            RequestJsonFormServer();
+            RequestJsonFromServer();
     }
 
-    private void RequestJsonFormServer()
+    private void RequestJsonFromServer()
     {
         string os_version = SystemBridge.GetOSVersion();
 
@@ -259,7 +259,7 @@ public class AdManager
         // kInternalInterstitialDelay.
         currentAd = ad;
         
-        symeFenSDKManager.Instance.utils.ExecuteCoroutine((Utils.FunctionDelayed)ad.ShowInterstitial,
+        symeFenSDKManager.Instance.utils.ExecuteCoroutine(ad.ShowInterstitial,
             symeFenSDKManager.Instance.constants.configs.kInternalInterstitialDelay);
     }
 
