@@ -14,9 +14,7 @@ public class LogoSwap : MonoBehaviour {
     /// </summary>
     private void Awake()
     {
-        string language = LocalizationManager.CurrentLanguageCode;
-
-        switch (language)
+        switch (LocalizationManager.CurrentLanguageCode)
         {
             case "zh":
             {
