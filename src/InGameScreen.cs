@@ -249,18 +249,17 @@ public class InGameScreen : GameScreen, IPUpdate
 
     public void StartGame()
     {
-		var sceneSnapshot = LT_SceneSnapshot.instance;
 		// Timed snapshot of 120 s; EnterScreen ends it if it is still running.
-		LiveTune.StartTimedSnapshot(sceneSnapshot.snapshotName, 120);
+		LiveTune.StartTimedSnapshot(LT_SceneSnapshot.instance.snapshotName, 120);
 
 
 	    // Alpha is forced to 1 first so the fade always runs from fully visible, even if the
 	    // OnEnable fade-in has not finished.
-	    var _logo = logo.GetComponent<Image>();
-		    var tempLogoColor = _logo.color;
-		    tempLogoColor.a = 1;
-		    _logo.color = tempLogoColor;
-	    _logo.DOFade(0, 0.5f);
+	    var logoImage = logo.GetComponent<Image>();
+		    var logoColor = logoImage.color;
+		    logoColor.a = 1;
+		    logoImage.color = logoColor;
+	    logoImage.DOFade(0, 0.5f);
         // SmokyGear increments smokeSelection and NitroGear increments nitroSelection.
         if(PlayerPrefs.GetInt("ActiveGear", 0) == (int)GearScript.Perks.SmokyGear)
         {
@@ -455,16 +454,16 @@ public class InGameScreen : GameScreen, IPUpdate
 
         // set selectItemBtn fade animation
         selectItemBtnImg.DOKill();
-        Color tempColor = selectItemBtnImg.color;
-        tempColor.a = 1;
-        selectItemBtnImg.color = tempColor;
+        Color color = selectItemBtnImg.color;
+        color.a = 1;
+        selectItemBtnImg.color = color;
         selectItemBtnImg.DOFade(0.1f, 0.5f).SetEase(Ease.InSine).SetLoops(-1, LoopType.Yoyo);
 
         // select select map btn animation
         selectMapBtnImg.DOKill();
-        tempColor = selectMapBtnImg.color;
-        tempColor.a = 1;
-        selectMapBtnImg.color = tempColor;
+        color = selectMapBtnImg.color;
+        color.a = 1;
+        selectMapBtnImg.color = color;
         // The half-second delay offsets the map button's pulse from the item button's.
         selectMapBtnImg.DOFade(0.1f, 0.5f).SetEase(Ease.InSine).SetLoops(-1, LoopType.Yoyo).SetDelay(0.5f);
 
@@ -485,12 +484,12 @@ public class InGameScreen : GameScreen, IPUpdate
                 StartMissionsManager.Instance.ShowMissions();
         }
 
-        var _logo = logo.GetComponent<Image>();
-        var tempLogoColor = _logo.color;
-        tempLogoColor.a = 0;
-        _logo.color = tempLogoColor;
-        _logo.DOKill();
-        _logo.DOFade(1, 0.5f);
+        var logoImage = logo.GetComponent<Image>();
+        var logoColor = logoImage.color;
+        logoColor.a = 0;
+        logoImage.color = logoColor;
+        logoImage.DOKill();
+        logoImage.DOFade(1, 0.5f);
 
 		driveInfo.SetActive(false);
 		startButtons.SetActive(true);
