@@ -29,8 +29,8 @@ public class MapManager : ItemManager {
                 int tileIndex = int.Parse(colTxt[j]);
                 Vector3 tilePosition = new Vector3(i * tileSize, 0, j * tileSize);
                 tileId[i, j] = tileIndex;
-                GameObject go = Instantiate(tiles[tileIndex], tilePosition, Quaternion.Euler(new Vector3(90, 0, 0)));
-                go.transform.localScale = new Vector3(tileSize, tileSize, 1);
+                GameObject tile = Instantiate(tiles[tileIndex], tilePosition, Quaternion.Euler(new Vector3(90, 0, 0)));
+                tile.transform.localScale = new Vector3(tileSize, tileSize, 1);
             }
         } 
 		
