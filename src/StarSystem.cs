@@ -19,11 +19,11 @@ public class StarSystem : MonoBehaviour
 
     private CanvasGroup _canvasGroup;
 
+    private float panelHeight = 40f;
     /// <summary>
     /// The panel width grows by panelSize for every two levels; for example playerStars 3 gives 50
     /// * (3 / 2 + 1) = 100 wide.
     /// </summary>
-    private float panelHeight = 40f;
     private float panelSize = 50f;
 
 
