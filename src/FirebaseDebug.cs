@@ -16,11 +16,11 @@ public class FirebaseDebug : MonoBehaviour
         FirebaseMessaging.TokenReceived -= OnTokenReceived;
     }
 
-    public void OnTokenReceived(object sender, Firebase.Messaging.TokenReceivedEventArgs token)
+    public void OnTokenReceived(object sender, Firebase.Messaging.TokenReceivedEventArgs args)
     {
         // Expects a Text component on this same GameObject.
         Text buttonText = gameObject.GetComponent<Text>();
-        buttonText.text = "Firebase token: " + token.Token;
+        buttonText.text = "Firebase token: " + args.Token;
     }
 
 }
