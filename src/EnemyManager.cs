@@ -113,13 +113,13 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
     protected void Awake() {
         //Determina los posibles sockets a los que se apuntará en cada escena
         if (GameManager.LoadedGameScene == GameManager.GameScene.Arena) {
-            possibleSockets = new int[] { 0, 1, 2 };
+            possibleSockets = new int[] { (int)CarScript.Sockets.FrontSocket, (int)CarScript.Sockets.SideSocketL, (int)CarScript.Sockets.SideSocketR };
         }
         else if (GameManager.LoadedGameScene == GameManager.GameScene.Diekar) {
-            possibleSockets = new int[] { 1, 2 };
+            possibleSockets = new int[] { (int)CarScript.Sockets.SideSocketL, (int)CarScript.Sockets.SideSocketR };
         }
         else {
-            possibleSockets = new int[] { 0, 3, 4 };
+            possibleSockets = new int[] { (int)CarScript.Sockets.FrontSocket, (int)CarScript.Sockets.RearSocket, (int)CarScript.Sockets.CenterSocket };
         }
 
         _instance = this;
