@@ -218,9 +218,9 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
         }
 
         // A positive offset spawns ahead of the car's travel direction, a negative one behind it.
-        Vector3 modif;
+        Vector3 offset;
         if (GameManager.LoadedGameScene == GameManager.GameScene.Arena) {
-            modif =  - dir * radius;
+            offset =  - dir * radius;
         }
         else if (GameManager.LoadedGameScene == GameManager.GameScene.Diekar) {
             switch (id) {
@@ -229,27 +229,27 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
                 case Enemy.Man:
                 case Enemy.CommonA:
                 case Enemy.CommonB: {
-                    modif = dir * radius;
+                    offset = dir * radius;
                     break;
                 }
                 default: {
-                    modif = -dir * radius;
+                    offset = -dir * radius;
                     break;
                 }
             }
         }
         else {
-            modif = dir * radius;
+            offset = dir * radius;
         }
 
         //Solo aplica un random al ángulo si no es el Gargantua
         if (id != Enemy.Gargantua) {
-            modif = Quaternion.AngleAxis(UnityEngine.Random.Range(-angle, angle), Vector3.up) * modif;
+            offset = Quaternion.AngleAxis(UnityEngine.Random.Range(-angle, angle), Vector3.up) * offset;
         }
 
         // The offset is not normalised, but GetPoint normalises the ray direction, so the point
         // lies exactly radius away.
-        var ray = new Ray(carTransform.position, modif);
+        var ray = new Ray(carTransform.position, offset);
         var rayPosition = ray.GetPoint(radius);
 
         if (WalkablePointToSpawn(rayPosition, target, out var walkablePoint, out var rotation)) {
@@ -371,9 +371,9 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate {
     /// </summary>
     public bool WalkablePointToSpawn(Vector3 center, Transform lookAt, out Vector3 result, out Quaternion rotation) {
         rotation = Quaternion.identity;
-        var vector = center + UnityEngine.Random.insideUnitSphere * 30;
+        var samplePoint = center + UnityEngine.Random.insideUnitSphere * 30;
 
-        if (NavMesh.SamplePosition(vector, out var navMeshHit, 5.0f, NavMesh.AllAreas)) {
+        if (NavMesh.SamplePosition(samplePoint, out var navMeshHit, 5.0f, NavMesh.AllAreas)) {
             float angle;
             if (lookAt != null) {
                 // Atan2(x, z) gives the yaw toward lookAt measured from +Z, matching Unity's
