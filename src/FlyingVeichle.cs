@@ -184,9 +184,7 @@ public class FlyingVeichle : MonoBehaviour, IPUpdate, IPFixedUpdate
 
         Vector3 dir;
 
-        Vector3 targetVelocity = target.velocity;
-
-        if (targetVelocity.magnitude > 5)
+        if (target.velocity.magnitude > 5)
         {
             dir = target.velocity.normalized;
         }
