@@ -32,10 +32,9 @@ public class InteractiveObject : MonoBehaviour
     protected bool EvaluateGo(GameObject go)
     {
         // Layer 9 gives bit 512; a nonzero AND means the mask includes that layer.
-        var layer = 1 << go.layer;
-        var interLayer = InteractionMask.value;
+        var layerBit = 1 << go.layer;
 
-        return (layer & interLayer) != 0;
+        return (layerBit & InteractionMask.value) != 0;
     }
 
     protected virtual void Interact(GameObject go)
