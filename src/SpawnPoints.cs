@@ -27,10 +27,10 @@ public class SpawnPoints : MonoBehaviour
         if (points != null && points.Transforms != null)
         {
             // Range with ints excludes the maximum. An empty array still makes index 0 throw.
-            var position = points.Transforms[UnityEngine.Random.Range(0,points.Transforms.Length)];
+            var point = points.Transforms[UnityEngine.Random.Range(0,points.Transforms.Length)];
             // As a side effect this rotates the car to the point's local angles.
-            CarScript.Instance.transform.eulerAngles = position.localEulerAngles;
-            return position.position;
+            CarScript.Instance.transform.eulerAngles = point.localEulerAngles;
+            return point.position;
         }
         return Vector3.zero;
     }
