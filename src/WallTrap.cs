@@ -10,7 +10,7 @@ public class WallTrap : Singleton<WallTrap> {
     private WallTrap[] _wallTraps;
 
     private Vector3 _pos;
-    private Vector3 _dir;
+    private Vector3 _destination;
 
     public GameObject wall;
     public float wallHeight;
@@ -48,7 +48,7 @@ public class WallTrap : Singleton<WallTrap> {
             // Direction is chosen from the current height: sunk means rise to y 0, up means sink
             // to -wallHeight.
             if (wall.transform.localPosition.y <= -wallHeight) {
-                _dir = new Vector3(_pos.x, 0, _pos.z);
+                _destination = new Vector3(_pos.x, 0, _pos.z);
                 isUp = true;
             }
         }
@@ -56,13 +56,13 @@ public class WallTrap : Singleton<WallTrap> {
         if (isUp) {
             // Exact comparison works because _pos is set to the Lerp end point once t reaches 1.
             if (wall.transform.localPosition.y == 0) {
-                _dir = new Vector3(_pos.x, -wallHeight, _pos.z);
+                _destination = new Vector3(_pos.x, -wallHeight, _pos.z);
                 isUp = false;
             }
         }
 
-        // Lerp clamps t, so a frame overshooting 1 still lands exactly on _dir.
-        wall.transform.localPosition = Vector3.Lerp(_pos, _dir, t += Time.deltaTime * speed);
+        // Lerp clamps t, so a frame overshooting 1 still lands exactly on _destination.
+        wall.transform.localPosition = Vector3.Lerp(_pos, _destination, t += Time.deltaTime * speed);
 
         if (t >= 1f) {
             _pos = wall.transform.localPosition;
