@@ -513,7 +513,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
         }
     }
 
-    public void SetDamage(float damage, bool frieldyFire)
+    public void SetDamage(float damage, bool friendlyFire)
     {
         // Returning before CarDamage is written means damage taken while invulnerable is never
         // stored, not just never applied.
@@ -564,14 +564,14 @@ public class EnemyCar : MonoBehaviour, IPUpdate
 
             if (OnCarDamaged != null)
             {
-                OnCarDamaged(frieldyFire, damageDealt);
+                OnCarDamaged(friendlyFire, damageDealt);
             }
         }
     }
 
-    public void AddDamage(float damage, bool frieldyFire = false)
+    public void AddDamage(float damage, bool friendlyFire = false)
     {
-        SetDamage(CarDamage + damage, frieldyFire);
+        SetDamage(CarDamage + damage, friendlyFire);
     }
 
     public void ShowParticleSystem(ParticleSystem ps, bool show)
