@@ -1068,7 +1068,6 @@ public class EnemyCar : MonoBehaviour, IPUpdate
 
     private IEnumerator CheckForSparkles()
     {
-        ParticleSystem sparklesParticles = Singleton<ParticleManager>.Instance.pDamageExplosion.GetComponent<ParticleSystem>();
         GameObject sparkleGO = Singleton<ParticleManager>.Instance.pDamageExplosion.gameObject;
 
         yield return new WaitForSeconds(Singleton<ParticleManager>.Instance.pDamageExplosion.GetComponent<ParticleSystem>().main.duration);
