@@ -32,15 +32,15 @@ public class IcePool : InteractiveObject
         // A layer that passes the mask but is neither car layer is ignored.
         if (go.layer == GameLayers.CarsLayer.Value)
         {
-            CarScript cs;
-            if (CarScript.GetCar(go, out cs))
-                cs.EnterIcePool(this);
+            CarScript car;
+            if (CarScript.GetCar(go, out car))
+                car.EnterIcePool(this);
         }
         else if (go.layer == GameLayers.EnemyCarsLayer.Value)
         {
-            EnemyCar ec;
-            if (EnemyCar.GetCar(go, out ec))
-                ec.EnterIcePool(this);
+            EnemyCar car;
+            if (EnemyCar.GetCar(go, out car))
+                car.EnterIcePool(this);
         }
     }
 
@@ -51,15 +51,15 @@ public class IcePool : InteractiveObject
     {
         if (go.layer == GameLayers.CarsLayer.Value)
         {
-            CarScript cs;
-            if (CarScript.GetCar(go, out cs))
-                cs.ExitIcePool(this);
+            CarScript car;
+            if (CarScript.GetCar(go, out car))
+                car.ExitIcePool(this);
         }
         else if (go.layer == GameLayers.EnemyCarsLayer.Value)
         {
-            EnemyCar ec;
-            if (EnemyCar.GetCar(go, out ec))
-                ec.ExitIcePool(this);
+            EnemyCar car;
+            if (EnemyCar.GetCar(go, out car))
+                car.ExitIcePool(this);
         }
     }
 }
