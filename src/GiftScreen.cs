@@ -381,19 +381,19 @@ public class GiftScreen : GameScreen
             switch (Singleton<ItemManager>.Instance.carRarity[selectedItem])
             {
                 case ItemManager.Rarity.Common:
-                    newBgColor = Singleton<GameManager>.Instance.carsBgColors[0];
+                    newBgColor = Singleton<GameManager>.Instance.carsBgColors[(int)ItemManager.Rarity.Common];
                     raritySlotTransform.transform.localRotation = Quaternion.Euler(new Vector3(270,0,0));
                     break;
                 case ItemManager.Rarity.Uncommon:
-                    newBgColor = Singleton<GameManager>.Instance.carsBgColors[1];
+                    newBgColor = Singleton<GameManager>.Instance.carsBgColors[(int)ItemManager.Rarity.Uncommon];
                     raritySlotTransform.transform.localRotation = Quaternion.Euler(new Vector3(90,0,0));
                     break;
                 case ItemManager.Rarity.Rare:
-                    newBgColor = Singleton<GameManager>.Instance.carsBgColors[2];
+                    newBgColor = Singleton<GameManager>.Instance.carsBgColors[(int)ItemManager.Rarity.Rare];
                     raritySlotTransform.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
                     break;
                 case ItemManager.Rarity.Mysterious:
-                    newBgColor = Singleton<GameManager>.Instance.carsBgColors[3];
+                    newBgColor = Singleton<GameManager>.Instance.carsBgColors[(int)ItemManager.Rarity.Mysterious];
                     raritySlotTransform.transform.localRotation = Quaternion.Euler(new Vector3(180, 0, 0));
                     break;
             }
@@ -416,19 +416,19 @@ public class GiftScreen : GameScreen
 		    switch (Singleton<ItemManager>.Instance.gearRarity[selectedItem - carCount])
 		    {
 		        case ItemManager.Rarity.Common:
-		            newBgColor = Singleton<GameManager>.Instance.gearsBgColors[0];
+		            newBgColor = Singleton<GameManager>.Instance.gearsBgColors[(int)ItemManager.Rarity.Common];
 		            raritySlotTransform.transform.localRotation = Quaternion.Euler(new Vector3(270, 0, 0));
 		            break;
 		        case ItemManager.Rarity.Uncommon:
-		            newBgColor = Singleton<GameManager>.Instance.gearsBgColors[1];
+		            newBgColor = Singleton<GameManager>.Instance.gearsBgColors[(int)ItemManager.Rarity.Uncommon];
 		            raritySlotTransform.transform.localRotation = Quaternion.Euler(new Vector3(90, 0, 0));
 		            break;
 		        case ItemManager.Rarity.Rare:
-		            newBgColor = Singleton<GameManager>.Instance.gearsBgColors[2];
+		            newBgColor = Singleton<GameManager>.Instance.gearsBgColors[(int)ItemManager.Rarity.Rare];
 		            raritySlotTransform.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
 		            break;
 		        case ItemManager.Rarity.Mysterious:
-		            newBgColor = Singleton<GameManager>.Instance.gearsBgColors[3];
+		            newBgColor = Singleton<GameManager>.Instance.gearsBgColors[(int)ItemManager.Rarity.Mysterious];
 		            raritySlotTransform.transform.localRotation = Quaternion.Euler(new Vector3(180, 0, 0));
 		            break;
 		    }
