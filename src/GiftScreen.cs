@@ -283,9 +283,7 @@ public class GiftScreen : GameScreen
 		{
 			if(Singleton<ItemManager>.Instance.carAvailability[i] == ItemManager.ItemAvailability.NotAvailable) 
 			{
-				ItemManager.Rarity rarity = Singleton<ItemManager>.Instance.carRarity[i];
-
-				switch(rarity) 
+				switch(Singleton<ItemManager>.Instance.carRarity[i]) 
 				{
 					case ItemManager.Rarity.Common: 
 						for(int j = 0; j < commonAmount; j++)
@@ -311,9 +309,7 @@ public class GiftScreen : GameScreen
 		{
 			if(Singleton<ItemManager>.Instance.gearAvailability[i] == ItemManager.ItemAvailability.NotAvailable) 
 			{
-				ItemManager.Rarity rarity = Singleton<ItemManager>.Instance.gearRarity[i];
-
-				switch(rarity) 
+				switch(Singleton<ItemManager>.Instance.gearRarity[i]) 
 				{
 					case ItemManager.Rarity.Common: 
 						for(int j = 0; j < commonAmount; j++)
