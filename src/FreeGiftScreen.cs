@@ -65,7 +65,7 @@ public class FreeGiftScreen : GameScreen {
 		// Counts from the old to the new balance over 1.4s, e.g. 500 plus 100 runs 500 to 600.
 		// Each drop reads the counter, and OnComplete writes the exact total.
 		shownCash = playerCash;
-		DOTween.To(x=> shownCash = x, (float)playerCash, (float)(playerCash + giftedCash), 1.4f).
+		DOTween.To(x=> shownCash = x, playerCash, playerCash + giftedCash, 1.4f).
 			OnComplete(()=> 
 			{
 				cashTxt.text = (playerCash + giftedCash).ToString();
