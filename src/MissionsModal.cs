@@ -200,7 +200,7 @@ public class MissionsModal : MonoBehaviour
         }
 
         /// <summary>
-        /// Method to set the panel values
+        /// Turns the modal's object off
         /// </summary>
         public void DeactivateObject()
         {
