@@ -109,7 +109,7 @@ public class MissionManager : Singleton<MissionManager>
     private List<QuestDifficulty> questDifficultyPool;
     public float timeForMissionsRegen;
 
-    // Mission index
+    // Entries per difficulty in the difficulty pool
     private int easyMissions;
     private int mediumMissions;
     private int hardMissions;
