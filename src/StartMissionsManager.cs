@@ -95,17 +95,17 @@ public class StartMissionsManager : MonoBehaviour
         MissionManagerV2 missionManager = MissionManagerV2.Instance;
 
 
-        int totalMissions = 3;
+        int openMissions = 3;
         for (int mission = 0; mission < 3; mission++)
         {
             if (missionManager.GetMissionStatus(mission).Completed)
             {
-                totalMissions--;
+                openMissions--;
             }
         }
 
         // With every mission completed, nothing is animated and the panel state stays unchanged.
-        if (totalMissions == 0)
+        if (openMissions == 0)
         {
             return;
         }
@@ -117,12 +117,12 @@ public class StartMissionsManager : MonoBehaviour
 
         // Runs one step past the open missions (<=) and scrolls the container one row beyond the
         // last one.
-        for (int index = 0; index <= totalMissions; index++)
+        for (int index = 0; index <= openMissions; index++)
         {
             AddShowMission(sequence, index);
         }
 
-        AddHidePanel(sequence, totalMissions);
+        AddHidePanel(sequence, openMissions);
     }
 
     public void AddShowPanel(Sequence sequence)
