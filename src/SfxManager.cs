@@ -440,13 +440,13 @@ public class SfxManager : Singleton<SfxManager> {
         GameObject requestedSfx = GetSFXFromPool(type);
 
         if (requestedSfx == null) {
-            sfxObject = new GameObject("TempAudio");
             // create the temp object
+            sfxObject = new GameObject("TempAudio");
             sfxObject.transform.parent = poolParent;
-            sfxObject.transform.position = pos;
             // set its position
-            aSource = sfxObject.AddComponent<AudioSource>();
+            sfxObject.transform.position = pos;
             // add an audio source
+            aSource = sfxObject.AddComponent<AudioSource>();
             aSource.clip = clip;
         }
         else {
