@@ -514,10 +514,10 @@ public class SfxManager : Singleton<SfxManager> {
     /// WaitForSeconds uses scaled time, so a time scale of 0 keeps the object out of the pool until
     /// time runs again.
     /// </summary>
-    IEnumerator RecycleSFX(GameObject obj, Type type, float lenght) {
+    IEnumerator RecycleSFX(GameObject soundObject, Type type, float lenght) {
         yield return new WaitForSeconds(lenght);
-        obj.SetActive(false);
-        sfxPoolObj[type].Add(obj);
+        soundObject.SetActive(false);
+        sfxPoolObj[type].Add(soundObject);
     }
 
 }
