@@ -164,7 +164,7 @@ public partial class GearScript : MonoBehaviour, IPUpdate
     private Tween fadeTween;
     private LineRenderer lineRenderer;
 
-    //For detecting close enemy cars
+    //For the sniper rifle's line
     private LineRenderer secondLineRenderer;
 
     public GameObject optionalParticle;
