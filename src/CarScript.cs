@@ -767,15 +767,15 @@ public class CarScript : MonoBehaviour
     /// Each frame moves top speed toward its target by half the original per second, and torque by
     /// a fifth, so a full change takes 2 and 5 seconds.
     /// </summary>
-    void MoveToTargetParams(float speed = 1, float torque = 1)
+    void MoveToTargetParams(float speedScale = 1, float torqueScale = 1)
     {
-        targetSpeed = originalSpeed * speed;
-        targetTorque = originalTorque * torque;
+        targetSpeed = originalSpeed * speedScale;
+        targetTorque = originalTorque * torqueScale;
 
-        float _torque = originalTorque * Time.deltaTime * 0.2f;
-        float _speed = originalSpeed * Time.deltaTime * 0.5f;
-        CarController.m_Topspeed = Mathf.MoveTowards(CarController.m_Topspeed, targetSpeed, _speed);
-        CarController.m_FullTorqueOverAllWheels = Mathf.MoveTowards(CarController.m_FullTorqueOverAllWheels, targetTorque, _torque);
+        float torqueStep = originalTorque * Time.deltaTime * 0.2f;
+        float speedStep = originalSpeed * Time.deltaTime * 0.5f;
+        CarController.m_Topspeed = Mathf.MoveTowards(CarController.m_Topspeed, targetSpeed, speedStep);
+        CarController.m_FullTorqueOverAllWheels = Mathf.MoveTowards(CarController.m_FullTorqueOverAllWheels, targetTorque, torqueStep);
     }
 
     #endregion
