@@ -396,17 +396,17 @@ public class CarScript : MonoBehaviour
         }
         radius *= 0.25f;
 
-        float vel = originalSpeed;
+        float topSpeed = originalSpeed;
 
         // Top speed is stored in the controller's unit; this converts it to metres per second,
         // e.g. 90 KPH gives 25.
         switch (CarController.m_SpeedType)
         {
             case Rebirth_SpeedType.MPH:
-                vel /= 2.2369363f;
+                topSpeed /= 2.2369363f;
                 break;
             case Rebirth_SpeedType.KPH:
-                vel /= 3.6f;
+                topSpeed /= 3.6f;
                 break;
             default:
                 break;
@@ -414,7 +414,7 @@ public class CarScript : MonoBehaviour
 
         // Wheel radius is averaged over the first four wheel colliders, so the controller must
         // expose at least four.
-        float brakeTorque = (Rigidbody.mass * vel * radius) / 1.5f;
+        float brakeTorque = (Rigidbody.mass * topSpeed * radius) / 1.5f;
         Debug.Log("brto:" + brakeTorque);
         CarController.m_BrakeTorque = brakeTorque;
     }
