@@ -32,8 +32,7 @@ public class GearDrop : MonoBehaviour, IPUpdate
 	void OnTriggerEnter(Collider collider)
 	{
 		GameObject go = collider.gameObject;
-		int layer = go.layer;
-		if (layer == GameLayers.EnemyCarsLayer.Value)
+		if (go.layer == GameLayers.EnemyCarsLayer.Value)
 		{
 			EnemyCar car;
 			if (EnemyCar.GetCar(go, out car))
