@@ -169,19 +169,19 @@ namespace UnityStandardAssets.Vehicles.Car
 
         protected void ApplyDrive()
         {
-            var _reverse = autoReverse || reverse;
+            var reversing = autoReverse || reverse;
             float drive = 0;
             float handbrake = 0;
             var sqrSpeed = rigidbody.velocity.sqrMagnitude;
 
             // Moving against the chosen direction faster than 1 m/s brakes with the handbrake
             // instead of driving, so a direction change first stops the car.
-            if (Vector3.Dot(transform.forward * (_reverse ? -1 : 1), rigidbody.velocity) < 0 && sqrSpeed > 1)
+            if (Vector3.Dot(transform.forward * (reversing ? -1 : 1), rigidbody.velocity) < 0 && sqrSpeed > 1)
             {
                 handbrake = 1;
             }
             else
-            if (_reverse)
+            if (reversing)
             {
                 drive = -1;
             }
@@ -193,21 +193,21 @@ namespace UnityStandardAssets.Vehicles.Car
             // Any constraint, as set by CarStop, cuts drive and brake and only passes steering.
             if (rigidbody.constraints == RigidbodyConstraints.None)
             {
-                float _turbo;
+                float turbo;
                 if (drive > 0)
                 {
-                    _turbo = 1f;
+                    turbo = 1f;
                 }
                 else
                 {
                     // Reverse boost scales with how far squared speed sits below TurboSpeed
                     // squared, e.g. TurboSpeed 5 at rest gives 1 clamped, so multiplier 6; it
                     // falls to 1 as speed nears 5.
-                    _turbo = (Mathf.Clamp01((TurboSpeed * TurboSpeed - sqrSpeed) / TurboSpeed));
-                    _turbo = _turbo * TurboSpeed + 1;
+                    turbo = (Mathf.Clamp01((TurboSpeed * TurboSpeed - sqrSpeed) / TurboSpeed));
+                    turbo = turbo * TurboSpeed + 1;
                 }
 
-                m_Car.Move(h, drive, handbrake, _turbo);
+                m_Car.Move(h, drive, handbrake, turbo);
             }
             else
             {
