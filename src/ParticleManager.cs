@@ -262,18 +262,18 @@ public class ParticleManager : Singleton<ParticleManager>
         return requestedParticle;
     }
 
-    IEnumerator RecycleParticle(GameObject obj, Queue<GameObject> queue, float lenght)
+    IEnumerator RecycleParticle(GameObject particleObject, Queue<GameObject> queue, float lenght)
     {
         yield return new WaitForSeconds(lenght);
         // An object destroyed in the meantime, for example together with the car it was attached
         // to, is simply dropped from the pool.
-        if (obj != null)
+        if (particleObject != null)
         {
-            obj.SetActive(false);
+            particleObject.SetActive(false);
             // Moved back under the shared parent, so destroying its last parent cannot take the
             // pooled object with it.
-            obj.transform.SetParent(particlesParent);
-            queue.Enqueue(obj);
+            particleObject.transform.SetParent(particlesParent);
+            queue.Enqueue(particleObject);
         }
     }
     #endregion
