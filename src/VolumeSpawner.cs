@@ -219,7 +219,7 @@ public class VolumeSpawner: MonoBehaviour {
         finalMeshHolder.transform.position = originalParentPosition;
         for (int i = 0; i < destroyObjects.Count; i++){
             destroyObjects[i].GetComponent<Renderer>().shadowCastingMode = !castShadow ? UnityEngine.Rendering.ShadowCastingMode.Off : UnityEngine.Rendering.ShadowCastingMode.On;
-            destroyObjects[i].GetComponent<Renderer>().receiveShadows = receiveShadows ? true : false;
+            destroyObjects[i].GetComponent<Renderer>().receiveShadows = receiveShadows;
         }
 
         // Removes the original props within the same frame, which also works from editor code.
