@@ -127,8 +127,8 @@ public class VolumeSpawner: MonoBehaviour {
         MeshFilter[] meshFilters = parentOfObjectsToCombine.GetComponentsInChildren<MeshFilter>();
         // Create a dictionary of materials and a list of meshfilters that uses that material.
         Dictionary<Material, List<MeshFilter>> materialToMeshFilterMap = new Dictionary<Material, List<MeshFilter>>();
-        // List of game objects we can destroy at the end.
-        List<GameObject> destroyObjects = new List<GameObject>();
+        // The new combined objects.
+        List<GameObject> combinedObjects = new List<GameObject>();
 
         // Fill our dictionary with materials as keys.
         for (int i = 0; i < meshFilters.Length; i += 1) {
@@ -193,22 +193,22 @@ public class VolumeSpawner: MonoBehaviour {
             MeshRenderer meshRendererComponent = go.AddComponent<MeshRenderer>();
             meshRendererComponent.sharedMaterial = materialPair.Key;
 
-            // Add to our list so we can disable each one later.
-            destroyObjects.Add(go);
+            // Add to our list so each one gets the shadow settings later.
+            combinedObjects.Add(go);
         }
         GameObject finalMeshHolder = null;
 
         // Set up the game object that'll hold the final mesh.
-        if (destroyObjects.Count > 1) {
+        if (combinedObjects.Count > 1) {
             // If mesh has more than 1 material, set up parent object to hold all the children.
             finalMeshHolder = new GameObject(parentOfObjectsToCombine.name);
             // Add the children to the parent combined objects.
-            foreach (GameObject go in destroyObjects) {
+            foreach (GameObject go in combinedObjects) {
                 go.transform.parent = finalMeshHolder.transform;
             }
         } else{
             // We only have one child so the parent children is the final parent.
-            finalMeshHolder = destroyObjects[0];
+            finalMeshHolder = combinedObjects[0];
         }
 
         // Disable our original to avoid console spam for rendering a material that isn't in the scene.
@@ -217,9 +217,9 @@ public class VolumeSpawner: MonoBehaviour {
         // Go back to our original position. 
         parentOfObjectsToCombine.transform.position = originalParentPosition;
         finalMeshHolder.transform.position = originalParentPosition;
-        for (int i = 0; i < destroyObjects.Count; i++){
-            destroyObjects[i].GetComponent<Renderer>().shadowCastingMode = !castShadow ? UnityEngine.Rendering.ShadowCastingMode.Off : UnityEngine.Rendering.ShadowCastingMode.On;
-            destroyObjects[i].GetComponent<Renderer>().receiveShadows = receiveShadows;
+        for (int i = 0; i < combinedObjects.Count; i++){
+            combinedObjects[i].GetComponent<Renderer>().shadowCastingMode = !castShadow ? UnityEngine.Rendering.ShadowCastingMode.Off : UnityEngine.Rendering.ShadowCastingMode.On;
+            combinedObjects[i].GetComponent<Renderer>().receiveShadows = receiveShadows;
         }
 
         // Removes the original props within the same frame, which also works from editor code.
