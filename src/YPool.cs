@@ -117,9 +117,9 @@ public class YGameObjectPool<T> where T : YGameObjectContainer<T>, new() {
             if (go != null) {
                 go.SetActive(false); 
                 go.transform.SetParent(parent.transform);
-                T t = new T();
-                t.Set(go);
-                pool.Enqueue(t); 
+                T element = new T();
+                element.Set(go);
+                pool.Enqueue(element); 
             } 
 		}
         
