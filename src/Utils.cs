@@ -251,24 +251,24 @@ public partial class Utils
         }
         else
         {
-            Texture2D _texture;
+            Texture2D texture;
             // GIF responses are passed on as null. The caller then falls back to the bundled
             // sprite, and nothing is cached for them.
             if (www.responseHeaders["CONTENT-TYPE"].Contains("image/gif"))
-                _texture = null;
+                texture = null;
             else
-                _texture = www.texture;
+                texture = www.texture;
 
             if (completionHandler != null)
-                completionHandler(_texture);
+                completionHandler(texture);
 
             // Every download is re-encoded as PNG but keeps the URL's extension. LoadImage detects
             // the format from the content, so reading it back still works.
-            if (filename != string.Empty && _texture != null)
+            if (filename != string.Empty && texture != null)
             {
                 // The image is written before its meta file. A cache hit needs the meta file, so
                 // an interrupted write is never read as a valid entry.
-                Utils.WriteAllBytes(filename, _texture.EncodeToPNG());
+                Utils.WriteAllBytes(filename, texture.EncodeToPNG());
                 using (StreamWriter outputFile = new StreamWriter(filename + ".ipmeta"))
                 {
                     outputFile.Write(cacheMeta);
