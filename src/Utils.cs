@@ -57,8 +57,7 @@ public partial class Utils
         // Weeks start on Monday, and week 1 is the first week with four days in the new year.
         // cultureInfo must be set through setCultureInfo before this and formatCurrency are
         // called.
-        int weekNum = cultureInfo.Calendar.GetWeekOfYear(dtPassed, System.Globalization.CalendarWeekRule.FirstFourDayWeek, System.DayOfWeek.Monday);
-        return weekNum;
+        return cultureInfo.Calendar.GetWeekOfYear(dtPassed, System.Globalization.CalendarWeekRule.FirstFourDayWeek, System.DayOfWeek.Monday);
     }
 
     public static Color HexToColor(int pColor, float alpha = 1)
@@ -103,8 +102,7 @@ public partial class Utils
     {
         // Alpha is left out, so the result round-trips through HexToColor(string). For example,
         // (255,136,0) gives "FF8800".
-        string hex = color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-        return hex;
+        return color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
     }
     public static Color darkenColor(Color c, float factor, float alpha = -1)
     {
@@ -182,8 +180,7 @@ public partial class Utils
             }
             else
             {
-                Sprite newSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2());
-                destinationImage.sprite = newSprite;
+                destinationImage.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2());
             }
             if (OnLoaded != null)
             {
