@@ -45,17 +45,17 @@ public class TileManager : Singleton<TileManager>
     /// </summary>
     public void ReparentObstacles()
     {
-        Transform _obstacle = null;
-        TileCollider _tileCollider = null;
-        Bounds _boxBounds, _tileBounds;
+        Transform child = null;
+        TileCollider tileCollider = null;
+        Bounds boxBounds, tileBounds;
 
         //Getting obstacles
         for (int i = 0; i < transform.childCount; i++)
         {
-            _obstacle = transform.GetChild(i);
-            if (_obstacle.tag != "Tile")
+            child = transform.GetChild(i);
+            if (child.tag != "Tile")
             {
-                _obstacles.Add(_obstacle.gameObject);
+                _obstacles.Add(child.gameObject);
             } 
         }
 
@@ -63,15 +63,15 @@ public class TileManager : Singleton<TileManager>
         foreach (var obstacle in _obstacles) {
             obstacle.AddComponent<BoxCollider>();
             
-            _boxBounds = obstacle.GetComponent<BoxCollider>().bounds;
+            boxBounds = obstacle.GetComponent<BoxCollider>().bounds;
 
             //Changing parent if intersects
             for (int j = 0; j < tileCollidersParent.childCount; j++) {
-                _tileCollider = tileCollidersParent.GetChild(j).GetComponent<TileCollider>();
-                _tileBounds = _tileCollider.GetComponent<Collider>().bounds;
-                if(_tileBounds.Intersects(_boxBounds))
+                tileCollider = tileCollidersParent.GetChild(j).GetComponent<TileCollider>();
+                tileBounds = tileCollider.GetComponent<Collider>().bounds;
+                if(tileBounds.Intersects(boxBounds))
                 {
-                    obstacle.transform.SetParent(_tileCollider.tile.transform);
+                    obstacle.transform.SetParent(tileCollider.tile.transform);
                     break;
                 }
             }
