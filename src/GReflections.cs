@@ -180,10 +180,10 @@ public static class GReflections
                         }
                         else if (tipo.IsEnum)
                         {
-                            Enum enumScr = (Enum)prop.GetValue(item, null);
+                            Enum enumSrc = (Enum)prop.GetValue(item, null);
                             Enum enumDst = (Enum)prop.GetValue(itemToSet, null);
 
-                            if (!enumScr.Equals(enumDst))
+                            if (!enumSrc.Equals(enumDst))
                             {
                                 prop.SetValue(itemToSet, null , null);
                                 if(differentMembers != null)
@@ -271,10 +271,10 @@ public static class GReflections
                         }
                         else if (tipo.IsEnum)
                         {
-                            Enum enumScr = (Enum)field.GetValue(item);
+                            Enum enumSrc = (Enum)field.GetValue(item);
                             Enum enumDst = (Enum)field.GetValue(itemToSet);
 
-                            if (!enumScr.Equals(enumDst))
+                            if (!enumSrc.Equals(enumDst))
                             {
                                 field.SetValue(itemToSet, null);
                                 if(differentMembers != null)
